@@ -1,0 +1,8 @@
+namespace FENNOVIO.Settings {
+    using System.Xml.Serialization;
+
+
+    public struct Declarations {
+        public const string SchemaVersion = "";
+    }
+}

@@ -1,0 +1,8 @@
+namespace Operations_Result {
+    using System.Xml.Serialization;
+
+
+    public struct Declarations {
+        public const string SchemaVersion = "";
+    }
+}
