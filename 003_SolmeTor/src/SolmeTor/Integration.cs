@@ -85,7 +85,7 @@ namespace SolmeTor
 
                 // Input xml parameters
                 var filepathsettings = Path.Combine(_workingfolder, "InputParameters.xml");
-                if (!File.Exists(filepathsettings))
+                if (!System.IO.File.Exists(filepathsettings))
                 {
                     throw new Exception("Error - File not Found " + filepathsettings);
                 }
@@ -108,7 +108,7 @@ namespace SolmeTor
 
                 // Vehicle Instance 
                 var filepathvehicle = Path.Combine(_workingfolder, "VehicleInstance.xml");
-                if (!File.Exists(filepathvehicle))
+                if (!System.IO.File.Exists(filepathvehicle))
                 {
                     throw new Exception("Error - File not Found " + filepathvehicle);
                 }
@@ -124,7 +124,7 @@ namespace SolmeTor
                 // If several ECUs match the code, the last match wins. If none match, idEsom stays
                 // null, and Convert.ToInt32 turns that into 0 later. A missing eculistcode key
                 // throws here.
-                foreach (var x in _vehicleInstance.ElectronicEquipment.EcuList.EcuCollection)
+                foreach (Ecu x in _vehicleInstance.ElectronicEquipment.EcuList.EcuCollection)
                 {
                     // Both sides are trimmed, so padding in either file does not block a match.
                     if (x.code.Trim() == _settingsDic["eculistcode"].Trim())
