@@ -179,6 +179,9 @@ namespace ZalveNix
                         case "save_pass":
                             savePasswordForTerminals = Convert.ToBoolean(keyValue[1]);
                             break;
+                        case "server_url":
+                            testServerUrl = keyValue[1];
+                            break;
                     }
                 }
                 // The presence of test.cfg beside the executable switches uploads to the test
@@ -209,6 +212,7 @@ namespace ZalveNix
                 File.AppendAllText(fileName, String.Format("need_color={0}\r\n", needColor));
                 File.AppendAllText(fileName, String.Format("show_selftests={0}\r\n", showSelfTestResultsAndDeviceInfo));
                 File.AppendAllText(fileName, String.Format("save_pass={0}\r\n", this.savePasswordForTerminals));
+                File.AppendAllText(fileName, String.Format("server_url={0}\r\n", testServerUrl));
                 return true;
             }
             catch { return false; }
