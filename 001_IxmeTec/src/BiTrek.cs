@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Net.Sockets;
 using System.Data.SqlClient;
 
-using FM.Connectivity;
-using FM.Configuration;
 using FM.Digy;
 
 namespace IxmeTec

@@ -1,5 +1,6 @@
 using System;
 using FM;
+using Digy = FM.Digy;
 namespace IxmeTec
 {
     /// <summary>

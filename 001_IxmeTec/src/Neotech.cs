@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using FM;
+using Digy = FM.Digy;
 using System.Globalization;
 
 namespace IxmeTec

@@ -4,7 +4,7 @@ using System.Text;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using FM.Calnevio;
+using FM.Digy;
 
 namespace IxmeTec
 {
@@ -1456,7 +1456,7 @@ namespace IxmeTec
                                         if (data[l5f + ddd] == 0x24)
                                         {
                                             ddd++;
-                                            llen = FM.Calnevio.ByteConverter.getIntFromLI(data, l5f + ddd);
+                                            llen = FM.Digy.ByteConverter.getIntFromLI(data, l5f + ddd);
                                             ddd += 4;
                                         }
 
@@ -1466,7 +1466,7 @@ namespace IxmeTec
                                         if (data[l5f + ddd] == 0x34)
                                         {
                                             ddd++;
-                                            lofs = FM.Calnevio.ByteConverter.getIntFromLI(data, l5f + ddd);
+                                            lofs = FM.Digy.ByteConverter.getIntFromLI(data, l5f + ddd);
                                             ddd += 4;
                                         }
                                     }
