@@ -40,11 +40,13 @@ namespace IxmeTec
 
         public int getStartSection() { return start; }
 
-        /// <summary>Byte i counted from the start section; past the held bytes it throws.</summary>
+        /// <summary>
+        /// Byte i counted from the start section; outside the held bytes it is 0, because the
+        /// text decoders look one byte past what they collected for their terminator.
+        /// </summary>
         public byte getByte(int i)
         {
-            if (i < 0 || i >= getLength()) throw new IndexOutOfRangeException();
-            return deprecated_buff[start + i];
+            return i >= 0 && i < getLength() ? deprecated_buff[start + i] : (byte)0;
         }
 
         public byte this[int i] { get { return getByte(i); } }
@@ -52,12 +54,11 @@ namespace IxmeTec
         /// <summary>A copy of len bytes from the start section; the start section stays.</summary>
         public void getPaket(int len, out byte[] p) { getPaket(len, 0, out p); }
 
-        /// <summary>A copy of len bytes from offset bytes after the start section.</summary>
+        /// <summary>A copy of len bytes from offset bytes after the start section, read as getByte.</summary>
         public void getPaket(int len, int offset, out byte[] p)
         {
-            if (len < 0 || offset < 0 || offset + len > getLength()) throw new IndexOutOfRangeException();
             p = new byte[len];
-            Array.Copy(deprecated_buff, start + offset, p, 0, len);
+            for (int i = 0; i < len; i++) p[i] = getByte(offset + i);
         }
 
         public void NextByteStartSection() { NextByteStartSection(1); }
