@@ -113,7 +113,7 @@ namespace IxmeTec
                             }
                             // 0xFE at these offsets marks an empty record; if the first one is
                             // empty, the whole frame is dropped unanswered.
-                            if (Buff.getByte(16) == 0xfe && Buff.getByte(17) == 0xfe && Buff.getByte(30) == 0xfe)
+                            if (Buff.getByte(20) == 0xfe && Buff.getByte(21) == 0xfe && Buff.getByte(34) == 0xfe)
                             {
                                 base.Buff.clear();
                                 return 0;

@@ -1,0 +1,45 @@
+using System;
+using IxmeTec;
+using Xunit;
+using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+
+namespace Tests.IxmeTec.Decoders
+{
+    /// <summary>GOSAFE: "*GS02,imei,name:value,...#" text messages, nothing answered.</summary>
+    public class GOSAFETests
+    {
+        [Fact]
+        public void DecodesGpsCellAndAdcFieldsAndWaitsForTheTerminator()
+        {
+            var h = new GosafeToTr203Host("GOSAFE");
+            string first = "*GS02,865112022009726,gps:080100;A;N55.751244;E37.618423;12.5;90.5;311224,mgr:1500,adc:0;12.25;1;24.5#";
+            string second = "*GS02,865112022009726,gps:101500;V;S33.8688;W70.6693;0;0;010125,cll:101500010125;250;01;1234;5678#";
+            Assert.Equal("GOSAFE 865112022009726", h.Identify(System.Text.Encoding.ASCII.GetBytes(first)));
+
+            // a heartbeat with no data is skipped; the second message waits for its '#'
+            h.Feed("*GS02,865112022009726#" + first + second.Substring(0, 60));
+            var r = Assert.Single(h.Records);
+            h.Feed(second.Substring(60));
+            Assert.Equal(2, h.Records.Count);
+            Assert.Empty(h.Answers);
+
+            Assert.Equal("865112022009726", r.IMEI);
+            Assert.Equal(new DateTime(2024, 12, 31, 8, 1, 0), r.MTDate);
+            Assert.Equal(5, V(r, "sat"));
+            Assert.Equal(55.751244, V(r, "lat"));
+            Assert.Equal(37.618423, V(r, "lon"));
+            Assert.Equal(12.5, V(r, "speed"));
+            Assert.Equal(90.5, V(r, "angle"));
+            Assert.Equal(1500, V(r, "dist"));
+            Assert.Equal(12.25, V(r, "extpwr"));
+            Assert.Equal(24.5, V(r, "temppcb"));
+
+            r = h.Records[1];
+            Assert.Equal(new DateTime(2025, 1, 1, 10, 15, 0), r.MTDate);
+            Assert.Equal(0, V(r, "sat"));
+            Assert.Equal(-33.8688, V(r, "lat"));
+            Assert.Equal(-70.6693, V(r, "lon"));
+            Assert.Equal("250,01,1234,5678", r.StringSensors["cellid"]);
+        }
+    }
+}
