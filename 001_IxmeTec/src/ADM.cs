@@ -92,7 +92,7 @@ namespace IxmeTec
                      {
                          int x = 2;
                          string str = "";
-                         while ((i + x) <= 132 && data[i + x] != 0)
+                         while (x < 132 && data[i + x] != 0)
                          {
                              str += Convert.ToChar(data[i + x++]).ToString();
                          }
