@@ -71,4 +71,15 @@ namespace ZalveNix
         [DataMemberAttribute]
         public string result = "Ok";
     }
+
+    /// <summary>
+    /// Priority of a version in the server's history; FTVersionRecord.Parse casts the server's
+    /// integer to it.
+    /// </summary>
+    public enum FTVersionPriority
+    {
+        Unknown = 0,
+        Optional = 1,
+        Recommended = 2
+    }
 }
