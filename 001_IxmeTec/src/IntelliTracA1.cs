@@ -180,10 +180,8 @@ namespace IxmeTec
                 info.addSensor("speed", Math.Round(u * 0.36));//скорость
                 info.addSensor("angle", Math.Round(FM.Digy.ByteConverter.getUshortFromBI(data, 35) * 0.1));//угол
                 b = 0x00;
-                // Altitude is a 24-bit signed big-endian value at 30..32. The sign is extended
-                // into a fourth byte, and the bytes are reversed for little-endian BitConverter.
-                // The result is then divided by 256 to undo the byte shift.
-                if ((data[30] & 0x80) > 0) b = 0xFF;
+                // Altitude is a 24-bit signed big-endian value at 30..32. It fills the top three
+                // bytes of an Int32 (so its sign carries) and is divided by 256 to undo the shift.
                 u = BitConverter.ToInt32(new byte[] { b, data[32], data[31], data[30] }, 0);//высота
                 info.addSensor("alt", Math.Round(u / 256.0));
                 info.addSensor("dist", (double)FM.Digy.ByteConverter.getIntFromBI(data, 37));//пройденное расстояние

@@ -209,16 +209,15 @@ namespace IxmeTec
                     if (sVals[11] != "NA" && sVals[11].Length > 0)
                     {
                         byte sByte = Byte.Parse(sVals[11]);
-                        // getBit is called with positions 1..8 rather than 0..7.
-                        rez.addSensor("di1", Digy.ByteConverter.getBit(sByte, 1));
-                        rez.addSensor("di2", Digy.ByteConverter.getBit(sByte, 2));
-                        rez.addSensor("di3", Digy.ByteConverter.getBit(sByte, 3));
-                        rez.addSensor("di4", Digy.ByteConverter.getBit(sByte, 4));
+                        rez.addSensor("di1", Digy.ByteConverter.getBit(sByte, 0));
+                        rez.addSensor("di2", Digy.ByteConverter.getBit(sByte, 1));
+                        rez.addSensor("di3", Digy.ByteConverter.getBit(sByte, 2));
+                        rez.addSensor("di4", Digy.ByteConverter.getBit(sByte, 3));
 
-                        rez.addSensor("di5", Digy.ByteConverter.getBit(sByte, 5));
-                        rez.addSensor("di6", Digy.ByteConverter.getBit(sByte, 6));
-                        rez.addSensor("di7", Digy.ByteConverter.getBit(sByte, 7));
-                        rez.addSensor("di8", Digy.ByteConverter.getBit(sByte, 8));
+                        rez.addSensor("di5", Digy.ByteConverter.getBit(sByte, 4));
+                        rez.addSensor("di6", Digy.ByteConverter.getBit(sByte, 5));
+                        rez.addSensor("di7", Digy.ByteConverter.getBit(sByte, 6));
+                        rez.addSensor("di8", Digy.ByteConverter.getBit(sByte, 7));
                     }
 
                     if (sVals[13] != "NA" && sVals[13].Length > 0)
