@@ -162,8 +162,7 @@ namespace IxmeTec
                     rez.addSensor("lon", znak * (Int32.Parse(loc[5].Substring(0, 3)) + double.Parse(loc[5].Substring(3, 2) + CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + loc[5].Substring(6, 4)) / 60.0f));
                 else
                     rez.addSensor("lon", 0);
-                // znak is not reset here, so a western longitude also flips the latitude unless
-                // loc[4] is checked too.
+                znak = 1;
                 if (loc[4] == "S")                
                     znak = -1;                
                 if (loc[3].Length > 2)

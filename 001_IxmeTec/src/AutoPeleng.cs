@@ -171,11 +171,11 @@ namespace IxmeTec
                 try
                 {
                     string sdt = "";
-                    // Builds "YY.MM.DD HH:NN:SS" from the YYMMDD and HHNNSS fields, e.g.
-                    // "130726","101124" gives "13.07.26 10:11:24", which is parsed in the ru-RU
+                    // Builds "DD.MM.YY HH:NN:SS" from the YYMMDD and HHNNSS fields, e.g.
+                    // "130726","101124" gives "26.07.13 10:11:24", which is parsed in the ru-RU
                     // culture.
-                    sdt = ss[1].Substring(0, 2) + "." + ss[1].Substring(2, 2) + "." + ss[1].Substring(4, 2) + " " + ss[2].Substring(0, 2) + ":" + ss[2].Substring(2, 2) + ":" + ss[2].Substring(4, 2);
-                    // A first pair of "00" falls back to the server's current UTC time instead of
+                    sdt = ss[1].Substring(4, 2) + "." + ss[1].Substring(2, 2) + "." + ss[1].Substring(0, 2) + " " + ss[2].Substring(0, 2) + ":" + ss[2].Substring(2, 2) + ":" + ss[2].Substring(4, 2);
+                    // A day of "00" falls back to the server's current UTC time instead of
                     // the device time.
                     if (int.Parse(sdt.Substring(0, 2)) > 0) //в день бывали сбои даты
                         info.MTDate = DateTime.Parse(sdt, cult);
