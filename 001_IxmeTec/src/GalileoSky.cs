@@ -809,8 +809,8 @@ namespace IxmeTec
         /// Builds a frame with the identifier (tag 0x03), terminal id (0x04), command number (0xE0)
         /// and text (0xE1), reusing an ASCII string as the buffer. The "0000", "0000000000" and
         /// "00" padding reserves header, tag and CRC slots that are then overwritten. The length
-        /// field is text length + 25: 29 bytes before the text, minus the 3-byte header and the
-        /// 2-byte CRC… which adds up to 3 + 1 + 15 + 3 + 5 + 2 header-to-text bytes.
+        /// field is text length + 26: the 29 bytes before the text minus the 3-byte header, as
+        /// ProcessData reads an incoming frame's body length.
         /// </summary>
         public override bool SendCommand(Tmsg command)
         {
@@ -825,8 +825,8 @@ namespace IxmeTec
                 string kom = "0000" + IMEI + "0000000000" + command.Message+"00";
                 byte[] data = System.Text.Encoding.ASCII.GetBytes(kom);
                 data[0] = 0x01; //Преамбула
-                data[1] = (byte)(command.Message.Length + 25);
-                data[2] = (byte)((command.Message.Length + 25) >> 8);
+                data[1] = (byte)(command.Message.Length + 26);
+                data[2] = (byte)((command.Message.Length + 26) >> 8);
                 data[3] = 0x03; 
                 data[19] = 0x04;
                 data[20] = (byte)term_id;

@@ -71,7 +71,7 @@ namespace Tests.IxmeTec.Decoders
         }
 
         /// <summary>The bytes reversed: a little-endian value made big-endian.</summary>
-        public static byte[] BE(object part) { return Bytes(part).Reverse().ToArray(); }
+        public static byte[] BE(object part) { return Enumerable.Reverse(Bytes(part)).ToArray(); }
 
         public static byte[] Zeros(int n) { return new byte[n]; }
     }
