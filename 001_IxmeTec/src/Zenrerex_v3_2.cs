@@ -2437,18 +2437,18 @@ namespace IxmeTec
                         len_sec += 3;
                         for (int quit = 0; quit <= t_di_count; quit++)
                         {
-                            if (quit <= 7)
+                            if (quit >= 1 && quit <= 8)
                             {
                                 byte tb = 0;
                                 if (paket.getSensorValue("do" + (quit)) == 1)
-                                    tb = (byte)(0x0001 << (7 - quit));
+                                    tb = (byte)(0x0001 << (quit - 1));
                                 v1 |= tb;
                             }
-                            if (quit > 7 && quit <= 15)
+                            if (quit > 8 && quit <= 16)
                             {
                                 byte tb = 0;
                                 if (paket.getSensorValue("do" + (quit)) == 1)
-                                    tb = (byte)(0x0001 << (15 - quit));
+                                    tb = (byte)(0x0001 << (quit - 9));
                                 v2 |= tb;
                             }
                         }
