@@ -32,10 +32,14 @@ namespace Tests.IxmeTec.Decoders
             W.OnKomSended = (oid, kom, tw) => Events.Add("sent " + kom.Message);
         }
 
-        /// <summary>The registry's checkProtocol on these first bytes: name and id.</summary>
+        /// <summary>
+        /// The registry's checkProtocol on these first bytes: name and id; the id is given to the
+        /// worker, as the example host does.
+        /// </summary>
         public string Identify(byte[] first)
         {
             string id = Registry.checkProtocol(first, first.Length, out Tworker tw);
+            W.IMEI = id;
             return tw.Name + " " + id;
         }
 

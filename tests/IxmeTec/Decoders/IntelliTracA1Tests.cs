@@ -9,7 +9,7 @@ namespace Tests.IxmeTec.Decoders
     /// <summary>IntelliTrac-A1: binary frames of 16-byte header plus payload, each acknowledged.</summary>
     public class IntelliTracA1Tests
     {
-        static byte[] BE(int v) { return BitConverter.GetBytes(v).Reverse().ToArray(); }
+        static byte[] BE(int v) { return Enumerable.Reverse(BitConverter.GetBytes(v)).ToArray(); }
 
         [Fact]
         public void DecodesAnIoMessageAndOnlyAcknowledgesAContactMessage()

@@ -1,0 +1,57 @@
+using System;
+using System.Linq;
+using System.Text;
+using Xunit;
+using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+
+namespace Tests.IxmeTec.Decoders
+{
+    /// <summary>Novacom: an identity handshake, then batches of records answered with their count.</summary>
+    public class NovacomTests
+    {
+        static byte[] BE(long v, int n) { return BitConverter.GetBytes(v).Take(n).Reverse().ToArray(); }
+
+        [Fact]
+        public void AnswersTheHandshakeAndStoresABatchInTimeOrder()
+        {
+            byte[] hello = new byte[] { 0, 0x0F }.Concat(Encoding.ASCII.GetBytes("123456789012345")).ToArray();
+            // newer record first: priority 1, alt -20, 8-bit di1 and 16-bit external power
+            byte[] newer = BE(1700000060000, 8).Concat(new byte[] { 1 }).Concat(BE(376184230, 4)).Concat(BE(557512440, 4))
+                .Concat(H("FFEC 005A 09 003C 00 02 01 0101 01 4230D4 00 00")).ToArray();
+            // older record: a 32-bit counter and a 64-bit RFID
+            byte[] older = BE(1700000000000, 8).Concat(new byte[] { 0 }).Concat(BE(-706693000, 4)).Concat(BE(-338688000, 4))
+                .Concat(H("0000 0000 00 0000 00 02 00 00 01 4C000003E8 01 4E0000000000003039")).ToArray();
+            byte[] batch = H("00000000 00 000052 08 02").Concat(newer).Concat(older).Concat(H("02 0000ABCD")).ToArray();
+            Assert.Equal(94, batch.Length);
+
+            var h = new GosafeToTr203Host("Novacom");
+            Assert.Contains(h.Registry.checkProtocols(hello, hello.Length), p => p.Proto == "Novacom" && p.IMEI == "123456789012345");
+            h.Feed(hello);
+            // a batch not yet all here waits for the rest
+            h.Feed(batch.Take(50).ToArray());
+            Assert.Empty(h.Records);
+            h.Feed(batch.Skip(50).ToArray());
+            Assert.Equal(new[] { "01", "00-00-00-02" }, h.Hex);
+
+            Assert.Equal(2, h.Records.Count);
+            var r = h.Records[0];
+            Assert.Equal("123456789012345", r.IMEI);
+            Assert.Equal(new DateTime(2023, 11, 14, 22, 13, 20), r.MTDate);
+            Assert.Equal(-70.6693, V(r, "lon"), 9);
+            Assert.Equal(-33.8688, V(r, "lat"), 9);
+            Assert.Equal(1000, V(r, "cnt1"));
+            Assert.Equal(12345, V(r, "rfid"));
+            r = h.Records[1];
+            Assert.Equal(new DateTime(2023, 11, 14, 22, 14, 20), r.MTDate);
+            Assert.Equal(1, V(r, "act"));
+            Assert.Equal(37.618423, V(r, "lon"), 9);
+            Assert.Equal(55.751244, V(r, "lat"), 9);
+            Assert.Equal(-20, V(r, "alt"));
+            Assert.Equal(90, V(r, "angle"));
+            Assert.Equal(9, V(r, "sat"));
+            Assert.Equal(60, V(r, "speed"));
+            Assert.Equal(1, V(r, "di1"));
+            Assert.Equal(12.5, V(r, "extpwr"));
+        }
+    }
+}
