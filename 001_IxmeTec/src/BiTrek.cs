@@ -201,7 +201,7 @@ namespace IxmeTec
                                     // Three extra bytes are copied ahead of the record and
                                     // cleared, so the timestamp lands at offsets 3..6 and the
                                     // global mask at 7.
-                                    Buff.getPaket(len_header + 3, 9 + shift, out paket);
+                                    Buff.getPaket(len_header + 3, 9 + shift - 2, out paket);
                                     shift += len_header;
                                     paket[0] = 7;
                                     paket[1] = 0;
@@ -417,9 +417,9 @@ namespace IxmeTec
                 //масштабирование времени
                 try
                 {
-                    // A 28-bit count of seconds since 2007-01-01; the top bits of byte 3 hold the
+                    // A 30-bit count of seconds since 2007-01-01; the top 2 bits of byte 3 hold the
                     // reason code instead.
-                    Int64 timestamp = data[6] + data[5] * 256 + data[4] * 256 * 256 + (data[3]&0x0f) * 256 * 256 * 256;
+                    Int64 timestamp = data[6] + data[5] * 256 + data[4] * 256 * 256 + (data[3]&0x3f) * 256 * 256 * 256;
                     DateTime Epoch = new DateTime(2007, 1, 1);
                     dcstruct.MTDate = Epoch.AddSeconds(timestamp);
 
@@ -471,10 +471,10 @@ namespace IxmeTec
                     {
                         dcstruct.addSensor("sat", data[i++]);
                     }
-                    // This bit adds one byte in the length pass, but no byte is read here, so the
-                    // fields after it are read one byte early.
+                    // LAC and cell id, 4 bytes as in the length pass, are skipped.
                     if ((nav_mask2 & 0x20) > 0)
                     {
+                        i += 4;
                     }
                     if ((nav_mask2 & 0x40) > 0)
                     {

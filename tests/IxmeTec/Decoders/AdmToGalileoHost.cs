@@ -46,8 +46,8 @@ namespace Tests.IxmeTec.Decoders
         public static double V(MTInfo m, string key) { return (double)m.Sensors[key]; }
 
         /// <summary>
-        /// Concatenates parts: a byte as is, an int/uint as 4 bytes, a short/ushort as 2 and a
-        /// float as 4, all little-endian; a string as ASCII; a byte array as is.
+        /// Concatenates parts: a byte as is, a long as 8 bytes, an int/uint as 4, a short/ushort as
+        /// 2 and a float as 4, all little-endian; a string as ASCII; a byte array as is.
         /// </summary>
         public static byte[] Bytes(params object[] parts)
         {
@@ -59,6 +59,7 @@ namespace Tests.IxmeTec.Decoders
                     case byte x: b.Add(x); break;
                     case int x: b.AddRange(BitConverter.GetBytes(x)); break;
                     case uint x: b.AddRange(BitConverter.GetBytes(x)); break;
+                    case long x: b.AddRange(BitConverter.GetBytes(x)); break;
                     case short x: b.AddRange(BitConverter.GetBytes(x)); break;
                     case ushort x: b.AddRange(BitConverter.GetBytes(x)); break;
                     case float x: b.AddRange(BitConverter.GetBytes(x)); break;
