@@ -1143,7 +1143,7 @@ namespace IxmeTec
                                     break;
                                 case "rfid":
                                 case "rfid1":
-                                    fillIO(78, (long)(val/20), b1, b2, b4, b8);
+                                    fillIO(78, (long)(val), b1, b2, b4, b8);
                                     break;
                                 case "shake_lvl":
                                 case "shake_lvl1":
