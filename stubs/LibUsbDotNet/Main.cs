@@ -42,7 +42,7 @@ namespace LibUsbDotNet.Main
         {
             vid = SimulatedTerminal.Vid;
             pid = SimulatedTerminal.Pid;
-            Device = new UsbDevice(terminal);
+            Device = new UsbDevice(terminal.SerialString);
         }
 
         public UsbDevice Device { get; private set; }

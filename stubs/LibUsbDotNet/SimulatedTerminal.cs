@@ -3,9 +3,10 @@
 //
 // Its file: the path in the environment variable ZENREREX_TERMINAL, else zenrerex-terminal.txt
 // beside the exe (the application's base directory). The file is read again at every device
-// listing. No file, or attached=0: no device is listed. A file whose text changed is a new
-// terminal plugged in, started from the file; while the text stays the same the terminal keeps
-// what was written to it. Write the file whole (e.g. to a temporary file, then move it).
+// listing. No file, or attached=0: no device is listed. When its text changes the terminal starts
+// anew from the file (to the program the same device while the name stays, another one when the
+// name changes); while the text stays the same it keeps what was written to it. Write the file
+// whole (e.g. to a temporary file, then move it).
 //
 // Lines key=value; blank lines and lines starting with '#' are skipped. Keys:
 //   attached=0|1                  (1 when missing)
@@ -94,6 +95,12 @@ namespace LibUsbDotNet.LibUsb
         }
 
         internal bool Present { get { return current == this; } }
+
+        internal static SimulatedTerminal Find(string serial)
+        {
+            SimulatedTerminal t = current;
+            return t != null && t.SerialString == serial ? t : null;
+        }
 
         internal string SerialString { get { return "ZENREREX-112EG!" + Get("name", Get("imei", "")); } }
 

@@ -16,14 +16,9 @@ namespace LibUsbDotNet
     /// </summary>
     public class UsbDevice
     {
-        internal readonly SimulatedTerminal terminal;
         UsbEndpointReader reader;
 
-        internal UsbDevice(SimulatedTerminal terminal)
-        {
-            this.terminal = terminal;
-            Info = new UsbDeviceInfo(terminal.SerialString);
-        }
+        internal UsbDevice(string serial) { Info = new UsbDeviceInfo(serial); }
 
         public static event EventHandler<UsbError> UsbErrorEvent;
 
@@ -57,9 +52,11 @@ namespace LibUsbDotNet
             return writer;
         }
 
+        /// <summary>Goes to the attached terminal with this handle's serial string.</summary>
         internal void Send(byte[] frame)
         {
-            if (!terminal.Present)
+            SimulatedTerminal terminal = SimulatedTerminal.Find(Info.SerialString);
+            if (terminal == null)
             {
                 EventHandler<UsbError> handler = UsbErrorEvent;
                 if (handler != null) handler(this, new UsbError("Write: the device is no longer attached"));
