@@ -54,8 +54,8 @@ namespace IxmeTec
         protected void RecivedKom() { OnKomFromTerminal?.Invoke(ObjectId, this); }
         protected void KomSended(Tmsg command) { OnKomSended?.Invoke(ObjectId, command, this); }
 
-        // The photo being received: begun under the name the host makes of the device's name,
-        // appended to in pieces, then ended, which renames it to its final name.
+        // The photo being received: begun under the name the host makes of the device's name and
+        // appended to in pieces; ending it hands it to the host to rename (by its EXIF date if asked).
         string photoFile = null;
         DateTime photoDate;
         int photoOffset = 0;
@@ -63,7 +63,7 @@ namespace IxmeTec
         protected void ToNewPhoto(DateTime dt, string file_name, int size)
         {
             string name = OnGetFileStringPhoto != null ? OnGetFileStringPhoto(ObjectId, file_name) : file_name;
-            photoFile = name + ".part";
+            photoFile = name;
             photoDate = dt;
             photoOffset = 0;
             OnNewPhoto?.Invoke(ObjectId, dt, photoFile, size);
@@ -87,7 +87,7 @@ namespace IxmeTec
         protected void ToEndPhoto(bool EXIFdatetime)
         {
             if (photoFile == null) return;
-            OnReNamePhoto?.Invoke(ObjectId, photoFile, photoFile.Substring(0, photoFile.Length - 5), photoDate, EXIFdatetime);
+            OnReNamePhoto?.Invoke(ObjectId, photoFile, photoFile, photoDate, EXIFdatetime);
             photoFile = null;
         }
     }
