@@ -1,0 +1,111 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using ZalveNix;
+
+namespace Tests.ZalveNix
+{
+    /// <summary>
+    /// Z1: the program's start. MainForm and Config share static state (MainForm.cfg, the paths
+    /// beside the exe), so these tests run one after another.
+    /// </summary>
+    [Collection("ZalveNix")]
+    public class StartTests
+    {
+        [Fact]
+        public void WindowOpensAndSearchesWhileNoTerminalIsAttached()
+        {
+            string status = null, searching = null, caption = null;
+            Exception error = null;
+            MainForm form = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    form = new MainForm(new string[0]);
+                    var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                    DateTime until = DateTime.Now.AddSeconds(20);
+                    timer.Tick += (s, e) =>
+                    {
+                        searching = form.getResourceText("Searching");
+                        status = form.Controls.Find("statusLabel", true)[0].Text;
+                        if (status == searching || DateTime.Now > until)
+                        {
+                            timer.Stop();
+                            caption = form.Text;
+                            form.Close();
+                        }
+                    };
+                    form.Shown += (s, e) => timer.Start();
+                    Application.Run(form);
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromSeconds(60)), "the window did not close");
+            // The search timer outlives the window (the program's process ends with it); stop it
+            // so that it does not pick up a terminal another test attaches.
+            ((System.Threading.Timer)typeof(MainForm).GetField("FindEG_Timer", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(form))?.Dispose();
+
+            Assert.Null(error);
+            Assert.NotEqual("Searching", searching);
+            Assert.Equal(searching, status);
+            Assert.EndsWith(" v." + form.GetCurrentVersion(), caption);
+        }
+
+        [Fact]
+        public void ConfigLoadCreatesTheBaseAndReadsTheSettings()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "zalvenix-" + Guid.NewGuid());
+            Directory.CreateDirectory(dir);
+            FieldInfo fileName = typeof(Config).GetField("fileName", BindingFlags.NonPublic | BindingFlags.Static);
+            FieldInfo baseName = typeof(Config).GetField("baseName", BindingFlags.NonPublic | BindingFlags.Static);
+            object oldFile = fileName.GetValue(null), oldBase = baseName.GetValue(null);
+            fileName.SetValue(null, Path.Combine(dir, "settings.cfg"));
+            baseName.SetValue(null, Path.Combine(dir, "base.db3"));
+            try
+            {
+                // An empty folder: the base is created with its table, the defaults hold.
+                var cfg = new Config();
+                Assert.False(cfg.load());
+                Assert.True(File.Exists(Path.Combine(dir, "base.db3")));
+                using (SQLiteConnection conn = Config.getConnection())
+                using (var cmd = new SQLiteCommand("select count(*) from autos", conn))
+                    Assert.Equal(0L, (long)cmd.ExecuteScalar());
+                Assert.True(cfg.needColor);
+                Assert.Equal("ru-RU", cfg.localization);
+
+                File.WriteAllLines(Path.Combine(dir, "settings.cfg"), new[]
+                {
+                    "car_body=True", "car_body_length=7", "not a setting", "start_vin=XTA2111",
+                    "locale=en", "need_color=False", "show_info=False", "show_selftests=True", "save_pass=False",
+                });
+                cfg = new Config();
+                Assert.True(cfg.load());
+                Assert.True(cfg.needKuzov);
+                Assert.Equal(7, cfg.kuzov_length);
+                Assert.Equal("XTA2111", cfg.startVIN);
+                Assert.Equal("en", cfg.localization);
+                Assert.False(cfg.needColor);
+                Assert.True(cfg.showSelfTestResultsAndDeviceInfo);
+                Assert.False(cfg.savePasswordForTerminals);
+            }
+            finally
+            {
+                fileName.SetValue(null, oldFile);
+                baseName.SetValue(null, oldBase);
+                SQLiteConnection.ClearAllPools();
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
