@@ -19,47 +19,15 @@ namespace Tests.ZalveNix
         [Fact]
         public void WindowOpensAndSearchesWhileNoTerminalIsAttached()
         {
-            string status = null, searching = null, caption = null;
-            Exception error = null;
-            MainForm form = null;
-            var thread = new Thread(() =>
+            ProgramHost.Reset();
+            using (var program = ProgramHost.Start())
             {
-                try
-                {
-                    form = new MainForm(new string[0]);
-                    var timer = new System.Windows.Forms.Timer { Interval = 200 };
-                    DateTime until = DateTime.Now.AddSeconds(20);
-                    timer.Tick += (s, e) =>
-                    {
-                        searching = form.getResourceText("Searching");
-                        status = form.Controls.Find("statusLabel", true)[0].Text;
-                        if (status == searching || DateTime.Now > until)
-                        {
-                            timer.Stop();
-                            caption = form.Text;
-                            form.Close();
-                        }
-                    };
-                    form.Shown += (s, e) => timer.Start();
-                    Application.Run(form);
-                }
-                catch (Exception ex)
-                {
-                    error = ex;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromSeconds(60)), "the window did not close");
-            // The search timer outlives the window (the program's process ends with it); stop it
-            // so that it does not pick up a terminal another test attaches.
-            ((System.Threading.Timer)typeof(MainForm).GetField("FindEG_Timer", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(form))?.Dispose();
-
-            Assert.Null(error);
-            Assert.NotEqual("Searching", searching);
-            Assert.Equal(searching, status);
-            Assert.EndsWith(" v." + form.GetCurrentVersion(), caption);
+                string searching = program.Get(f => f.getResourceText("Searching"));
+                Assert.NotEqual("Searching", searching);
+                Assert.True(program.WaitFor(f => program.Text("statusLabel") == searching), "no search status");
+                Assert.EndsWith(" v." + program.Form.GetCurrentVersion(), program.Get(f => f.Text));
+            }
+            Assert.True(File.Exists(Path.Combine(ProgramHost.Folder, "base.db3")));
         }
 
         [Fact]
