@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.AdmToGalileoHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -28,7 +28,7 @@ namespace Tests.IxmeTec.Decoders
                 (ushort)800, Zeros(4), (byte)0xFB, (byte)20, (byte)0); // block 0x20: lls1..3, therm1..3
             byte[] answer = Bytes((ushort)0, (byte)0x84, "OUT1=1 OUT2=0", Zeros(116));
 
-            var host = new AdmToGalileoHost("ADM");
+            var host = new DecoderHost("ADM");
             Assert.Contains(host.Registry.checkProtocols(ident, ident.Length), p => p.Proto == "ADM" && p.IMEI == "862000000000002");
             host.Feed(Bytes(ident, asc5, flex, answer));
 

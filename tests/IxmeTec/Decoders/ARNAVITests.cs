@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.AdmToGalileoHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -27,7 +27,7 @@ namespace Tests.IxmeTec.Decoders
             byte[] v2 = Frame("AV,V2,32768,12487,1250,410,-1,0,1,10,,,,7,093005,5545.1200N,03730.6000E,10,45,150324,SF");
             byte[] v5sd = Frame("AV,V5SD,32768,1,1710495065,,395,512,8,,,,,,250,,,,50,,XX");
 
-            var host = new AdmToGalileoHost("ARNAVI");
+            var host = new DecoderHost("ARNAVI");
             Assert.Equal("ARNAVI 32768", host.Identify(v2));
             host.Feed(Bytes(v2, v5sd));
 

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.AdmToGalileoHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -30,7 +30,7 @@ namespace Tests.IxmeTec.Decoders
                 123456u);                                         // block 0x80: distance
             byte[] answer = Bytes((ushort)0, (byte)0x84, "OUT1=1", Zeros(126));
 
-            var host = new AdmToGalileoHost("ASC");
+            var host = new DecoderHost("ASC");
             Assert.Equal("ASC 356000000000001", host.Identify(ident));
             host.Feed(Bytes(ident, asc5, asc6, answer));
 

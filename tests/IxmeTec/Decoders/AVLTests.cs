@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.AdmToGalileoHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -20,7 +20,7 @@ namespace Tests.IxmeTec.Decoders
                 "$$AE356000000000009|AA$GPRMC,093005.000,A,5545.1200,N,03730.6000,E,10.0,45.0,150324,,*00|02.0|01.2|0.9|011111111110|20240315093005|04121250|01230456|00000000|0253|0000\r\n" +
                 "$$AE356000000000009|AB$GPRMC,101500.000,V,4042.6000,N,07400.6000,W,0.0,0.0,150324,,*00|02.0|01.2|0.9|111111111111|20240315101500|04121250|01230456|00000000|-053|0000\r\n");
 
-            var host = new AdmToGalileoHost("AVL");
+            var host = new DecoderHost("AVL");
             Assert.Equal("AVL 356000000000009", host.Identify(lines));
             host.Feed(lines.Take(200).ToArray());
             Assert.Single(host.Records);

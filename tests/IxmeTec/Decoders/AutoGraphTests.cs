@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.AdmToGalileoHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -41,7 +41,7 @@ namespace Tests.IxmeTec.Decoders
                 Record(t, true, new byte[] { 0x04, 0x44, 0x01, 45, 0, 150, 0, 0x01 }, 0x05),
                 Record(t.AddMinutes(1), false, Bytes(66600000, 45000000 | 0x20000000), 0));
 
-            var host = new AdmToGalileoHost("AutoGraph");
+            var host = new DecoderHost("AutoGraph");
             Assert.Equal("AutoGraph " + Serial, host.Identify(frame));
             host.Feed(frame);
 

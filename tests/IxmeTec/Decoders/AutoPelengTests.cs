@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.AdmToGalileoHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -20,7 +20,7 @@ namespace Tests.IxmeTec.Decoders
                 "#359346011070235,240315,093005,3,5117.52430,N,04549.8720,E,60,20,0067,2A,00120,E7,05,0A00,0097\r\n" +
                 "#359346011070235,240315,093105,1,5117.52430,S,04549.8720,W,0,20,0067,2A,00120,E7,05\r\n");
 
-            var host = new AdmToGalileoHost("Autopeleng");
+            var host = new DecoderHost("Autopeleng");
             Assert.Equal("Autopeleng 359346011070235", host.Identify(messages));
             host.Feed(messages);
 

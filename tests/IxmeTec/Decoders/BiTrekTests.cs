@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.AdmToGalileoHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -29,7 +29,7 @@ namespace Tests.IxmeTec.Decoders
                 BE(1710495005000L), (byte)0, BE(376000000), BE(557000000), Zeros(7), Zeros(6),
                 (byte)2);
 
-            var host = new AdmToGalileoHost("BiTrek");
+            var host = new DecoderHost("BiTrek");
             Assert.Contains(host.Registry.checkProtocols(hello, hello.Length), p => p.Proto == "BiTrek" && p.IMEI == "352094080000001");
             byte[] first = Bytes(hello, codec8);
             host.Feed(first.Take(first.Length - 4).ToArray());

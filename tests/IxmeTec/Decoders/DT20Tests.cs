@@ -1,7 +1,7 @@
 using System;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.AdmToGalileoHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -29,7 +29,7 @@ namespace Tests.IxmeTec.Decoders
             byte[] frame = Bytes("DT", (byte)payload.Length, (ushort)0, payload);
             frame = Bytes(frame, CRC.CRCwordSumm(frame, 0, frame.Length));
 
-            var host = new AdmToGalileoHost("DT20");
+            var host = new DecoderHost("DT20");
             Assert.Equal("DT20 5001", host.Identify(frame));
             host.Feed(frame);
 

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.ZenrerexFmHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 using static Tests.IxmeTec.Decoders.FM4Tests;
 
 namespace Tests.IxmeTec.Decoders
@@ -13,7 +13,7 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void DecodesACodec8BatchSplitOverTwoReadsOldestFirstAndAnswersTheCount()
         {
-            var h = new ZenrerexFmHost("Teltonika-FM1");
+            var h = new DecoderHost("Teltonika-FM1");
             // FM4 (first, so checkProtocol's pick) and others read the same login; FM1 is listed with the IMEI
             Assert.Contains("Teltonika-FM1 " + Imei, h.Registry.checkProtocols(Login, Login.Length).Select(p => p.Proto + " " + p.IMEI));
             // R2 a minute older, south and west: lon -37.625, lat -55.75

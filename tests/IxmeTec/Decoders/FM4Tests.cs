@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.ZenrerexFmHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -45,7 +45,7 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void DecodesCodec8AndCodec7BatchesOldestFirstAndAnswersTheCount()
         {
-            var h = new ZenrerexFmHost("Teltonika-FM4");
+            var h = new DecoderHost("Teltonika-FM4");
             Assert.Equal("Teltonika-FM4 " + Imei, h.Identify(Login));
             h.Feed(H(Login, Batch(8, R1, R2)));     // login and batch in one read, newest record first
             DateTime day = DateTime.UtcNow.Date.AddDays(-1);
@@ -69,7 +69,7 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void BadCrcDropsTheReadAndStaleCodec7RecordIsAnsweredNotStored()
         {
-            var h = new ZenrerexFmHost("Teltonika-FM4");
+            var h = new DecoderHost("Teltonika-FM4");
             h.Identify(Login);
             byte[] bad = Batch(8, R2);
             bad[bad.Length - 1] ^= 1;
@@ -95,7 +95,7 @@ namespace Tests.IxmeTec.Decoders
             Tworker enc = new FM4();
 
             byte[] first = enc.getFirstMessage(Imei), msg = enc.getMessage(new List<MTInfo> { fix, nofix });
-            var h = new ZenrerexFmHost("Teltonika-FM4");
+            var h = new DecoderHost("Teltonika-FM4");
             Assert.Equal("Teltonika-FM4 " + Imei, h.Identify(first));
             h.Feed(first);
             h.Feed(msg);

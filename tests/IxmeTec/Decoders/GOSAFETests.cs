@@ -1,7 +1,7 @@
 using System;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -11,7 +11,7 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void DecodesGpsCellAndAdcFieldsAndWaitsForTheTerminator()
         {
-            var h = new GosafeToTr203Host("GOSAFE");
+            var h = new DecoderHost("GOSAFE");
             string first = "*GS02,865112022009726,gps:080100;A;N55.751244;E37.618423;12.5;90.5;311224,mgr:1500,adc:0;12.25;1;24.5#";
             string second = "*GS02,865112022009726,gps:101500;V;S33.8688;W70.6693;0;0;010125,cll:101500010125;250;01;1234;5678#";
             Assert.Equal("GOSAFE 865112022009726", h.Identify(System.Text.Encoding.ASCII.GetBytes(first)));

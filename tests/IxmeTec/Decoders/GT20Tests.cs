@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -37,11 +37,11 @@ namespace Tests.IxmeTec.Decoders
                 .Concat(H("0200")).Concat(Rec(1700000060, -33868800, -70669300)));
             Assert.Equal(62, data.Length);
 
-            var h = new GosafeToTr203Host("GT20");
+            var h = new DecoderHost("GT20");
             Assert.Equal("GT20 123456789012345", h.Identify(imei));
             h.Feed(imei);
             h.Feed(data);
-            Assert.Equal(new[] { "01-" + BitConverter.ToString(imei, 20), "01-" + BitConverter.ToString(data, 60) }, h.Hex);
+            Assert.Equal(new[] { "01-" + BitConverter.ToString(imei, 20), "01-" + BitConverter.ToString(data, 60) }, h.AnswersHex);
             Assert.Equal(2, h.Records.Count);
             var r = h.Records[0];
             Assert.Equal("123456789012345", r.IMEI);
@@ -62,7 +62,7 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(-70.6693, V(r, "lon"));
 
             // a data frame with a bad CRC is neither stored nor acknowledged
-            var bad = new GosafeToTr203Host("GT20");
+            var bad = new DecoderHost("GT20");
             data[61] ^= 1;
             bad.Feed(data);
             Assert.Empty(bad.Records);
@@ -72,7 +72,7 @@ namespace Tests.IxmeTec.Decoders
             // reported sent but not sent
             Assert.True(h.W.SendCommand(new Tmsg { Message = "COM3 1.2.3.4,60" }));
             Assert.False(h.W.SendCommand(new Tmsg { Message = "COM3 none,60" }));
-            Assert.Equal(BitConverter.ToString(WithCrc(H("0204 01020304 3C00"))), h.Hex.Last());
+            Assert.Equal(BitConverter.ToString(WithCrc(H("0204 01020304 3C00"))), h.AnswersHex.Last());
             Assert.Equal(3, h.Answers.Count);
             Assert.Equal(new[] { "sent COM3 1.2.3.4,60", "sent COM3 none,60" }, h.Events);
         }

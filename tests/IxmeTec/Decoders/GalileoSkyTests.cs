@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.AdmToGalileoHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -34,7 +34,7 @@ namespace Tests.IxmeTec.Decoders
                 (byte)0x34, (short)-15, (byte)0x35, (byte)12, (byte)0x41, (ushort)12450, (byte)0x42, (ushort)4100,
                 (byte)0x20, 1710495065u, (byte)0x30, (byte)0x17, -55751244, -37617633, (byte)0x33, (ushort)0, (ushort)0);
 
-            var host = new AdmToGalileoHost("GalileoSky");
+            var host = new DecoderHost("GalileoSky");
             Assert.Equal("GalileoSky " + imei, host.Identify(ident));
             host.Feed(Bytes(ident, data));
 

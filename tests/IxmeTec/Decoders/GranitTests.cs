@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -36,7 +36,7 @@ namespace Tests.IxmeTec.Decoders
                 .Concat(Rec(37, 55, 30000, 45000)).ToArray());
             Assert.Equal(39, rrcb.Length);
 
-            var h = new GosafeToTr203Host("Granit");
+            var h = new DecoderHost("Granit");
             Assert.Equal("Granit 1234", h.Identify(rrcb));
             h.Feed(rrcb);
             var r = Assert.Single(h.Records);

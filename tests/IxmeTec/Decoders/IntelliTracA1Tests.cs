@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -22,10 +22,10 @@ namespace Tests.IxmeTec.Decoders
             byte[] contact = H("0008").Concat(head).Concat(H("00AB 0006")).Concat(new byte[6]).ToArray();
             byte[] both = io.Concat(contact).ToArray();
 
-            var h = new GosafeToTr203Host("IntelliTrac-A1");
+            var h = new DecoderHost("IntelliTrac-A1");
             Assert.Equal("IntelliTrac-A1 123456789012345", h.Identify(both));
             h.Feed(both);
-            Assert.Equal(new[] { "00-07-00-03-00-00", "00-08-00-03-00-00" }, h.Hex);
+            Assert.Equal(new[] { "00-07-00-03-00-00", "00-08-00-03-00-00" }, h.AnswersHex);
             var r = Assert.Single(h.Records);
             Assert.Equal("123456789012345", r.IMEI);
             Assert.Equal(new DateTime(2024, 3, 15, 13, 45, 1), r.MTDate);

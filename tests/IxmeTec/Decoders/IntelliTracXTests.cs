@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -13,14 +13,14 @@ namespace Tests.IxmeTec.Decoders
         public void DecodesReportsEchoesBinaryFramesAndPassesRepliesOn()
         {
             string report = "1000000001,20240315134501,37.618423,55.751244,12,90,150,7,1,5,2,1.25,0.5\r";
-            var h = new GosafeToTr203Host("IntelliTrac-X");
+            var h = new DecoderHost("IntelliTrac-X");
             Assert.Equal("IntelliTrac-X 1000000001", h.Identify(System.Text.Encoding.ASCII.GetBytes(report)));
             byte[] bin = H("FAF8 0001 01CA9A3B");
             Assert.Equal("1000000001", new IntelliTracX().checkProtocol(bin, 8, out string id) ? id : null);
 
             h.Feed(bin);
             h.Feed(report + "1000000001,20240315134601,37.62,55.76,0,0,0,0,0,0,0,0,0\r$OK\r\n$MSG hello\r");
-            Assert.Equal(BitConverter.ToString(bin), Assert.Single(h.Hex));
+            Assert.Equal(BitConverter.ToString(bin), Assert.Single(h.AnswersHex));
             Assert.Equal(new[] { "kom", "text $MSG hello" }, h.Events);
             Assert.Equal(2, h.Records.Count);
             var r = h.Records[0];

@@ -1,7 +1,7 @@
 using System;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -12,7 +12,7 @@ namespace Tests.IxmeTec.Decoders
         public void LogsInDecodesDataAndShortDataAndAcknowledgesEach()
         {
             string login = "#L#123456789012345;NA\r";
-            var h = new GosafeToTr203Host("Neotech-TR10");
+            var h = new DecoderHost("Neotech-TR10");
             Assert.Equal("Neotech-TR10 123456789012345", h.Identify(System.Text.Encoding.ASCII.GetBytes(login)));
             h.Feed(login + "#D#150324;134501;5545.1234;N;03737.5678;E;12;90;150;7;1.2;5;NA;1.5,2.25;NA;pwrext:2:12.5,cnt1:1:100\r"
                 + "#SD#150324;134601;3352.1280;S;07040.1580;W;0;0;0;0\r");

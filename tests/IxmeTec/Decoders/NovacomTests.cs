@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -24,14 +24,14 @@ namespace Tests.IxmeTec.Decoders
             byte[] batch = H("00000000 00 000052 08 02").Concat(newer).Concat(older).Concat(H("02 0000ABCD")).ToArray();
             Assert.Equal(94, batch.Length);
 
-            var h = new GosafeToTr203Host("Novacom");
+            var h = new DecoderHost("Novacom");
             Assert.Contains(h.Registry.checkProtocols(hello, hello.Length), p => p.Proto == "Novacom" && p.IMEI == "123456789012345");
             h.Feed(hello);
             // a batch not yet all here waits for the rest
             h.Feed(batch.Take(50).ToArray());
             Assert.Empty(h.Records);
             h.Feed(batch.Skip(50).ToArray());
-            Assert.Equal(new[] { "01", "00-00-00-02" }, h.Hex);
+            Assert.Equal(new[] { "01", "00-00-00-02" }, h.AnswersHex);
 
             Assert.Equal(2, h.Records.Count);
             var r = h.Records[0];

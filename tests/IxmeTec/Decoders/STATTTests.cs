@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -34,7 +34,7 @@ namespace Tests.IxmeTec.Decoders
             var t1 = new DateTime(2024, 3, 15, 13, 45, 1);
             byte[] frame = Frame(Pos(t1, 33450000, 22500000, 100, 266, 5000), H("08 8220"),
                 Pos(t1.AddMinutes(1), 33456000, 22506000, 0, 0, 5100), H("0A 010234040560"));
-            var h = new GosafeToTr203Host("STATT");
+            var h = new DecoderHost("STATT");
             Assert.Equal("STATT 123456789012345", h.Identify(frame));
             // a frame not all here waits for the rest
             h.Feed(frame.Take(40).ToArray());

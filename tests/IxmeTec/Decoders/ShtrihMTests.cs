@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -18,7 +18,7 @@ namespace Tests.IxmeTec.Decoders
                 + "$GPIOP,10000101,0,12.5,100,200,3.5*00\r\n$ODM,123.4*00\r\n$<end>\r\n";
             byte[] msg = Encoding.GetEncoding(1251).GetBytes("$MSG,\"Диспетчер\",\"Заедьте на базу\"*00\r\n$<end>\r\n");
 
-            var h = new GosafeToTr203Host("ShtrihM");
+            var h = new DecoderHost("ShtrihM");
             Assert.Equal("ShtrihM 12345", h.Identify(Encoding.ASCII.GetBytes(login)));
             h.W.pass = "secret";
             h.Feed(login + data);

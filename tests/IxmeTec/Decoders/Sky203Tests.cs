@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -15,7 +15,7 @@ namespace Tests.IxmeTec.Decoders
         {
             string b1 = "SKr,123456789012345,1,0,1,0,3,134501,150324,N5545.1234,E03737.5678,150,10.0,90,7,1.2,3.9,0105,1250,300,15";
             string b2 = "SKr,123456789012345,2,0,2,0,2,134601,150324,S3352.1280,W07040.1580,0,0,0,4,,,,,,";
-            var h = new GosafeToTr203Host("SkyAndroid");
+            var h = new DecoderHost("SkyAndroid");
             Assert.Equal("SkyAndroid 123456789012345", h.Identify(Encoding.ASCII.GetBytes(b1)));
             h.Feed(b1 + "*" + Cs(b1) + "!" + b2 + "*" + Cs(b2) + "!");
             Assert.Equal(new[] { Cs(b1), Cs(b2) }, h.Texts);

@@ -10,7 +10,7 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void IsRegisteredAndMatchesAndDecodesNothing()
         {
-            var h = new GosafeToTr203Host("SkyWave");
+            var h = new DecoderHost("SkyWave");
             Assert.IsType<SkyWave>(h.W);
             byte[] any = Encoding.ASCII.GetBytes("*GS02,865112022009726,gps:080100;A;N55.1;E37.1;0;0;311224#");
             Assert.False(h.W.checkProtocol(any, any.Length, out string id));

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -18,7 +18,7 @@ namespace Tests.IxmeTec.Decoders
             string stale = $"imei:359587010124900,tracker,{old:yyMMddHHmm},,F,{old:HHmmss}.000,V,5545.1234,N,03737.5678,E,0,;";
             string gprmc = "2403151345,+79001234567,GPRMC,134501.000,A,3352.1280,S,07040.1580,W,5.00,270.00,150324,,,A*62,F,imei:359587010124900,07,150.0,F:4.10V,0\r";
 
-            var h = new GosafeToTr203Host("TK-102");
+            var h = new DecoderHost("TK-102");
             Assert.Equal("TK-102 359587010124900", h.Identify(Encoding.ASCII.GetBytes(login)));
             h.Feed(login + report + stale + gprmc + "359587010124900;");
             Assert.Equal(new[] { "LOAD", "**,imei:359587010124900,C,30s", "ON" }, h.Texts);

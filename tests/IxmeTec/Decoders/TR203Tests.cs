@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using Xunit;
-using static Tests.IxmeTec.Decoders.GosafeToTr203Host;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -14,7 +14,7 @@ namespace Tests.IxmeTec.Decoders
         {
             string r1 = "GSr,123456789012345,1,0,2,0,3,150324,134501,E03737.5678,N5545.1234,150,10.0,90,7,1.2,3.9,250,01,1A2B,3C4D*00!";
             string r2 = "GSr,123456789012345,0,0,0,0,2,150324,134601,W07040.1580,S3352.1280,0,0,0,4,,3.7*00!";
-            var h = new GosafeToTr203Host("TR-203");
+            var h = new DecoderHost("TR-203");
             Assert.Equal("TR-203 123456789012345", h.Identify(Encoding.ASCII.GetBytes(r1)));
             h.Feed(r1 + "GSi,123456789012345,info*00!" + r2);
             Assert.Equal(new[] { "GSC,123456789012345,Ni*QQ!" }, h.Texts);

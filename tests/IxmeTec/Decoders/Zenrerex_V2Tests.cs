@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.ZenrerexFmHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -21,7 +21,7 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void DecodesBothPacketKindsAndSendsTheQueuedCommandWithTheNextAnswer()
         {
-            var h = new ZenrerexFmHost("ZENREREX-300");
+            var h = new DecoderHost("ZENREREX-300");
             Assert.Equal("ZENREREX-300 351234567890123", h.Identify(H(A, B)));
             h.W.pass = "1234";
             Assert.True(h.W.SendCommand(new Tmsg { Uid = 1, Message = "05" }));
@@ -47,14 +47,14 @@ namespace Tests.IxmeTec.Decoders
             // the command frame (password, 0C 0C, code) rides ahead of the first answer
             Assert.Equal(new[] { "31 32 33 34 FF FF FF FF 0C 0C 05 31 32 33 34 FF FF FF FF 1D 07 00",
                 "31 32 33 34 FF FF FF FF 2D 08 00" }, h.Answers.Select(Hex));
-            Assert.Equal(new[] { "sent 05", "done" }, h.Events);
+            Assert.Equal(new[] { "sent 05", "kom" }, h.Events);
             Assert.True(h.W.CanSendCommand());
         }
 
         [Fact]
         public void InvalidPacketIsAnsweredButNotStoredAndCancelledCommandStaysBack()
         {
-            var h = new ZenrerexFmHost("ZENREREX-300");
+            var h = new DecoderHost("ZENREREX-300");
             h.W.SendCommand(new Tmsg { Uid = 1, Message = "07" });
             Assert.True(h.W.CancelCommand());
             Assert.True(h.W.CanSendCommand());

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.ZenrerexFmHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 using static Tests.IxmeTec.Decoders.Zenrerex_v3_2Tests;
 
 namespace Tests.IxmeTec.Decoders
@@ -17,7 +17,7 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void DecodesBothFrameKindsAndTextAndSendsTheCommandWithTheAnswer()
         {
-            var h = new ZenrerexFmHost(new Zenrerex_v3_1_obsolete());
+            var h = new DecoderHost(new Zenrerex_v3_1_obsolete());
             byte[] f02 = H(F02);
             Assert.True(h.W.checkProtocol(f02, f02.Length, out string imei));
             Assert.Equal("351234567890123", imei);
@@ -44,7 +44,7 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void SplitFrameWaitsBadTrailerOrCrcIsRefusedAndCancelledCommandStaysBack()
         {
-            var h = new ZenrerexFmHost(new Zenrerex_v3_1_obsolete());
+            var h = new DecoderHost(new Zenrerex_v3_1_obsolete());
             h.W.SendCommand(new Tmsg { Uid = 1, Message = "OUT 1" });
             Assert.True(h.W.CancelCommand());
             byte[] f02 = H(F02), badTrailer = H(F02), badCrc = F04();

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using IxmeTec;
 using Xunit;
-using static Tests.IxmeTec.Decoders.ZenrerexFmHost;
+using static Tests.IxmeTec.Decoders.DecoderHost;
 
 namespace Tests.IxmeTec.Decoders
 {
@@ -37,7 +37,7 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void DecodesBothFrameKindsAndTextAndSendsTheCommandWithTheAnswer()
         {
-            var h = new ZenrerexFmHost("ZENREREX-111");
+            var h = new DecoderHost("ZENREREX-111");
             Assert.Equal("ZENREREX-111 351234567890123", h.Identify(H(F02)));
             h.Feed(H(F02));
             Assert.True(h.W.SendCommand(new Tmsg { Uid = 1, Message = "OUT 1" }));
@@ -64,7 +64,7 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void BadTrailerOrCrcIsRefusedAndCancelledCommandStaysBack()
         {
-            var h = new ZenrerexFmHost("ZENREREX-111");
+            var h = new DecoderHost("ZENREREX-111");
             h.W.SendCommand(new Tmsg { Uid = 1, Message = "OUT 1" });
             Assert.True(h.W.CancelCommand());
             byte[] badTrailer = H(F02), badCrc = F04();
@@ -99,7 +99,7 @@ namespace Tests.IxmeTec.Decoders
             Tworker enc = new Zenrerex_v3_2();
 
             byte[] msg = enc.getMessage(new List<MTInfo> { fix, nofix });
-            var h = new ZenrerexFmHost("ZENREREX-111");
+            var h = new DecoderHost("ZENREREX-111");
             Assert.Equal("ZENREREX-111 351234567890123", h.Identify(msg));
             h.Feed(msg);
 

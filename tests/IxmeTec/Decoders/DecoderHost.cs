@@ -7,26 +7,31 @@ using IxmeTec;
 namespace Tests.IxmeTec.Decoders
 {
     /// <summary>
-    /// The host's part for the ADM..GalileoSky decoder tests: the registry identifies the first
-    /// bytes, a worker is taken by name with every delegate set, and what it hands back is kept.
+    /// The host's part for the decoder tests: the registry identifies the first bytes and the host
+    /// hands the id to a worker taken by name, with every delegate set; what the worker hands back
+    /// is kept.
     /// </summary>
-    class AdmToGalileoHost
+    class DecoderHost
     {
         public readonly SupportedProtocols Registry = new SupportedProtocols();
         public readonly Tworker W;
         public readonly List<MTInfo> Records = new List<MTInfo>();
+        /// <summary>Answers sent to the device, also read as Texts or AnswersHex.</summary>
         public readonly List<byte[]> Answers = new List<byte[]>();
-        /// <summary>Texts, sent commands and photo calls, in order.</summary>
+        /// <summary>Texts, commands from the terminal, sent commands and photo calls, in order.</summary>
         public readonly List<string> Events = new List<string>();
 
-        public AdmToGalileoHost(string name)
+        public DecoderHost(string name) : this((Tworker)null, name) { }
+
+        public DecoderHost(Tworker w, string name = null)
         {
             Registry.InitializeProtocols();
-            W = Registry.getProtocol(name);
+            W = w ?? Registry.getProtocol(name);
             W.ObjectId = 7;
             W.OnToDB = (mt, pref) => Records.Add(mt);
             W.OnAnswer = a => Answers.Add(a);
             W.OnText = (oid, tw, text) => Events.Add("text " + text);
+            W.OnKomFromTerminal = (oid, tw) => Events.Add("kom");
             W.OnKomSended = (oid, kom, tw) => Events.Add("sent " + kom.Message);
             W.OnGetFileStringPhoto = (oid, file) => oid + "_" + file;
             W.OnNewPhoto = (oid, dt, file, size) => Events.Add($"new {file} {dt:yyyy-MM-dd HH:mm:ss} {size}");
@@ -34,16 +39,33 @@ namespace Tests.IxmeTec.Decoders
             W.OnReNamePhoto = (oid, file, newFile, dt, exif) => Events.Add($"end {file} {newFile} {exif}");
         }
 
-        /// <summary>What the registry's checkProtocol says of these first bytes: the name and id.</summary>
+        /// <summary>
+        /// The registry's checkProtocol on these first bytes: name and id; the id is given to the
+        /// worker, as the example host does.
+        /// </summary>
         public string Identify(byte[] first)
         {
             string id = Registry.checkProtocol(first, first.Length, out Tworker tw);
+            W.IMEI = id;
             return tw.Name + " " + id;
         }
 
         public void Feed(params byte[] data) { W.ProcessData(data, data.Length); }
+        public void Feed(string text) { Feed(Encoding.ASCII.GetBytes(text)); }
 
-        public static double V(MTInfo m, string key) { return (double)m.Sensors[key]; }
+        public IEnumerable<string> Texts { get { return Answers.Select(a => Encoding.ASCII.GetString(a)); } }
+        public IEnumerable<string> AnswersHex { get { return Answers.Select(a => BitConverter.ToString(a)); } }
+
+        public static double V(MTInfo m, string key) { return Convert.ToDouble(m.Sensors[key]); }
+
+        /// <summary>Hex pairs, spaces ignored, joined with byte arrays in order.</summary>
+        public static byte[] H(params object[] parts)
+        {
+            return parts.SelectMany(p => p as byte[] ?? Enumerable.Range(0, ((string)p).Replace(" ", "").Length / 2)
+                .Select(i => Convert.ToByte(((string)p).Replace(" ", "").Substring(2 * i, 2), 16))).ToArray();
+        }
+
+        public static string Hex(byte[] b) { return BitConverter.ToString(b).Replace("-", " "); }
 
         /// <summary>
         /// Concatenates parts: a byte as is, a long as 8 bytes, an int/uint as 4, a short/ushort as
@@ -75,5 +97,19 @@ namespace Tests.IxmeTec.Decoders
         public static byte[] BE(object part) { return Enumerable.Reverse(Bytes(part)).ToArray(); }
 
         public static byte[] Zeros(int n) { return new byte[n]; }
+
+        public static byte Xor(IEnumerable<byte> b) { return b.Aggregate((byte)0, (x, y) => (byte)(x ^ y)); }
+
+        /// <summary>CRC-16/MODBUS (0xA001 reflected, from 0xFFFF), written here from its definition.</summary>
+        public static ushort Modbus(IEnumerable<byte> data)
+        {
+            ushort crc = 0xFFFF;
+            foreach (byte d in data)
+            {
+                crc ^= d;
+                for (int i = 0; i < 8; i++) crc = (ushort)((crc & 1) != 0 ? (crc >> 1) ^ 0xA001 : crc >> 1);
+            }
+            return crc;
+        }
     }
 }
