@@ -654,7 +654,7 @@ namespace ZalveNix
                 // connection.
                 if (!integrationBraritiaTools.ExitApplication(lastBraritiaState.errorCode == ErrorCodes.OK,
                     lastBraritiaState.errorCode, lastBraritiaState.errorCode == ErrorCodes.ParametersNotWrited,
-                    lastBraritiaState.imeiCode, lastBraritiaState.VehicleBrand, lastBraritiaState.Model, lastBraritiaState.VehicleType,
+                    lastBraritiaState.imeiCode, lastBraritiaState.VehicleType, lastBraritiaState.VehicleBrand, lastBraritiaState.Model,
                     lastBraritiaState.vehicleColor, lastBraritiaState.TypeOfEnergy, out extMsg))
                 {
                     addToLog("Error on write report file: " + extMsg);
