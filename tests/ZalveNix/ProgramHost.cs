@@ -39,6 +39,7 @@ namespace Tests.ZalveNix
             if (settings != null)
                 File.WriteAllLines(Path.Combine(Folder, "settings.cfg"), settings);
             SetTerminal(terminal);
+            MainForm.cfg = new Config(); // static: the settings of the run before would stay without a file
         }
 
         /// <summary>Plugs in (or, with null, unplugs) the simulated terminal with these key=value lines.</summary>
@@ -109,15 +110,18 @@ namespace Tests.ZalveNix
             return found;
         }
 
-        /// <summary>Closes the window (as the user does) and stops its search timer.</summary>
+        /// <summary>Closes the window (as the user does) and stops its timers.</summary>
         public void Dispose()
         {
             if (thread.IsAlive)
                 Form.BeginInvoke((Action)(() => Form.Close()));
             Assert.True(thread.Join(TimeSpan.FromSeconds(30)), "the window did not close");
-            // The search timer outlives the window (the program's process ends with it).
-            ((System.Threading.Timer)typeof(MainForm).GetField("FindEG_Timer", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(Form))?.Dispose();
+            // The program's timers outlive the window (the program's process ends with it). They are
+            // stopped, not disposed (a running one re-arms itself), twice: a re-armed one stops too.
+            for (int pass = 0; pass < 2; pass++, Thread.Sleep(200))
+                foreach (FieldInfo timer in typeof(MainForm).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Where(f => f.FieldType == typeof(System.Threading.Timer)))
+                    ((System.Threading.Timer)timer.GetValue(Form))?.Change(-1, -1);
             SQLiteConnection.ClearAllPools();
         }
     }

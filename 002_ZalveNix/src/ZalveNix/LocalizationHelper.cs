@@ -93,9 +93,7 @@ namespace ZalveNix
             Rus["duplicateRecordInDB"] = "Дублирование записи";
             Rus["savingVIN"] = "Запись VIN";
             Rus["brandAndModelLengthError"] = "Суммарная длина марки и модели ТС не должна превышать 40 символов";
-            // This key is assigned twice. The later vehicle-type text wins, so the energy-type
-            // error message is never shown under this key.
-            Rus["saveVehicleTypeError"] = "Ошибка записи типа энергоносителя";
+            Rus["saveEnergyTypeError"] = "Ошибка записи типа энергоносителя";
             Rus["savingEnergyType"] = "Запись типа энергоносителя";
             Rus["saveVehicleTypeError"] = "Ошибка записи типа ТС";
             Rus["savingVehicleType"] = "Запись типа ТС";
@@ -161,9 +159,7 @@ namespace ZalveNix
             Eng["duplicateRecordInDB"] = "Dublicate record";
             Eng["savingVIN"] = "VIN-code saving";
             Eng["brandAndModelLengthError"] = "The total length of the brand and model should not exceed 40 characters";
-            // This key is assigned twice, as in the Russian table. Only the vehicle-type text
-            // assigned later remains.
-            Eng["saveVehicleTypeError"] = "Writing of energy storage type is failed";
+            Eng["saveEnergyTypeError"] = "Writing of energy storage type is failed";
             Eng["savingEnergyType"] = "Energy storage type saving";
             Eng["saveVehicleTypeError"] = "Writing of vehicle type is failed";
             Eng["savingVehicleType"] = "Vehicle type saving";

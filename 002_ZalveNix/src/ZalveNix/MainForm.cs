@@ -717,6 +717,7 @@ namespace ZalveNix
             if (zenrerexEG == null)
                 return;
             cmd.tryCount++;
+            startCommandTimeoutTimer();
             if (cmd.isWrite)
             {
                 // tryCount rises on every timeout. A write is resent up to five times, and on the
@@ -1001,7 +1002,7 @@ namespace ZalveNix
                         addToLog("Тип ТС: " + str + " (" + vehicleTypeComboBox.Items[currentState.vehicleType].ToString() + ")");
                         setTextBoxText("vehicle", currentState.vehicleType);
 
-                        SetStatusLabelText(getResourceText("requestVehicleType"), Color.Black);
+                        SetStatusLabelText(getResourceText("requestEnergySource"), Color.Black);
                         currentState.lastCommand = new command(false, (int)commandIDs.VEHICLE_PROPULSION_STORAGE_TYPE, "", "");
                         if (zenrerexEG != null) zenrerexEG.GetButtonClick((int)commandIDs.VEHICLE_PROPULSION_STORAGE_TYPE);
 
@@ -1288,7 +1289,7 @@ namespace ZalveNix
                 else
                 {
                     addToLog("Ошибка записи типа энергоносителя");
-                    SetStatusLabelText(getResourceText("saveVehicleTypeError"), Color.LightCoral);
+                    SetStatusLabelText(getResourceText("saveEnergyTypeError"), Color.LightCoral);
                     saveBraritiaLastState(ErrorCodes.VehicleEnergyWriteError);
                     return;
                 }
@@ -1399,6 +1400,16 @@ namespace ZalveNix
         {
             try
             {
+                // The lines come on the USB reader's thread; the labels are set on the form's.
+                if (InvokeRequired)
+                {
+                    MethodInvoker action = delegate
+                    {
+                        DebugLineAdd(task, type, msg, now, msg_id, sig_id);
+                    };
+                    this.Invoke(action);
+                    return;
+                }
                 if (task == "MASTER")
                 {
                     if (type == "SIG_CMD")
