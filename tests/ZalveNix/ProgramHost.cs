@@ -110,6 +110,67 @@ namespace Tests.ZalveNix
             return found;
         }
 
+        /// <summary>
+        /// Waits for an open form of Mono's internal type with this name (e.g. a message box, a file
+        /// dialog) and returns it; null on timeout. Needs no free form thread.
+        /// </summary>
+        static Form WaitForMonoForm(string typeName, int seconds)
+        {
+            DateTime until = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < until)
+            {
+                try
+                {
+                    Form found = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == typeName && x.Visible);
+                    if (found != null) return found;
+                }
+                catch (InvalidOperationException) { } // the list changed while read
+                Thread.Sleep(100);
+            }
+            return null;
+        }
+
+        static object Field(object o, string name, Type type = null) =>
+            (type ?? o.GetType()).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        /// <summary>
+        /// Waits for a message box (also while the program's start or a click is still busy), presses
+        /// its OK and returns its text; null when none shows.
+        /// </summary>
+        public static string AnswerMessageBox(int seconds = 20)
+        {
+            Form box = WaitForMonoForm("MessageBoxForm", seconds);
+            if (box == null) return null;
+            string text = (string)Field(box, "msgbox_text");
+            box.Invoke((Action)(() => box.DialogResult = DialogResult.OK));
+            while (box.Visible) Thread.Sleep(50);
+            return text;
+        }
+
+        /// <summary>Waits for a file dialog and answers it with this file name (null: Cancel).</summary>
+        public static void AnswerFileDialog(string fileName, int seconds = 20)
+        {
+            Form form = WaitForMonoForm("DialogForm", seconds);
+            Assert.True(form != null, "no file dialog");
+            var dialog = (FileDialog)Field(form, "owner");
+            form.Invoke((Action)(() =>
+            {
+                ((ComboBox)Field(dialog, "fileNameComboBox", typeof(FileDialog))).Text = fileName ?? "";
+                ((Button)Field(dialog, fileName == null ? "cancelButton" : "openSaveButton", typeof(FileDialog))).PerformClick();
+            }));
+        }
+
+        /// <summary>Clicks a button of the window or of a dialog without waiting for the click's end.</summary>
+        public static void Click(Form form, string button) =>
+            form.BeginInvoke((Action)(() => ((Button)form.Controls.Find(button, true)[0]).PerformClick()));
+
+        /// <summary>Closes a dialog and waits until its ShowDialog has returned.</summary>
+        public void CloseDialog(Form dialog)
+        {
+            dialog.Invoke((Action)dialog.Close);
+            Assert.True(WaitFor(f => !dialog.Modal), "the dialog did not close");
+        }
+
         /// <summary>Closes the window (as the user does) and stops its timers.</summary>
         public void Dispose()
         {

@@ -149,6 +149,7 @@ namespace ZalveNix
                 var streamResponse = httpWebResponse2.GetResponseStream();
                 var streamReader = new StreamReader(streamResponse);
                 string receiveStream2 = streamReader.ReadToEnd();
+                httpWebResponse2.Close();
                 res = jsonSerializer.Deserialize<FTAutosVinLoaderHistory>(receiveStream2);
             }
             catch (Exception ex)
@@ -209,6 +210,7 @@ namespace ZalveNix
                 var streamResponse = httpWebResponse2.GetResponseStream();
                 var streamReader = new StreamReader(streamResponse);
                 string receiveStream2 = streamReader.ReadToEnd();
+                httpWebResponse2.Close();
                 // Error checks are substring matches on the raw reply. Any reply that contains
                 // "Error" or "NoAuth" anywhere is treated as that failure, and "Error" is checked
                 // first.
@@ -254,7 +256,7 @@ namespace ZalveNix
                     // failures it is deleted, so the file exists only for the latest failed batch.
                     File.WriteAllText(Application.StartupPath + "\\errors_imeis.txt", string.Join("\r\n", errorImeis.ToArray()), Encoding.UTF8);
                     MainForm.wrtiteToLogFile(_main.getResourceText("errorWriteToDB"));
-                    MainForm.wrtiteToLogFile(_main.getResourceText(string.Join("\r\n", errorImeis.ToArray())));
+                    MainForm.wrtiteToLogFile(string.Join("\r\n", errorImeis.ToArray()));
                     if (showMessageBoxes) MessageBox.Show(_main.getResourceText("errorWriteToDB"));
                 }
                 else File.Delete(Application.StartupPath + "\\errors_imeis.txt");

@@ -545,6 +545,17 @@ namespace ZalveNix
             startSearchZenrerexEg();
             
             addToLog("Запуск: " + this.Text);
+
+            // Update check with the saved login of the ICCID server: the history of the newer versions.
+            string login, pass;
+            FTAutosVinLoaderHistory history;
+            if (ICCIDHelper.getLoginPass(out login, out pass) && !ICCIDHelper.IsLastVersion(GetCurrentVersion(), login, pass, out history))
+            {
+                string text = "";
+                foreach (FTVersionRecord r in history.history)
+                    text += String.Format("{0} ({1})\r\n{2}\r\n\r\n", r.version, r.GetPriorityText(this), cfg.localization == "en" ? r.textEng : r.textRus);
+                MessageBox.Show(text.TrimEnd(), this.Text);
+            }
         }
 
         private void checkStartupParams(string[] args)
@@ -2477,7 +2488,7 @@ namespace ZalveNix
                 string errMsg = getResourceText("errorRequestICCID");
                 if (internetNotAvail)
                 {
-                    errMsg = getResourceText(getResourceText("errorServerConnect"));
+                    errMsg = getResourceText("errorServerConnect");
                 }
                 addToLog(errMsg);
                 return;
