@@ -1,0 +1,258 @@
+using System;
+using System.ComponentModel;
+using System.Data.SQLite;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using ZalveNix;
+
+namespace Tests.ZalveNix
+{
+    /// <summary>
+    /// Z6 (terminal password), Z9 (settings dialog), Z10 (language button), Z12 (from-CSV dialog):
+    /// each dialog opened from MainForm and answered as the user does.
+    /// </summary>
+    [Collection("ZalveNix")]
+    public class DialogJobsTests
+    {
+        const string Imei = "861234567890123";
+        static readonly CultureInfo Ru = new CultureInfo("ru-RU");
+        static string Terminal(string name, string more = "") =>
+            "name=" + name + "\nimei=" + Imei + "\nbuildtime=Sep 12 2016 11:30:00\npassword=1234\n" + more;
+        static string SettingsFile => Path.Combine(ProgramHost.Folder, "settings.cfg");
+        static string PasswordFile => Path.Combine(ProgramHost.Folder, "info", Imei);
+
+        static Control C(Form f, string name) => f.Controls.Find(name, true)[0];
+        static string R(ProgramHost p, string key) => p.Get(f => f.getResourceText(key));
+        static string TextOf(Form dialog, string control) => (string)dialog.Invoke((Func<string>)(() => C(dialog, control).Text));
+        static void Type(Form dialog, string control, string text) => dialog.Invoke((Action)(() => C(dialog, control).Text = text));
+
+        static bool Until(Func<bool> condition, int seconds = 20)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(100))
+                if (condition()) return true;
+            return false;
+        }
+
+        static bool StatusIs(ProgramHost p, string key) { string t = R(p, key); return p.WaitFor(f => C(f, "statusLabel").Text == t); }
+
+        /// <summary>A shown dialog of type T other than the one given (it may run on the terminal's thread); null on timeout.</summary>
+        static T Dialog<T>(Form not = null) where T : Form
+        {
+            T found = null;
+            Until(() =>
+            {
+                try { found = Application.OpenForms.OfType<T>().FirstOrDefault(x => x != not && x.Visible); }
+                catch (InvalidOperationException) { } // the list changed while read
+                return found != null;
+            });
+            return found;
+        }
+
+        /// <summary>Waits for the terminal, enters a VIN (its prefix fills the rest) and a colour, presses Write.</summary>
+        static void Write(ProgramHost p, string vin)
+        {
+            Assert.True(StatusIs(p, "readyForWrite"), "not ready");
+            p.Do(f => { C(f, "VINtextBox").Text = vin; ((ComboBox)C(f, "colorsComboBox")).SelectedIndex = 0; });
+            Assert.True(p.WaitFor(f => C(f, "writeParamsbutton").Enabled), "Write not enabled");
+            ProgramHost.Click(p.Form, "writeParamsbutton");
+        }
+
+        /// <summary>The VINs of base.db3's records.</summary>
+        static string Records()
+        {
+            using (SQLiteConnection conn = Config.getConnection())
+            using (var cmd = new SQLiteCommand("select group_concat(vin) from autos", conn))
+                return cmd.ExecuteScalar() as string;
+        }
+
+        [Fact]
+        public void Z6_PasswordRefusedAskedAcceptedStoredAndReused()
+        {
+            ProgramHost.Reset(terminal: Terminal("z6"));
+            using (var program = ProgramHost.Start())
+            {
+                Write(program, "WMAR1234567890123");
+                // AUTH_E answers FAIL: asked. An empty password is refused in the dialog.
+                PasswordForm first = Dialog<PasswordForm>();
+                Assert.NotNull(first);
+                ProgramHost.Click(first, "okButton");
+                string empty = R(program, "EmptyPassword");
+                Assert.True(Until(() => TextOf(first, "infoLabel") == empty), "empty password taken");
+                // A wrong one is written, refused, and the dialog comes back saying so; Cancel leaves the write unstarted.
+                Type(first, "passwordTextBox", "9999");
+                ProgramHost.Click(first, "okButton");
+                PasswordForm again = Dialog<PasswordForm>(first);
+                Assert.NotNull(again);
+                Assert.Equal(R(program, "InvalidPassword"), TextOf(again, "infoLabel"));
+                ProgramHost.Click(again, "cancelButton");
+                Thread.Sleep(2000);
+                Assert.Equal(R(program, "readyForWrite"), program.Text("statusLabel"));
+                Assert.Null(Records());
+                // The right one: AUTH_E answers OK, the write chain goes on, the password is kept encrypted.
+                ProgramHost.Click(program.Form, "writeParamsbutton");
+                PasswordForm third = Dialog<PasswordForm>(again);
+                Assert.NotNull(third);
+                Type(third, "passwordTextBox", "1234");
+                ProgramHost.Click(third, "okButton");
+                Assert.True(StatusIs(program, "writeSuccessfull"), "not written");
+                Assert.True(program.WaitFor(f => Records() == "WMAR1234567890123"), "no record");
+                Assert.NotEqual("1234", File.ReadAllText(PasswordFile));
+                Assert.Equal("1234", CryptUtils.GetPasswordForTerminal(Imei));
+            }
+            // Next time (the terminal starts anew: FAIL again) the stored password is sent unasked; the
+            // terminal's record is replaced.
+            ProgramHost.SetTerminal(Terminal("z6", "vin=WMAR1234567890123\n"));
+            using (var program = ProgramHost.Start())
+            {
+                Write(program, "WMAR1234567890124");
+                Assert.True(StatusIs(program, "writeSuccessfull"), "stored password not used");
+                Assert.True(program.WaitFor(f => Records() == "WMAR1234567890124"), "record not replaced");
+            }
+        }
+
+        [Fact]
+        public void Z9_SettingsDialogShowsAndSavesTheSettingsAndTheNextStartFollowsThem()
+        {
+            ProgramHost.Reset(terminal: Terminal("z9"));
+            using (var program = ProgramHost.Start())
+            {
+                ProgramHost.Click(program.Form, "button1");
+                settingsForm dialog = Dialog<settingsForm>();
+                Assert.NotNull(dialog);
+                // It shows the current values (the defaults: no settings file yet), then each is changed.
+                Assert.Equal(new object[] { false, 9m, "", true, false, true }, (object[])dialog.Invoke((Func<object[]>)(() => new object[] {
+                    ((CheckBox)C(dialog, "needKuzovCheckBox")).Checked, ((NumericUpDown)C(dialog, "kuzovLengthNumericUpDown")).Value,
+                    C(dialog, "startVinTextBox").Text, ((CheckBox)C(dialog, "needColorCheckBox")).Checked,
+                    ((CheckBox)C(dialog, "showSelfTestsCheckBox")).Checked, ((CheckBox)C(dialog, "savePassCheckBox")).Checked })));
+                dialog.Invoke((Action)(() =>
+                {
+                    ((CheckBox)C(dialog, "needKuzovCheckBox")).Checked = true;
+                    ((NumericUpDown)C(dialog, "kuzovLengthNumericUpDown")).Value = 7;
+                    C(dialog, "startVinTextBox").Text = "WMAR";
+                    ((CheckBox)C(dialog, "needColorCheckBox")).Checked = false;
+                    ((CheckBox)C(dialog, "showSelfTestsCheckBox")).Checked = true;
+                    ((CheckBox)C(dialog, "savePassCheckBox")).Checked = false;
+                }));
+                ProgramHost.Click(dialog, "okButton");
+                Assert.True(Until(() => !dialog.Visible), "dialog not closed");
+            }
+            string[] saved = File.ReadAllLines(SettingsFile);
+            foreach (string line in new[] { "car_body=True", "car_body_length=7", "start_vin=WMAR", "locale=ru-RU", "need_color=False", "show_selftests=True", "save_pass=False" })
+                Assert.Contains(line, saved);
+
+            ProgramHost.Reset(saved, Terminal("z9"));
+            using (var program = ProgramHost.Start())
+            {
+                Assert.True(StatusIs(program, "readyForWrite"), "not ready");
+                Assert.Equal("WMAR", program.Text("VINtextBox"));
+                Assert.True(program.Get(f => C(f, "kuzovTextBox").Visible && C(f, "groupBox8").Left < f.ClientSize.Width), "body number or self-test panel hidden");
+                // A body number of 7 is asked, no colour: with six characters Write stays off.
+                program.Do(f => { C(f, "VINtextBox").Text = "WMAR1234567890123"; C(f, "kuzovTextBox").Text = "123456"; });
+                Assert.False(program.Get(f => C(f, "writeParamsbutton").Enabled));
+                program.Do(f => C(f, "kuzovTextBox").Text = "1234567");
+                Assert.True(program.Get(f => C(f, "writeParamsbutton").Enabled));
+                ProgramHost.Click(program.Form, "writeParamsbutton");
+                PasswordForm pf = Dialog<PasswordForm>();
+                Assert.NotNull(pf);
+                Type(pf, "passwordTextBox", "1234");
+                ProgramHost.Click(pf, "okButton");
+                Assert.True(StatusIs(program, "writeSuccessfull"), "not written");
+            }
+            Assert.False(File.Exists(PasswordFile), "password stored");
+        }
+
+        [Fact]
+        public void Z10_LanguageButtonSavesTheOtherLanguageAndTheNextStartShowsIt()
+        {
+            FieldInfo restart = typeof(MainForm).Assembly.GetType("ZalveNix.Program").GetField("restart");
+            var resources = new ComponentResourceManager(typeof(MainForm));
+            string[] texts = { "groupBox1", "label1", "writeParamsbutton", "readParamsbutton", "fromCSVbutton", "button1", "uploadButton" };
+            Action<ProgramHost, string> shows = (program, lang) =>
+            {
+                var culture = new CultureInfo(lang);
+                Assert.Equal(texts.Select(t => resources.GetString(t + ".Text", culture)), texts.Select(program.Text));
+                Assert.Equal(lang == "en" ? "Class M3" : "Автобус (Class M3)", program.Get(f => ((ComboBox)C(f, "vehicleTypeComboBox")).Items[2]));
+                Assert.Equal(lang == "en" ? "En" : "Ru", program.Text("langButton"));
+            };
+            ProgramHost.Reset();
+            try
+            {
+                foreach (string lang in new[] { "ru-RU", "en" })
+                {
+                    using (var program = ProgramHost.Start())
+                    {
+                        shows(program, lang);
+                        ProgramHost.Click(program.Form, "langButton");
+                        Assert.Equal(R(program, "restartApp"), ProgramHost.AnswerMessageBox());
+                        // The program ends its window; Program.Main then starts it anew.
+                        var thread = (Thread)typeof(ProgramHost).GetField("thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(program);
+                        Assert.True(thread.Join(TimeSpan.FromSeconds(20)), "the window stays");
+                        Assert.True((bool)restart.GetValue(null));
+                        restart.SetValue(null, false);
+                    }
+                    Assert.Contains("locale=" + (lang == "en" ? "ru-RU" : "en"), File.ReadAllLines(SettingsFile));
+                    ProgramHost.Reset(File.ReadAllLines(SettingsFile));
+                }
+                using (var program = ProgramHost.Start())
+                    shows(program, "ru-RU");
+            }
+            finally
+            {
+                restart.SetValue(null, false);
+            }
+        }
+
+        [Fact]
+        public void Z12_CsvLinesStoredWithBrandAndModelFromTheVinAndBadLinesReported()
+        {
+            ProgramHost.Reset();
+            string csv = Path.Combine(Path.GetTempPath(), "zalvenix-import.csv");
+            File.WriteAllLines(csv, new[] {
+                "Дата;IMEI;VIN;Тип ТС;Тип энергоносителя",
+                "13.12.2025 10:00:00;861234567890001;Z7C223600L0000001;2;2",
+                "13.12.2025 10:05:00;861234567890002;XWFZ1234567890002;5;1",
+                "13.12.2025 10:10:00;861234567890003;XWFZ12345678900I3;5;1",
+                "13.12.2025 10:15:00;861234567890004;XWFZ123;5;1",
+                "861234567890005;XWFZ1234567890005",
+            });
+            try
+            {
+                using (var program = ProgramHost.Start())
+                {
+                    ProgramHost.Click(program.Form, "fromCSVbutton");
+                    parseFromCSVForm dialog = Dialog<parseFromCSVForm>();
+                    Assert.NotNull(dialog);
+                    ProgramHost.Click(dialog, "chooseButton");
+                    ProgramHost.AnswerFileDialog(csv);
+                    var res = new ComponentResourceManager(typeof(parseFromCSVForm));
+                    Func<string, object, string> text = (key, arg) => string.Format(res.GetString(key, Ru), arg);
+                    string expected = string.Join("\r\n", text("storedLines", 2), text("refusedLines", 3),
+                        string.Format(res.GetString("lineRefused", Ru), 4, text("badVinChar", 'I')),
+                        string.Format(res.GetString("lineRefused", Ru), 5, res.GetString("badVinLength", Ru)),
+                        string.Format(res.GetString("lineRefused", Ru), 6, res.GetString("badFormat", Ru)));
+                    Assert.True(Until(() => TextOf(dialog, "resultTextBox") == expected), "result: " + TextOf(dialog, "resultTextBox"));
+                    dialog.Invoke((Action)dialog.Close);
+                }
+                using (SQLiteConnection conn = Config.getConnection())
+                using (var cmd = new SQLiteCommand("select imei || ';' || vin || ';' || car_type || ';' || car_energy || ';' || car_mark || ';' || car_model from autos order by imei", conn))
+                using (var r = cmd.ExecuteReader())
+                {
+                    Assert.True(r.Read());
+                    Assert.Equal("861234567890001;Z7C223600L0000001;2;2;Mercedes-Benz;223600", r.GetString(0));
+                    Assert.True(r.Read());
+                    Assert.Equal("861234567890002;XWFZ1234567890002;5;1;SYRIRO;D60", r.GetString(0));
+                    Assert.False(r.Read());
+                }
+            }
+            finally
+            {
+                File.Delete(csv);
+            }
+        }
+    }
+}
