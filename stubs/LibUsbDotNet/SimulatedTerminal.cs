@@ -113,7 +113,7 @@ namespace LibUsbDotNet.LibUsb
         internal void Receive(byte[] frame, Action<byte[]> send)
         {
             if (frame.Length < 6 || frame[0] != 0x7E || frame[1] != 0x01
-                || frame[2] * 256 + frame[3] != frame.Length - 3 || Crc(frame, frame.Length) != 0)
+                || frame[2] * 256 + frame[3] != frame.Length - 3 || CRC.CRC_1wire(frame, 0, frame.Length) != 0)
                 return;
             byte first = frame[4];
             int idLength = (first & 0x40) != 0 ? 2 : 1;
@@ -193,7 +193,7 @@ namespace LibUsbDotNet.LibUsb
             frame.AddRange(payload);
             frame[2] = (byte)((frame.Count - 2) >> 8);
             frame[3] = (byte)(frame.Count - 2);
-            byte crc = Crc(frame.ToArray(), frame.Count);
+            byte crc = CRC.CRC_1wire(frame.ToArray(), 0, frame.Count);
             frame.Add(Ids("bad_crc").Contains(id) ? (byte)~crc : crc);
             return frame.ToArray();
         }
@@ -210,21 +210,8 @@ namespace LibUsbDotNet.LibUsb
             List<byte> frame = new List<byte> { 0x7E, 0x02, DEBUG_INDEXED_STRING, (byte)(length >> 8), (byte)length, TASK_MASTER, (byte)n.Length };
             frame.AddRange(n);
             frame.AddRange(t);
-            frame.Add(Crc(frame.ToArray(), frame.Count));
+            frame.Add(CRC.CRC_1wire(frame.ToArray(), 0, frame.Count));
             return frame.ToArray();
-        }
-
-        /// <summary>CRC-8, reflected polynomial 0x8C, seeded with 0, over the whole frame.</summary>
-        static byte Crc(byte[] data, int count)
-        {
-            byte cr = 0;
-            for (int i = 0; i < count; i++)
-            {
-                cr ^= data[i];
-                for (int j = 0; j < 8; j++)
-                    cr = (byte)((cr & 1) != 0 ? (cr >> 1) ^ 0x8c : cr >> 1);
-            }
-            return cr;
         }
 
         /// <summary>A text value as the program writes one: a byte per char, then 0.</summary>
