@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using ZalveNix;
+using static Tests.ZalveNix.ProgramHost;
 
 namespace Tests.ZalveNix
 {
@@ -26,39 +27,15 @@ namespace Tests.ZalveNix
         static string SettingsFile => Path.Combine(ProgramHost.Folder, "settings.cfg");
         static string PasswordFile => Path.Combine(ProgramHost.Folder, "info", Imei);
 
-        static Control C(Form f, string name) => f.Controls.Find(name, true)[0];
-        static string R(ProgramHost p, string key) => p.Get(f => f.getResourceText(key));
-        static string TextOf(Form dialog, string control) => (string)dialog.Invoke((Func<string>)(() => C(dialog, control).Text));
-        static void Type(Form dialog, string control, string text) => dialog.Invoke((Action)(() => C(dialog, control).Text = text));
-
-        static bool Until(Func<bool> condition, int seconds = 20)
-        {
-            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(100))
-                if (condition()) return true;
-            return false;
-        }
-
-        static bool StatusIs(ProgramHost p, string key) { string t = R(p, key); return p.WaitFor(f => C(f, "statusLabel").Text == t); }
-
-        /// <summary>A shown dialog of type T other than the one given (it may run on the terminal's thread); null on timeout.</summary>
-        static T Dialog<T>(Form not = null) where T : Form
-        {
-            T found = null;
-            Until(() =>
-            {
-                try { found = Application.OpenForms.OfType<T>().FirstOrDefault(x => x != not && x.Visible); }
-                catch (InvalidOperationException) { } // the list changed while read
-                return found != null;
-            });
-            return found;
-        }
+        static string TextOf(Form dialog, string control) => (string)dialog.Invoke((Func<string>)(() => Find(dialog, control).Text));
+        static void Type(Form dialog, string control, string text) => dialog.Invoke((Action)(() => Find(dialog, control).Text = text));
 
         /// <summary>Waits for the terminal, enters a VIN (its prefix fills the rest) and a colour, presses Write.</summary>
         static void Write(ProgramHost p, string vin)
         {
-            Assert.True(StatusIs(p, "readyForWrite"), "not ready");
-            p.Do(f => { C(f, "VINtextBox").Text = vin; ((ComboBox)C(f, "colorsComboBox")).SelectedIndex = 0; });
-            Assert.True(p.WaitFor(f => C(f, "writeParamsbutton").Enabled), "Write not enabled");
+            Assert.True(p.StatusIs("readyForWrite"), "not ready");
+            p.Do(f => { Find(f, "VINtextBox").Text = vin; ((ComboBox)Find(f, "colorsComboBox")).SelectedIndex = 0; });
+            Assert.True(p.WaitFor(f => Find(f, "writeParamsbutton").Enabled), "Write not enabled");
             ProgramHost.Click(p.Form, "writeParamsbutton");
         }
 
@@ -78,28 +55,28 @@ namespace Tests.ZalveNix
             {
                 Write(program, "WMAR1234567890123");
                 // AUTH_E answers FAIL: asked. An empty password is refused in the dialog.
-                PasswordForm first = Dialog<PasswordForm>();
+                PasswordForm first = WaitForDialog<PasswordForm>();
                 Assert.NotNull(first);
                 ProgramHost.Click(first, "okButton");
-                string empty = R(program, "EmptyPassword");
+                string empty = program.Resource("EmptyPassword");
                 Assert.True(Until(() => TextOf(first, "infoLabel") == empty), "empty password taken");
                 // A wrong one is written, refused, and the dialog comes back saying so; Cancel leaves the write unstarted.
                 Type(first, "passwordTextBox", "9999");
                 ProgramHost.Click(first, "okButton");
-                PasswordForm again = Dialog<PasswordForm>(first);
+                PasswordForm again = WaitForDialog<PasswordForm>(first);
                 Assert.NotNull(again);
-                Assert.Equal(R(program, "InvalidPassword"), TextOf(again, "infoLabel"));
+                Assert.Equal(program.Resource("InvalidPassword"), TextOf(again, "infoLabel"));
                 ProgramHost.Click(again, "cancelButton");
                 Thread.Sleep(2000);
-                Assert.Equal(R(program, "readyForWrite"), program.Text("statusLabel"));
+                Assert.Equal(program.Resource("readyForWrite"), program.Text("statusLabel"));
                 Assert.Null(Records());
                 // The right one: AUTH_E answers OK, the write chain goes on, the password is kept encrypted.
                 ProgramHost.Click(program.Form, "writeParamsbutton");
-                PasswordForm third = Dialog<PasswordForm>(again);
+                PasswordForm third = WaitForDialog<PasswordForm>(again);
                 Assert.NotNull(third);
                 Type(third, "passwordTextBox", "1234");
                 ProgramHost.Click(third, "okButton");
-                Assert.True(StatusIs(program, "writeSuccessfull"), "not written");
+                Assert.True(program.StatusIs("writeSuccessfull"), "not written");
                 Assert.True(program.WaitFor(f => Records() == "WMAR1234567890123"), "no record");
                 Assert.NotEqual("1234", File.ReadAllText(PasswordFile));
                 Assert.Equal("1234", CryptUtils.GetPasswordForTerminal(Imei));
@@ -110,7 +87,7 @@ namespace Tests.ZalveNix
             using (var program = ProgramHost.Start())
             {
                 Write(program, "WMAR1234567890124");
-                Assert.True(StatusIs(program, "writeSuccessfull"), "stored password not used");
+                Assert.True(program.StatusIs("writeSuccessfull"), "stored password not used");
                 Assert.True(program.WaitFor(f => Records() == "WMAR1234567890124"), "record not replaced");
             }
         }
@@ -122,21 +99,21 @@ namespace Tests.ZalveNix
             using (var program = ProgramHost.Start())
             {
                 ProgramHost.Click(program.Form, "button1");
-                settingsForm dialog = Dialog<settingsForm>();
+                settingsForm dialog = WaitForDialog<settingsForm>();
                 Assert.NotNull(dialog);
                 // It shows the current values (the defaults: no settings file yet), then each is changed.
                 Assert.Equal(new object[] { false, 9m, "", true, false, true }, (object[])dialog.Invoke((Func<object[]>)(() => new object[] {
-                    ((CheckBox)C(dialog, "needKuzovCheckBox")).Checked, ((NumericUpDown)C(dialog, "kuzovLengthNumericUpDown")).Value,
-                    C(dialog, "startVinTextBox").Text, ((CheckBox)C(dialog, "needColorCheckBox")).Checked,
-                    ((CheckBox)C(dialog, "showSelfTestsCheckBox")).Checked, ((CheckBox)C(dialog, "savePassCheckBox")).Checked })));
+                    ((CheckBox)Find(dialog, "needKuzovCheckBox")).Checked, ((NumericUpDown)Find(dialog, "kuzovLengthNumericUpDown")).Value,
+                    Find(dialog, "startVinTextBox").Text, ((CheckBox)Find(dialog, "needColorCheckBox")).Checked,
+                    ((CheckBox)Find(dialog, "showSelfTestsCheckBox")).Checked, ((CheckBox)Find(dialog, "savePassCheckBox")).Checked })));
                 dialog.Invoke((Action)(() =>
                 {
-                    ((CheckBox)C(dialog, "needKuzovCheckBox")).Checked = true;
-                    ((NumericUpDown)C(dialog, "kuzovLengthNumericUpDown")).Value = 7;
-                    C(dialog, "startVinTextBox").Text = "WMAR";
-                    ((CheckBox)C(dialog, "needColorCheckBox")).Checked = false;
-                    ((CheckBox)C(dialog, "showSelfTestsCheckBox")).Checked = true;
-                    ((CheckBox)C(dialog, "savePassCheckBox")).Checked = false;
+                    ((CheckBox)Find(dialog, "needKuzovCheckBox")).Checked = true;
+                    ((NumericUpDown)Find(dialog, "kuzovLengthNumericUpDown")).Value = 7;
+                    Find(dialog, "startVinTextBox").Text = "WMAR";
+                    ((CheckBox)Find(dialog, "needColorCheckBox")).Checked = false;
+                    ((CheckBox)Find(dialog, "showSelfTestsCheckBox")).Checked = true;
+                    ((CheckBox)Find(dialog, "savePassCheckBox")).Checked = false;
                 }));
                 ProgramHost.Click(dialog, "okButton");
                 Assert.True(Until(() => !dialog.Visible), "dialog not closed");
@@ -148,20 +125,20 @@ namespace Tests.ZalveNix
             ProgramHost.Reset(saved, Terminal("z9"));
             using (var program = ProgramHost.Start())
             {
-                Assert.True(StatusIs(program, "readyForWrite"), "not ready");
+                Assert.True(program.StatusIs("readyForWrite"), "not ready");
                 Assert.Equal("WMAR", program.Text("VINtextBox"));
-                Assert.True(program.Get(f => C(f, "kuzovTextBox").Visible && C(f, "groupBox8").Left < f.ClientSize.Width), "body number or self-test panel hidden");
+                Assert.True(program.Get(f => Find(f, "kuzovTextBox").Visible && Find(f, "groupBox8").Left < f.ClientSize.Width), "body number or self-test panel hidden");
                 // A body number of 7 is asked, no colour: with six characters Write stays off.
-                program.Do(f => { C(f, "VINtextBox").Text = "WMAR1234567890123"; C(f, "kuzovTextBox").Text = "123456"; });
-                Assert.False(program.Get(f => C(f, "writeParamsbutton").Enabled));
-                program.Do(f => C(f, "kuzovTextBox").Text = "1234567");
-                Assert.True(program.Get(f => C(f, "writeParamsbutton").Enabled));
+                program.Do(f => { Find(f, "VINtextBox").Text = "WMAR1234567890123"; Find(f, "kuzovTextBox").Text = "123456"; });
+                Assert.False(program.Get(f => Find(f, "writeParamsbutton").Enabled));
+                program.Do(f => Find(f, "kuzovTextBox").Text = "1234567");
+                Assert.True(program.Get(f => Find(f, "writeParamsbutton").Enabled));
                 ProgramHost.Click(program.Form, "writeParamsbutton");
-                PasswordForm pf = Dialog<PasswordForm>();
+                PasswordForm pf = WaitForDialog<PasswordForm>();
                 Assert.NotNull(pf);
                 Type(pf, "passwordTextBox", "1234");
                 ProgramHost.Click(pf, "okButton");
-                Assert.True(StatusIs(program, "writeSuccessfull"), "not written");
+                Assert.True(program.StatusIs("writeSuccessfull"), "not written");
             }
             Assert.False(File.Exists(PasswordFile), "password stored");
         }
@@ -176,7 +153,7 @@ namespace Tests.ZalveNix
             {
                 var culture = new CultureInfo(lang);
                 Assert.Equal(texts.Select(t => resources.GetString(t + ".Text", culture)), texts.Select(program.Text));
-                Assert.Equal(lang == "en" ? "Class M3" : "Автобус (Class M3)", program.Get(f => ((ComboBox)C(f, "vehicleTypeComboBox")).Items[2]));
+                Assert.Equal(lang == "en" ? "Class M3" : "Автобус (Class M3)", program.Get(f => ((ComboBox)Find(f, "vehicleTypeComboBox")).Items[2]));
                 Assert.Equal(lang == "en" ? "En" : "Ru", program.Text("langButton"));
             };
             ProgramHost.Reset();
@@ -188,7 +165,7 @@ namespace Tests.ZalveNix
                     {
                         shows(program, lang);
                         ProgramHost.Click(program.Form, "langButton");
-                        Assert.Equal(R(program, "restartApp"), ProgramHost.AnswerMessageBox());
+                        Assert.Equal(program.Resource("restartApp"), ProgramHost.AnswerMessageBox());
                         // The program ends its window; Program.Main then starts it anew.
                         var thread = (Thread)typeof(ProgramHost).GetField("thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(program);
                         Assert.True(thread.Join(TimeSpan.FromSeconds(20)), "the window stays");
@@ -225,7 +202,7 @@ namespace Tests.ZalveNix
                 using (var program = ProgramHost.Start())
                 {
                     ProgramHost.Click(program.Form, "fromCSVbutton");
-                    parseFromCSVForm dialog = Dialog<parseFromCSVForm>();
+                    parseFromCSVForm dialog = WaitForDialog<parseFromCSVForm>();
                     Assert.NotNull(dialog);
                     ProgramHost.Click(dialog, "chooseButton");
                     ProgramHost.AnswerFileDialog(csv);

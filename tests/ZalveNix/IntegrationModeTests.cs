@@ -43,11 +43,10 @@ namespace Tests.ZalveNix
                     if (!csMode)
                     {
                         Assert.True(program.WaitFor(f => program.Text("IMEItextBox") == "861234567890123"), "no terminal");
-                        program.Do(f => ((ComboBox)f.Controls.Find("colorsComboBox", true)[0]).SelectedIndex = 0);
-                        Assert.True(program.WaitFor(f => f.Controls.Find("writeParamsbutton", true)[0].Enabled), "Write not enabled");
-                        program.Do(f => ((Button)f.Controls.Find("writeParamsbutton", true)[0]).PerformClick());
-                        string done = program.Get(f => f.getResourceText("writeSuccessfull"));
-                        Assert.True(program.WaitFor(f => program.Text("statusLabel") == done), "not written");
+                        program.Do(f => ((ComboBox)ProgramHost.Find(f, "colorsComboBox")).SelectedIndex = 0);
+                        Assert.True(program.WaitFor(f => ProgramHost.Find(f, "writeParamsbutton").Enabled), "Write not enabled");
+                        program.Do(f => ((Button)ProgramHost.Find(f, "writeParamsbutton")).PerformClick());
+                        Assert.True(program.StatusIs("writeSuccessfull"), "not written");
                     }
                 }
 

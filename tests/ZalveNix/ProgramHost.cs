@@ -86,49 +86,55 @@ namespace Tests.ZalveNix
 
         public void Do(Action<MainForm> a) => Form.Invoke(a, Form);
 
-        public Control Find(string name) => Get(f => f.Controls.Find(name, true)[0]);
+        /// <summary>The control of this name on a form (the window or a dialog).</summary>
+        public static Control Find(Form form, string name) => form.Controls.Find(name, true)[0];
 
-        public string Text(string control) => Get(f => f.Controls.Find(control, true)[0].Text);
+        public Control Find(string name) => Get(f => Find(f, name));
 
-        /// <summary>Polls (on the form's thread) until the condition holds; false on timeout.</summary>
-        public bool WaitFor(Func<MainForm, bool> condition, int seconds = 20)
+        public string Text(string control) => Get(f => Find(f, control).Text);
+
+        /// <summary>The program's text for this key in its current language.</summary>
+        public string Resource(string key) => Get(f => f.getResourceText(key));
+
+        /// <summary>Waits until the status shows the program's text for this key.</summary>
+        public bool StatusIs(string key, int seconds = 20)
         {
-            DateTime until = DateTime.Now.AddSeconds(seconds);
-            while (DateTime.Now < until)
-            {
-                if (Get(condition)) return true;
-                Thread.Sleep(100);
-            }
+            string text = Resource(key);
+            return WaitFor(f => Find(f, "statusLabel").Text == text, seconds);
+        }
+
+        /// <summary>Polls (on the test's thread) until the condition holds; false on timeout.</summary>
+        public static bool Until(Func<bool> condition, int seconds = 20)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(100))
+                if (condition()) return true;
             return false;
         }
 
-        /// <summary>Waits for an open form of type T other than MainForm (a dialog) and returns it.</summary>
-        public T WaitForDialog<T>(int seconds = 20) where T : Form
+        /// <summary>Polls (on the form's thread) until the condition holds; false on timeout.</summary>
+        public bool WaitFor(Func<MainForm, bool> condition, int seconds = 20) => Until(() => Get(condition), seconds);
+
+        /// <summary>
+        /// Waits for a shown form that fits (a dialog, also one on the terminal's thread, or Mono's
+        /// message box or file dialog) and returns it; null on timeout. Needs no free form thread.
+        /// </summary>
+        static Form WaitForForm(Func<Form, bool> fits, int seconds)
         {
-            T found = null;
-            WaitFor(f => (found = Application.OpenForms.OfType<T>().FirstOrDefault(x => x != f)) != null, seconds);
+            Form found = null;
+            Until(() =>
+            {
+                try { found = Application.OpenForms.Cast<Form>().FirstOrDefault(x => fits(x) && x.Visible); }
+                catch (InvalidOperationException) { } // the list changed while read
+                return found != null;
+            }, seconds);
             return found;
         }
 
-        /// <summary>
-        /// Waits for an open form of Mono's internal type with this name (e.g. a message box, a file
-        /// dialog) and returns it; null on timeout. Needs no free form thread.
-        /// </summary>
-        static Form WaitForMonoForm(string typeName, int seconds)
-        {
-            DateTime until = DateTime.Now.AddSeconds(seconds);
-            while (DateTime.Now < until)
-            {
-                try
-                {
-                    Form found = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == typeName && x.Visible);
-                    if (found != null) return found;
-                }
-                catch (InvalidOperationException) { } // the list changed while read
-                Thread.Sleep(100);
-            }
-            return null;
-        }
+        /// <summary>A shown dialog of type T other than the one given; null on timeout.</summary>
+        public static T WaitForDialog<T>(Form not = null, int seconds = 20) where T : Form =>
+            (T)WaitForForm(x => x is T && x != not, seconds);
+
+        static Form WaitForMonoForm(string typeName, int seconds) => WaitForForm(x => x.GetType().Name == typeName, seconds);
 
         static object Field(object o, string name, Type type = null) =>
             (type ?? o.GetType()).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -162,7 +168,7 @@ namespace Tests.ZalveNix
 
         /// <summary>Clicks a button of the window or of a dialog without waiting for the click's end.</summary>
         public static void Click(Form form, string button) =>
-            form.BeginInvoke((Action)(() => ((Button)form.Controls.Find(button, true)[0]).PerformClick()));
+            form.BeginInvoke((Action)(() => ((Button)Find(form, button)).PerformClick()));
 
         /// <summary>Closes a dialog and waits until its ShowDialog has returned.</summary>
         public void CloseDialog(Form dialog)

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 using ZalveNix;
+using static Tests.ZalveNix.ProgramHost;
 
 namespace Tests.ZalveNix
 {
@@ -53,17 +54,15 @@ namespace Tests.ZalveNix
             imei = imei, vin = vin, car_type = "0", car_energy = "1", car_mark = "SYRIRO", car_model = "D60", car_color = "", car_body = "",
         }.saveUpdateInfo());
 
-        static Control Control(Form form, string name) => form.Controls.Find(name, true)[0];
-
         static uploadForm OpenUpload(ProgramHost program, string login, string pass)
         {
             ProgramHost.Click(program.Form, "uploadButton");
-            uploadForm form = program.WaitForDialog<uploadForm>();
+            uploadForm form = ProgramHost.WaitForDialog<uploadForm>();
             Assert.NotNull(form);
             form.Invoke((Action)(() =>
             {
-                Control(form, "loginTextBox").Text = login;
-                Control(form, "passwordTextBox").Text = pass;
+                Find(form, "loginTextBox").Text = login;
+                Find(form, "passwordTextBox").Text = pass;
             }));
             return form;
         }
@@ -98,7 +97,7 @@ namespace Tests.ZalveNix
                 ProgramHost.Click(form, "runButton");
                 ProgramHost.AnswerFileDialog(file);
                 string message = ProgramHost.AnswerMessageBox(30);
-                Assert.StartsWith(program.Get(f => f.getResourceText("uploadToFileSuccessfull")), message);
+                Assert.StartsWith(program.Resource("uploadToFileSuccessfull"), message);
                 Assert.Contains(without, message);
 
                 string[] lines = File.ReadAllLines(file);
@@ -109,7 +108,7 @@ namespace Tests.ZalveNix
 
                 // Marked uploaded: the filter now shows only the record still without ICCID.
                 Assert.Equal(new[] { Unknown }, form.Invoke((Func<string[]>)(() =>
-                    ((DataTable)((DataGridView)Control(form, "dataGridView")).DataSource).Rows.Cast<DataRow>().Select(r => r["imei"].ToString()).ToArray())));
+                    ((DataTable)((DataGridView)Find(form, "dataGridView")).DataSource).Rows.Cast<DataRow>().Select(r => r["imei"].ToString()).ToArray())));
                 program.CloseDialog(form);
             }
         }
@@ -120,22 +119,22 @@ namespace Tests.ZalveNix
             ProgramHost.Reset(settings);
             using (var program = ProgramHost.Start())
             {
-                Func<string, string> text = key => program.Get(f => f.getResourceText(key));
+                Func<string, string> text = program.Resource;
                 Save(Known1, "XWFZA1B2C3D4E5F61");
                 uploadForm form = OpenUpload(program, "", "secret");
                 Assert.Equal(text("loginEmpty"), Run(form));
 
                 form.Invoke((Action)(() =>
                 {
-                    Control(form, "loginTextBox").Text = "operator";
-                    ((DateTimePicker)Control(form, "fromDateTimePicker")).Value = DateTime.Today.AddDays(1);
+                    Find(form, "loginTextBox").Text = "operator";
+                    ((DateTimePicker)Find(form, "fromDateTimePicker")).Value = DateTime.Today.AddDays(1);
                 }));
                 Assert.Equal(text("errorTimeRange"), Run(form));
 
                 form.Invoke((Action)(() =>
                 {
-                    ((DateTimePicker)Control(form, "fromDateTimePicker")).Value = DateTime.Today;
-                    Control(form, "passwordTextBox").Text = "wrong";
+                    ((DateTimePicker)Find(form, "fromDateTimePicker")).Value = DateTime.Today;
+                    Find(form, "passwordTextBox").Text = "wrong";
                 }));
                 Assert.Equal(text("errorLoginPass"), Run(form));
                 FTAutosVinLoaderHistory history;
@@ -143,7 +142,7 @@ namespace Tests.ZalveNix
                 Assert.Equal("NoAuth", history.result);
 
                 server.Stop();
-                form.Invoke((Action)(() => Control(form, "passwordTextBox").Text = "secret"));
+                form.Invoke((Action)(() => Find(form, "passwordTextBox").Text = "secret"));
                 Assert.Equal(text("errorServerConnect"), Run(form));
                 Assert.True(ICCIDHelper.IsLastVersion("0.0", "operator", "secret", out history));
                 Assert.Equal("Error", history.result);
@@ -165,7 +164,7 @@ namespace Tests.ZalveNix
                 Save(Unknown, "XWFZA1B2C3D4E5F63");
 
                 Assert.True(program.WaitFor(f => program.Text("IMEItextBox") == Known1), "no IMEI");
-                program.Do(f => Control(f, "VINtextBox").Text = "XWFZA1B2C3D4E5F61");
+                program.Do(f => Find(f, "VINtextBox").Text = "XWFZA1B2C3D4E5F61");
                 Assert.True(program.WaitFor(f => program.Find("writeParamsbutton").Enabled), "write not enabled");
                 ProgramHost.Click(program.Form, "writeParamsbutton");
 
@@ -179,9 +178,9 @@ namespace Tests.ZalveNix
 
                 // Server not running: the window's log says so.
                 server.Stop();
-                string connect = program.Get(f => f.getResourceText("errorServerConnect"));
+                string connect = program.Resource("errorServerConnect");
                 ProgramHost.Click(program.Form, "writeParamsbutton");
-                Assert.True(program.WaitFor(f => Control(f, "logRichTextBox").Text.Contains(connect), 30), "no connection error logged");
+                Assert.True(program.WaitFor(f => Find(f, "logRichTextBox").Text.Contains(connect), 30), "no connection error logged");
             }
         }
 
@@ -196,7 +195,7 @@ namespace Tests.ZalveNix
             using (var program = ProgramHost.Start())
             {
                 Assert.Equal(string.Format("99.2 ({0})\r\nЕщё новее\r\n\r\n99.1 ({1})\r\nНовая",
-                    program.Get(f => f.getResourceText("Optional")), program.Get(f => f.getResourceText("Recommended"))), box.Result);
+                    program.Resource("Optional"), program.Resource("Recommended")), box.Result);
                 current = program.Form.GetCurrentVersion();
             }
 

@@ -22,7 +22,7 @@ namespace Tests.ZalveNix
             ProgramHost.Reset();
             using (var program = ProgramHost.Start())
             {
-                string searching = program.Get(f => f.getResourceText("Searching"));
+                string searching = program.Resource("Searching");
                 Assert.NotEqual("Searching", searching);
                 Assert.True(program.WaitFor(f => program.Text("statusLabel") == searching), "no search status");
                 Assert.EndsWith(" v." + program.Form.GetCurrentVersion(), program.Get(f => f.Text));

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using ZalveNix;
+using static Tests.ZalveNix.ProgramHost;
 
 namespace Tests.ZalveNix
 {
@@ -24,28 +25,18 @@ namespace Tests.ZalveNix
         static string Terminal(string imei, params string[] lines) =>
             "imei=" + imei + "\nbuildtime=Sep 12 2016 11:30:00\n" + string.Join("\n", lines) + "\n";
 
-        static Control C(MainForm f, string name) => f.Controls.Find(name, true)[0];
+        static void Click(ProgramHost p, string button) => p.Do(f => ((Button)Find(f, button)).PerformClick());
 
-        static string R(ProgramHost p, string key) => p.Get(f => f.getResourceText(key));
-
-        static bool StatusIs(ProgramHost p, string key, int seconds = 20)
-        {
-            string text = R(p, key);
-            return p.WaitFor(f => C(f, "statusLabel").Text == text, seconds);
-        }
-
-        static void Click(ProgramHost p, string button) => p.Do(f => ((Button)C(f, button)).PerformClick());
-
-        static bool Checked(MainForm f, int bit) => ((CheckBox)C(f, "cbVehiclePropusion" + bit)).Checked;
+        static bool Checked(MainForm f, int bit) => ((CheckBox)Find(f, "cbVehiclePropusion" + bit)).Checked;
 
         /// <summary>Connects, then enters the VIN as a scanner does and picks the first colour.</summary>
         static void Fill(ProgramHost p, string imei)
         {
-            string ready = R(p, "readyForWrite");
-            Assert.True(p.WaitFor(f => C(f, "IMEItextBox").Text == imei && C(f, "statusLabel").Text == ready), "IMEI not read");
-            p.Do(f => C(f, "VINtextBox").Text = Vin);
-            p.Do(f => ((ComboBox)C(f, "colorsComboBox")).SelectedIndex = 0);
-            Assert.True(p.WaitFor(f => C(f, "writeParamsbutton").Enabled), "Write not enabled");
+            string ready = p.Resource("readyForWrite");
+            Assert.True(p.WaitFor(f => Find(f, "IMEItextBox").Text == imei && Find(f, "statusLabel").Text == ready), "IMEI not read");
+            p.Do(f => Find(f, "VINtextBox").Text = Vin);
+            p.Do(f => ((ComboBox)Find(f, "colorsComboBox")).SelectedIndex = 0);
+            Assert.True(p.WaitFor(f => Find(f, "writeParamsbutton").Enabled), "Write not enabled");
         }
 
         /// <summary>base.db3's records: imei, vin, car_type, car_energy, car_mark, selftest_res.</summary>
@@ -66,9 +57,9 @@ namespace Tests.ZalveNix
             ProgramHost.Reset(terminal: "imei=" + Imei + "\nbuildtime=Jul 30 2016 10:00:00\n");
             using (var program = ProgramHost.Start())
             {
-                Assert.True(StatusIs(program, "readyForWrite"), "not ready");
+                Assert.True(program.StatusIs("readyForWrite"), "not ready");
                 Assert.Equal(Imei, program.Text("IMEItextBox"));
-                Assert.Equal(R(program, "oldCBUILD"), ProgramHost.AnswerMessageBox());
+                Assert.Equal(program.Resource("oldCBUILD"), ProgramHost.AnswerMessageBox());
             }
         }
 
@@ -79,12 +70,12 @@ namespace Tests.ZalveNix
             ProgramHost.Reset(terminal: Terminal(Imei, "vin=WMAR25ZZ7KC012345", "vehicle_type=3", "energy_type=5"));
             using (var program = ProgramHost.Start())
             {
-                Assert.True(StatusIs(program, "readyForWrite"), "not ready");
+                Assert.True(program.StatusIs("readyForWrite"), "not ready");
                 Click(program, "readParamsbutton");
-                Assert.True(program.WaitFor(f => C(f, "VINtextBox").Text == "WMAR25ZZ7KC012345"
-                    && ((ComboBox)C(f, "vehicleTypeComboBox")).SelectedIndex == 3
+                Assert.True(program.WaitFor(f => Find(f, "VINtextBox").Text == "WMAR25ZZ7KC012345"
+                    && ((ComboBox)Find(f, "vehicleTypeComboBox")).SelectedIndex == 3
                     && Checked(f, 1) && Checked(f, 4) && !Checked(f, 2)), "not read");
-                Assert.True(StatusIs(program, "readyForWrite"));
+                Assert.True(program.StatusIs("readyForWrite"));
             }
         }
 
@@ -94,34 +85,34 @@ namespace Tests.ZalveNix
             ProgramHost.Reset(new[] { "car_body=True", "car_body_length=9" }, Terminal(Imei));
             using (var program = ProgramHost.Start())
             {
-                Assert.True(StatusIs(program, "readyForWrite"), "not ready");
+                Assert.True(program.StatusIs("readyForWrite"), "not ready");
                 MethodInfo onKeyPress = typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance);
                 Func<char, bool> refused = ch => program.Get(f =>
                 {
                     var e = new KeyPressEventArgs(ch);
-                    onKeyPress.Invoke(C(f, "VINtextBox"), new object[] { e });
+                    onKeyPress.Invoke(Find(f, "VINtextBox"), new object[] { e });
                     return e.Handled;
                 });
                 Assert.False(refused('z'));
                 Assert.True(refused('I'));
                 Assert.True(refused('-'));
 
-                Func<string, bool> writeEnabled = vin => program.Get(f => { C(f, "VINtextBox").Text = vin; return C(f, "writeParamsbutton").Enabled; });
+                Func<string, bool> writeEnabled = vin => program.Get(f => { Find(f, "VINtextBox").Text = vin; return Find(f, "writeParamsbutton").Enabled; });
                 Assert.False(writeEnabled(Vin.Substring(0, 16)));
-                Assert.Equal(Color.White, program.Get(f => C(f, "VINtextBox").BackColor));
+                Assert.Equal(Color.White, program.Get(f => Find(f, "VINtextBox").BackColor));
                 // Z7C2236: Mercedes-Benz NCV3, bus (M2), diesel, body WDB906 (6 of the 9 characters asked).
                 Assert.False(writeEnabled(Vin));
                 Assert.Equal(new[] { "Mercedes-Benz", "223623", "WDB906", "1" }, program.Get(f => new[] {
-                    C(f, "markaTextBox").Text, C(f, "modelTextBox").Text, C(f, "kuzovTextBox").Text,
-                    ((ComboBox)C(f, "vehicleTypeComboBox")).SelectedIndex.ToString() }));
+                    Find(f, "markaTextBox").Text, Find(f, "modelTextBox").Text, Find(f, "kuzovTextBox").Text,
+                    ((ComboBox)Find(f, "vehicleTypeComboBox")).SelectedIndex.ToString() }));
                 Assert.True(program.Get(f => Checked(f, 2) && !Checked(f, 1)));
-                Assert.Equal(Color.LightCoral, program.Get(f => C(f, "kuzovTextBox").BackColor));
-                program.Do(f => C(f, "kuzovTextBox").Text = "WDB906123");
-                Assert.False(program.Get(f => C(f, "writeParamsbutton").Enabled)); // no colour yet
-                program.Do(f => ((ComboBox)C(f, "colorsComboBox")).SelectedIndex = 0);
-                Assert.True(program.Get(f => C(f, "writeParamsbutton").Enabled));
+                Assert.Equal(Color.LightCoral, program.Get(f => Find(f, "kuzovTextBox").BackColor));
+                program.Do(f => Find(f, "kuzovTextBox").Text = "WDB906123");
+                Assert.False(program.Get(f => Find(f, "writeParamsbutton").Enabled)); // no colour yet
+                program.Do(f => ((ComboBox)Find(f, "colorsComboBox")).SelectedIndex = 0);
+                Assert.True(program.Get(f => Find(f, "writeParamsbutton").Enabled));
                 Assert.False(writeEnabled("Z7C2236234567890I"));
-                Assert.Equal(Color.LightCoral, program.Get(f => C(f, "VINtextBox").BackColor));
+                Assert.Equal(Color.LightCoral, program.Get(f => Find(f, "VINtextBox").BackColor));
             }
         }
 
@@ -132,21 +123,21 @@ namespace Tests.ZalveNix
             using (var program = ProgramHost.Start())
             {
                 Fill(program, Imei);
-                program.Do(f => ((CheckBox)C(f, "cbVehiclePropusion4")).Checked = true); // diesel + CNG
+                program.Do(f => ((CheckBox)Find(f, "cbVehiclePropusion4")).Checked = true); // diesel + CNG
                 Click(program, "writeParamsbutton");
-                Assert.True(StatusIs(program, "writeSuccessfull"), "not written");
+                Assert.True(program.StatusIs("writeSuccessfull"), "not written");
                 Assert.True(program.WaitFor(f => Records().Count == 1), "no record");
                 Assert.Equal(new[] { Imei, Vin, "1", "6", "Mercedes-Benz" }, Records()[0].Take(5));
 
                 // The written values are the terminal's now (the prefix alone gives diesel only).
-                program.Do(f => C(f, "VINtextBox").Text = "");
+                program.Do(f => Find(f, "VINtextBox").Text = "");
                 Click(program, "readParamsbutton");
-                Assert.True(program.WaitFor(f => C(f, "VINtextBox").Text == Vin && Checked(f, 2) && Checked(f, 4)), "not read back");
+                Assert.True(program.WaitFor(f => Find(f, "VINtextBox").Text == Vin && Checked(f, 2) && Checked(f, 4)), "not read back");
 
                 ProgramHost.SetTerminal(Terminal("861234567890999"));
                 Fill(program, "861234567890999");
                 Click(program, "writeParamsbutton");
-                Assert.Equal(R(program, "duplicateRecordQuestion") + "\r\n VIN=" + Vin + ", IMEI=" + Imei, ProgramHost.AnswerMessageBox());
+                Assert.Equal(program.Resource("duplicateRecordQuestion") + "\r\n VIN=" + Vin + ", IMEI=" + Imei, ProgramHost.AnswerMessageBox());
                 Assert.True(program.WaitFor(f => Records().Count == 1 && Records()[0][0] == "861234567890999"), "not replaced");
             }
         }
@@ -161,12 +152,12 @@ namespace Tests.ZalveNix
             ProgramHost.Reset(terminal: Terminal(Imei, "fail_write=" + id));
             using (var program = ProgramHost.Start())
             {
-                Assert.Equal(3, new[] { "saveVINError", "saveVehicleTypeError", "saveEnergyTypeError" }.Select(k => R(program, k)).Distinct().Count());
+                Assert.Equal(3, new[] { "saveVINError", "saveVehicleTypeError", "saveEnergyTypeError" }.Select(k => program.Resource(k)).Distinct().Count());
                 Fill(program, Imei);
                 Click(program, "writeParamsbutton");
-                Assert.True(StatusIs(program, error), "no " + error);
+                Assert.True(program.StatusIs(error), "no " + error);
                 Thread.Sleep(2000);
-                Assert.Equal(R(program, error), program.Text("statusLabel"));
+                Assert.Equal(program.Resource(error), program.Text("statusLabel"));
                 Assert.Empty(Records());
             }
         }
@@ -178,16 +169,16 @@ namespace Tests.ZalveNix
             ProgramHost.Reset(terminal: Terminal(Imei, "vin=" + Vin, "vehicle_type=1", "energy_type=1", "bad_crc=115"));
             using (var program = ProgramHost.Start())
             {
-                Assert.True(StatusIs(program, "readyForWrite"), "not ready");
+                Assert.True(program.StatusIs("readyForWrite"), "not ready");
                 Click(program, "readParamsbutton");
-                Assert.True(StatusIs(program, "requestEnergySource"), "energy type not asked");
+                Assert.True(program.StatusIs("requestEnergySource"), "energy type not asked");
                 Thread.Sleep(2000);
                 Assert.True(program.Get(f => Checked(f, 2) && !Checked(f, 1)));
-                Assert.Equal(R(program, "requestEnergySource"), program.Text("statusLabel"));
+                Assert.Equal(program.Resource("requestEnergySource"), program.Text("statusLabel"));
 
                 ProgramHost.SetTerminal(Terminal(Imei, "vin=" + Vin, "vehicle_type=1", "energy_type=1"));
                 Assert.True(program.WaitFor(f => Checked(f, 1) && !Checked(f, 2)), "not asked again");
-                Assert.True(StatusIs(program, "readyForWrite"));
+                Assert.True(program.StatusIs("readyForWrite"));
             }
         }
 
@@ -198,10 +189,10 @@ namespace Tests.ZalveNix
                 Terminal(Imei, "state.di3=1", "selftest=00 01 00 00 02 00 00 00 00 00 00 00 00 00 00 03"));
             using (var program = ProgramHost.Start())
             {
-                string failed = R(program, "selftestError"), ok = R(program, "selftestOk");
-                Assert.True(program.WaitFor(f => C(f, "selftestInfoLabel").Text == failed, 30), "no self-test on ignition");
+                string failed = program.Resource("selftestError"), ok = program.Resource("selftestOk");
+                Assert.True(program.WaitFor(f => Find(f, "selftestInfoLabel").Text == failed, 30), "no self-test on ignition");
                 Assert.Equal(new[] { "PASSED", "FAILED", "FAILED", "PASSED", "FAILED" }, program.Get(f =>
-                    new[] { "selfTestCRC", "selfTestGSM", "selfTestGPSAnt", "selfTestMic", "selfTestSpk" }.Select(n => C(f, n).Text).ToArray()));
+                    new[] { "selfTestCRC", "selfTestGSM", "selfTestGPSAnt", "selfTestMic", "selfTestSpk" }.Select(n => Find(f, n).Text).ToArray()));
 
                 Fill(program, Imei);
                 Click(program, "writeParamsbutton");
@@ -209,9 +200,9 @@ namespace Tests.ZalveNix
 
                 ProgramHost.SetTerminal(Terminal(Imei, "state.di3=1", "selftest=00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00"));
                 Thread.Sleep(1000); // the program lists its device (the file is read again) every 0.5 s
-                Assert.True(program.WaitFor(f => C(f, "startSelfTestButton").Enabled));
+                Assert.True(program.WaitFor(f => Find(f, "startSelfTestButton").Enabled));
                 Click(program, "startSelfTestButton");
-                Assert.True(program.WaitFor(f => C(f, "selftestInfoLabel").Text == ok && C(f, "selfTestGSM").Text == "PASSED"), "no self-test by button");
+                Assert.True(program.WaitFor(f => Find(f, "selftestInfoLabel").Text == ok && Find(f, "selfTestGSM").Text == "PASSED"), "no self-test by button");
                 Assert.True(program.WaitFor(f => Records()[0][5] == "ALL_OK"), "result not stored");
             }
         }
@@ -223,13 +214,13 @@ namespace Tests.ZalveNix
                 "state.sat=7", "state.vissat=9", "state.extpwr=12.6", "state.intpwr=2.5", "state.di3=0"));
             using (var program = ProgramHost.Start())
             {
-                Assert.True(program.WaitFor(f => C(f, "timeLabel").Text != "", 30), "no state");
+                Assert.True(program.WaitFor(f => Find(f, "timeLabel").Text != "", 30), "no state");
                 Assert.Equal(program.Get(f => new[] {
                         new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc).ToLocalTime().ToString(), "7 / 9",
                         12.6.ToString() + " " + f.getResourceText("V"), 2.5.ToString() + " " + f.getResourceText("V"), f.getResourceText("Off") }),
-                    program.Get(f => new[] { "timeLabel", "satLabel", "pwrLabel", "butLabel", "ignLabel" }.Select(n => C(f, n).Text).ToArray()));
+                    program.Get(f => new[] { "timeLabel", "satLabel", "pwrLabel", "butLabel", "ignLabel" }.Select(n => Find(f, n).Text).ToArray()));
                 Assert.Equal(new[] { Color.Green, Color.LightCoral, Color.LightCoral },
-                    program.Get(f => new[] { "pwrLabel", "butLabel", "ignLabel" }.Select(n => C(f, n).ForeColor).ToArray()));
+                    program.Get(f => new[] { "pwrLabel", "butLabel", "ignLabel" }.Select(n => Find(f, n).ForeColor).ToArray()));
             }
         }
 
@@ -241,13 +232,13 @@ namespace Tests.ZalveNix
             {
                 Fill(program, Imei);
                 ProgramHost.SetTerminal(null);
-                Assert.True(StatusIs(program, "Searching"), "not searching");
+                Assert.True(program.StatusIs("Searching"), "not searching");
                 Assert.Equal(new[] { "", "", "False" }, program.Get(f => new[] {
-                    C(f, "IMEItextBox").Text, C(f, "VINtextBox").Text, C(f, "writeParamsbutton").Enabled.ToString() }));
+                    Find(f, "IMEItextBox").Text, Find(f, "VINtextBox").Text, Find(f, "writeParamsbutton").Enabled.ToString() }));
 
                 ProgramHost.SetTerminal(Terminal("861234567890999"));
-                Assert.True(program.WaitFor(f => C(f, "IMEItextBox").Text == "861234567890999"), "not found again");
-                Assert.True(StatusIs(program, "readyForWrite"));
+                Assert.True(program.WaitFor(f => Find(f, "IMEItextBox").Text == "861234567890999"), "not found again");
+                Assert.True(program.StatusIs("readyForWrite"));
             }
         }
     }
