@@ -32,7 +32,11 @@ namespace Example
 
             Tworker worker = registry.getProtocol(proto.Name);
             worker.IMEI = imei;
-            worker.OnToDB = (mt, pref) => Console.WriteLine("record " + mt.GetStr());
+            worker.OnToDB = (mt, pref) =>
+            {
+                if (mt != null)   // a refused frame comes as a null record
+                    Console.WriteLine("record " + mt.GetStr());
+            };
             worker.OnAnswer = p => Console.WriteLine("answer " + BitConverter.ToString(p).Replace('-', ' '));
             worker.OnText = (oid, tw, text) => Console.WriteLine("text " + text);
             worker.OnLog = (id, text, ex) => Console.WriteLine("log " + text + " " + ex);

@@ -733,13 +733,13 @@ namespace IxmeTec
                                             float f1 = BitConverter.ToSingle(new byte[] { data[l5f + i++], data[l5f + i++], data[l5f + i++], data[l5f + i++] }, 0);
 
                                             int x = (int)(f1 / 100);
-                                            f1 = Math.Abs(f1 - x * 100);
+                                            f1 = f1 - x * 100;
                                             paket.addSensor("lat", (double)(x + f1 / 60));
 
                                             f1 = BitConverter.ToSingle(new byte[] { data[l5f + i++], data[l5f + i++], data[l5f + i++], data[l5f + i++] }, 0);
 
                                             x = (int)(f1 / 100);
-                                            f1 = Math.Abs(f1 - x * 100);
+                                            f1 = f1 - x * 100;
                                             paket.addSensor("lon", (double)(x + f1 / 60));
 
                                             paket.addSensor("speed", (double)(BitConverter.ToUInt16(new byte[] { data[l5f + i++], data[l5f + i++] }, 0) / 10));
@@ -2404,7 +2404,7 @@ namespace IxmeTec
                         Byte v2 = 0x00;
                         buf.Add(0x12);
                         len_sec += 3;
-                        for (int quit = 1; quit < t_di_count; quit++)
+                        for (int quit = 1; quit <= t_di_count; quit++)
                         {
                             if (quit <= 8)
                             {

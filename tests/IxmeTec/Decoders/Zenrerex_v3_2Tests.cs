@@ -82,16 +82,17 @@ namespace Tests.IxmeTec.Decoders
         }
 
         /// <summary>
-        /// getMessage writes 0x04 frames (IMEI in the first); a second worker decodes them, and
-        /// its answer to the last frame is what checkMessageAnswer accepts.
+        /// getMessage writes 0x04 frames (IMEI in the first; a south/west position in the gadget
+        /// format, di16 in the inputs); a second worker decodes them, and its answer to the last
+        /// frame is what checkMessageAnswer accepts.
         /// </summary>
         [Fact]
         public void EncodedRecordsDecodeBackAndTheLastAnswerConfirmsThem()
         {
             var fix = new MTInfo { IMEI = "351234567890123", MTDate = new DateTime(2024, 5, 17, 10, 20, 30) };
             var keys = new[] { "lat", "lon", "speed", "angle", "alt", "sat", "vissat", "dist", "state", "act", "intpwr", "extpwr",
-                "gsm", "di1", "di2", "di3", "do1", "do2", "ai1", "therm1", "cnt1", "lls1", "rfid1" };
-            var vals = new[] { 55.75, 37.625, 60, 90, 150, 7, 9, 12.5, 3, 2, 4.15, 12.6, 100, 1, 0, 1, 1, 0, 12.34, 21, 300, 528, 123456 };
+                "gsm", "di1", "di2", "di3", "di16", "do1", "do2", "ai1", "therm1", "cnt1", "lls1", "rfid1" };
+            var vals = new[] { -33.865, -70.65, 60, 90, 150, 7, 9, 12.5, 3, 2, 4.15, 12.6, 100, 1, 0, 1, 1, 1, 0, 12.34, 21, 300, 528, 123456 };
             for (int i = 0; i < keys.Length; i++) fix.addSensor(keys[i], vals[i]);
             var nofix = new MTInfo { IMEI = fix.IMEI, MTDate = fix.MTDate.AddMinutes(1) };
             nofix.addSensor("sat", 2);
