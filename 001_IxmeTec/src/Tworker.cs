@@ -46,13 +46,13 @@ namespace IxmeTec
         public virtual byte[] getFirstMessage(string IMEI) { return null; }
         public virtual bool checkMessageAnswer(byte[] data, int len) { return false; }
 
-        protected void ToDB(MTInfo info) { OnToDB?.Invoke(info, proto_pref); }
-        protected void SendAnswer(byte[] paket) { OnAnswer?.Invoke(paket); }
-        protected void ToLog(string text) { OnLog?.Invoke(IMEI, text, ""); }
-        protected void ToLog(string text, Exception ex) { OnLog?.Invoke(IMEI, text, ex == null ? "" : ex.ToString()); }
-        protected void RecivedText(string text) { OnText?.Invoke(ObjectId, this, text); }
-        protected void RecivedKom() { OnKomFromTerminal?.Invoke(ObjectId, this); }
-        protected void KomSended(Tmsg command) { OnKomSended?.Invoke(ObjectId, command, this); }
+        protected void ToDB(MTInfo info) { if (OnToDB != null) OnToDB(info, proto_pref); }
+        protected void SendAnswer(byte[] paket) { if (OnAnswer != null) OnAnswer(paket); }
+        protected void ToLog(string text) { if (OnLog != null) OnLog(IMEI, text, ""); }
+        protected void ToLog(string text, Exception ex) { if (OnLog != null) OnLog(IMEI, text, ex == null ? "" : ex.ToString()); }
+        protected void RecivedText(string text) { if (OnText != null) OnText(ObjectId, this, text); }
+        protected void RecivedKom() { if (OnKomFromTerminal != null) OnKomFromTerminal(ObjectId, this); }
+        protected void KomSended(Tmsg command) { if (OnKomSended != null) OnKomSended(ObjectId, command, this); }
 
         // The photo being received: begun under the name the host makes of the device's name and
         // appended to in pieces; ending it hands it to the host to rename (by its EXIF date if asked).
@@ -66,7 +66,7 @@ namespace IxmeTec
             photoFile = name;
             photoDate = dt;
             photoOffset = 0;
-            OnNewPhoto?.Invoke(ObjectId, dt, photoFile, size);
+            if (OnNewPhoto != null) OnNewPhoto(ObjectId, dt, photoFile, size);
         }
 
         /// <summary>A piece with no photo begun (GalileoSky) begins one named by the time.</summary>
@@ -79,7 +79,7 @@ namespace IxmeTec
         {
             if (photoFile == null)
                 ToNewPhoto(DateTime.UtcNow, DateTime.UtcNow.ToString("yyyyMMdd_HHmmss") + ".jpg", 0);
-            OnAppendPhoto?.Invoke(ObjectId, photoFile, offset, data, start, len);
+            if (OnAppendPhoto != null) OnAppendPhoto(ObjectId, photoFile, offset, data, start, len);
             photoOffset = offset + len;
         }
 
@@ -87,7 +87,7 @@ namespace IxmeTec
         protected void ToEndPhoto(bool EXIFdatetime)
         {
             if (photoFile == null) return;
-            OnReNamePhoto?.Invoke(ObjectId, photoFile, photoFile, photoDate, EXIFdatetime);
+            if (OnReNamePhoto != null) OnReNamePhoto(ObjectId, photoFile, photoFile, photoDate, EXIFdatetime);
             photoFile = null;
         }
     }
