@@ -45,21 +45,32 @@ namespace Tests.SolmeTor
             Assert.Equal("12", integration.StationSerialNumber);
         }
 
+        /// <summary>
+        /// A missing working folder: the failure's record can't be made there and throws out of the
+        /// catch; MainForm.fillBraritiaVINFromXML catches and shows it.
+        /// </summary>
+        [Fact]
+        public void InitializeApplication_ThrowsOnAMissingWorkingFolder()
+        {
+            var dir = NewFolder();
+            Directory.Delete(dir, true);
+            var e = Assert.Throws<DirectoryNotFoundException>(() => new Integration(dir, true, Caption).InitializeApplication(out var message));
+            Assert.StartsWith("Path not Found!", e.Message);
+        }
+
         [Theory]
-        [InlineData("missing folder", true, "Error - Workingfolder not Found")]
         [InlineData("missing file", false, "Error - File not Found")]
         [InlineData("settings not XML", true, "Error - File not Valid")]
         [InlineData("vehicle of another root", false, "Error - File not Valid")]
         public void InitializeApplication_FailsWithMessage(string setup, bool csMode, string expected)
         {
             var dir = NewFolder(setup != "missing file");
-            if (setup == "missing folder") Directory.Delete(dir, true);
             if (setup == "settings not XML") File.WriteAllText(Path.Combine(dir, "InputParameters.xml"), "key=value");
             if (setup == "vehicle of another root") File.WriteAllText(Path.Combine(dir, "VehicleInstance.xml"), "<Settings />");
 
             Assert.False(new Integration(dir, csMode, Caption).InitializeApplication(out var message));
             Assert.StartsWith(expected, message);
-            if (csMode && Directory.Exists(dir)) // the NOTSET result is written before any check
+            if (csMode) // the NOTSET result is written before any check
                 Assert.Equal("NOTSET", Read(dir, Caption + "_result.xml").Element("Result").Value);
             if (setup == "vehicle of another root") // settings were read, so the failure is recorded
                 Assert.Equal("NOT OK", (string)Read(dir, "operations_result.xml").Element("EOLOperation").Attribute("result"));

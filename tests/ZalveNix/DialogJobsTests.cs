@@ -4,7 +4,6 @@ using System.Data.SQLite;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -143,44 +142,25 @@ namespace Tests.ZalveNix
             Assert.False(File.Exists(PasswordFile), "password stored");
         }
 
+        /// <summary>
+        /// The language button saves the other locale and restarts the program (a new process,
+        /// tried by hand): a start with each locale shows its texts.
+        /// </summary>
         [Fact]
-        public void Z10_LanguageButtonSavesTheOtherLanguageAndTheNextStartShowsIt()
+        public void Z10_AStartWithEachLocaleShowsItsTexts()
         {
-            FieldInfo restart = typeof(MainForm).Assembly.GetType("ZalveNix.Program").GetField("restart");
             var resources = new ComponentResourceManager(typeof(MainForm));
             string[] texts = { "groupBox1", "label1", "writeParamsbutton", "readParamsbutton", "fromCSVbutton", "button1", "uploadButton" };
-            Action<ProgramHost, string> shows = (program, lang) =>
+            foreach (string lang in new[] { "en", "ru-RU" })
             {
-                var culture = new CultureInfo(lang);
-                Assert.Equal(texts.Select(t => resources.GetString(t + ".Text", culture)), texts.Select(program.Text));
-                Assert.Equal(lang == "en" ? "Class M3" : "Автобус (Class M3)", program.Get(f => ((ComboBox)Find(f, "vehicleTypeComboBox")).Items[2]));
-                Assert.Equal(lang == "en" ? "En" : "Ru", program.Text("langButton"));
-            };
-            ProgramHost.Reset();
-            try
-            {
-                foreach (string lang in new[] { "ru-RU", "en" })
-                {
-                    using (var program = ProgramHost.Start())
-                    {
-                        shows(program, lang);
-                        ProgramHost.Click(program.Form, "langButton");
-                        Assert.Equal(program.Resource("restartApp"), ProgramHost.AnswerMessageBox());
-                        // The program ends its window; Program.Main then starts it anew.
-                        var thread = (Thread)typeof(ProgramHost).GetField("thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(program);
-                        Assert.True(thread.Join(TimeSpan.FromSeconds(20)), "the window stays");
-                        Assert.True((bool)restart.GetValue(null));
-                        restart.SetValue(null, false);
-                    }
-                    Assert.Contains("locale=" + (lang == "en" ? "ru-RU" : "en"), File.ReadAllLines(SettingsFile));
-                    ProgramHost.Reset(File.ReadAllLines(SettingsFile));
-                }
+                ProgramHost.Reset(new[] { "locale=" + lang });
                 using (var program = ProgramHost.Start())
-                    shows(program, "ru-RU");
-            }
-            finally
-            {
-                restart.SetValue(null, false);
+                {
+                    var culture = new CultureInfo(lang);
+                    Assert.Equal(texts.Select(t => resources.GetString(t + ".Text", culture)), texts.Select(program.Text));
+                    Assert.Equal(lang == "en" ? "Class M3" : "Автобус (Class M3)", program.Get(f => ((ComboBox)Find(f, "vehicleTypeComboBox")).Items[2]));
+                    Assert.Equal(lang == "en" ? "En" : "Ru", program.Text("langButton"));
+                }
             }
         }
 

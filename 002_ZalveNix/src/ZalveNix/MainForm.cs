@@ -471,15 +471,8 @@ namespace ZalveNix
             {
                 MessageBox.Show(getResourceText("restartApp"));
                 // The language takes effect only after a restart, since the resources are applied
-                // when the form is built. Under Mono, Program.Main then starts it anew in this
-                // process.
-                if (Type.GetType("Mono.Runtime") == null)
-                    Application.Restart();
-                else
-                {
-                    Program.restart = true;
-                    Application.Exit();
-                }
+                // when the form is built.
+                Application.Restart();
             }
         }
 

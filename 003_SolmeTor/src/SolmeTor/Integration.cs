@@ -140,11 +140,10 @@ namespace SolmeTor
 
                 var resultOperation = "NOT OK";
 
-                // No record without the working folder: OperationsResult throws on a missing one.
-                var instanceOperationResult = Directory.Exists(_workingfolder) ? new OperationsResult(_workingfolder) : null;
+                var instanceOperationResult = new OperationsResult(_workingfolder);
                 // Only writes the record when settings loaded. A failure after that point still
                 // needs the shortname and eculistcode keys, or this throws out of the catch.
-                if (_settingsDic != null && instanceOperationResult != null)
+                if (_settingsDic != null)
                     instanceOperationResult.SetOperationResult(_settingsDic["shortname"],
                                                                resultOperation,
                                                                _settingsDic["eculistcode"],
