@@ -148,8 +148,8 @@ namespace Tests.ZalveNix
             Form box = WaitForMonoForm("MessageBoxForm", seconds);
             if (box == null) return null;
             string text = (string)Field(box, "msgbox_text");
-            box.Invoke((Action)(() => box.DialogResult = DialogResult.OK));
-            while (box.Visible) Thread.Sleep(50);
+            box.BeginInvoke((Action)(() => box.DialogResult = DialogResult.OK));
+            Assert.True(Until(() => !box.Visible), "the box stays open");
             return text;
         }
 

@@ -116,10 +116,14 @@ namespace Tests.ZalveNix
             }
         }
 
+        /// <summary>
+        /// With the state poll on and a log that scrolls, the duplicate box stays open past a poll
+        /// (its answer waits, the command timeout writes to the log): the box still answers.
+        /// </summary>
         [Fact]
         public void Z5_WriteChainSavesTheRecordAndASecondTerminalWithTheSameVinReplacesIt()
         {
-            ProgramHost.Reset(terminal: Terminal(Imei));
+            ProgramHost.Reset(new[] { "show_selftests=True" }, Terminal(Imei));
             using (var program = ProgramHost.Start())
             {
                 Fill(program, Imei);
@@ -137,7 +141,10 @@ namespace Tests.ZalveNix
                 ProgramHost.SetTerminal(Terminal("861234567890999"));
                 Fill(program, "861234567890999");
                 Click(program, "writeParamsbutton");
-                Assert.Equal(program.Resource("duplicateRecordQuestion") + "\r\n VIN=" + Vin + ", IMEI=" + Imei, ProgramHost.AnswerMessageBox());
+                string question = program.Resource("duplicateRecordQuestion") + "\r\n VIN=" + Vin + ", IMEI=" + Imei;
+                Assert.True(Until(() => Application.OpenForms.Cast<Form>().Any(x => x.GetType().Name == "MessageBoxForm")), "no box");
+                Thread.Sleep(8000);
+                Assert.Equal(question, ProgramHost.AnswerMessageBox());
                 Assert.True(program.WaitFor(f => Records().Count == 1 && Records()[0][0] == "861234567890999"), "not replaced");
             }
         }

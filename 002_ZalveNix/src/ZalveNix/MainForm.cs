@@ -933,6 +933,13 @@ namespace ZalveNix
         /// <param name="str"></param>
         private void UserDataReadParamResult(int id, string str)
         {
+            // The answers come on the USB reader's thread; they are handled on the form's, so that
+            // a dialog they open runs the form's own message loop.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new EGFirmwareLoader.UserDataReadParamResultDelegate(UserDataReadParamResult), new object[] { id, str });
+                return;
+            }
             try
             {
                 switch (id)
@@ -1228,6 +1235,12 @@ namespace ZalveNix
         /// <param name="result"></param>
         private void zenrerexWriteParamResult(int id, int result)
         {
+            // Handled on the form's thread, as UserDataReadParamResult.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new EGFirmwareLoader.ZenrerexWriteParamResult(zenrerexWriteParamResult), new object[] { id, result });
+                return;
+            }
             // The write sequence is AUTH_E check, then VIN, then vehicle type, then propulsion
             // type. Each success branch sends the next write and re-arms the timeout, and each
             // failure returns, which ends the chain.
