@@ -143,7 +143,7 @@ namespace Tests.ZalveNix
                 Click(program, "writeParamsbutton");
                 string question = program.Resource("duplicateRecordQuestion") + "\r\n VIN=" + Vin + ", IMEI=" + Imei;
                 Assert.True(Until(() => Application.OpenForms.Cast<Form>().Any(x => x.GetType().Name == "MessageBoxForm")), "no box");
-                Thread.Sleep(8000);
+                Thread.Sleep(15000);   // a poll, then the command timeout's resends
                 Assert.Equal(question, ProgramHost.AnswerMessageBox());
                 Assert.True(program.WaitFor(f => Records().Count == 1 && Records()[0][0] == "861234567890999"), "not replaced");
             }
