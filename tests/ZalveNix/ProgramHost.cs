@@ -134,7 +134,7 @@ namespace Tests.ZalveNix
         public static T WaitForDialog<T>(Form not = null, int seconds = 20) where T : Form =>
             (T)WaitForForm(x => x is T && x != not, seconds);
 
-        static Form WaitForMonoForm(string typeName, int seconds) => WaitForForm(x => x.GetType().Name == typeName, seconds);
+        public static Form WaitForMonoForm(string typeName, int seconds = 20) => WaitForForm(x => x.GetType().Name == typeName, seconds);
 
         static object Field(object o, string name, Type type = null) =>
             (type ?? o.GetType()).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);

@@ -142,7 +142,7 @@ namespace Tests.ZalveNix
                 Fill(program, "861234567890999");
                 Click(program, "writeParamsbutton");
                 string question = program.Resource("duplicateRecordQuestion") + "\r\n VIN=" + Vin + ", IMEI=" + Imei;
-                Assert.True(Until(() => Application.OpenForms.Cast<Form>().Any(x => x.GetType().Name == "MessageBoxForm")), "no box");
+                Assert.True(WaitForMonoForm("MessageBoxForm") != null, "no box");
                 Thread.Sleep(15000);   // a poll, then the command timeout's resends
                 Assert.Equal(question, ProgramHost.AnswerMessageBox());
                 Assert.True(program.WaitFor(f => Records().Count == 1 && Records()[0][0] == "861234567890999"), "not replaced");
