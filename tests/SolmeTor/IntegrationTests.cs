@@ -164,14 +164,33 @@ namespace Tests.SolmeTor
                 Assert.Equal("", (string)Assert.Single(Read(dir, "operations_result.xml").Elements("EOLOperation")).Attribute("trkfile"));
         }
 
+        /// <summary>The record file can't be written (a folder stands under its CS-mode name): an error, not success.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ExitApplication_RecordNotWritten_WritesError(bool dictionaries)
+        {
+            var dir = NewFolder();
+            Directory.CreateDirectory(Path.Combine(dir, "OPXML_ZENREREX.dat"));
+            var integration = new Integration(dir, true, Caption);
+            Assert.True(integration.InitializeApplication(out var message), message);
+
+            Assert.False(dictionaries
+                ? integration.ExitApplication(true, OkCode, false, new Dictionary<string, string>(), new Dictionary<string, string>(), out message)
+                : integration.ExitApplication(true, OkCode, false, "861234567890123", "M3", "MAN", "Lion's Intercity", "White", "ICE", out message));
+            Assert.Equal("Error - File not Written OPXML_ZENREREX.dat", message);
+            Assert.Equal("ERROR", Read(dir, Caption + "_result.xml").Element("Result").Value);
+        }
+
         [Fact]
         public void OperationsResult_AppendsToTheFileAlreadyThere()
         {
             var dir = NewFolder(false);
             Assert.True(new OperationsResult(dir).SetOperationResult("ZENREREX", "NOT OK", "ERA", "", "ZENREREX"));
             Assert.True(new OperationsResult(dir).SetOperationResult("ZENREREX", "OK", "ERA", "OPXML_1.dat", "ZENREREX"));
+            Assert.True(new OperationsResult(dir).SetOperationResult("ERA", "OK", "ERA", "OPXML_2.dat")); // no short name: the name is kept
             var operations = new OperationsResult(dir).GetOperationsResult().Cast<EOLOperation>();
-            Assert.Equal(new[] { "NOT OK|", "OK|OPXML_1.dat" }, operations.Select(o => o.result + "|" + o.trkfile));
+            Assert.Equal(new[] { "ZENREREX|NOT OK|", "ZENREREX|OK|OPXML_1.dat", "ERA|OK|OPXML_2.dat" }, operations.Select(o => o.name + "|" + o.result + "|" + o.trkfile));
         }
 
         [Fact]
@@ -202,6 +221,16 @@ namespace Tests.SolmeTor
             read = null;
             Assert.True(CSerialize.DeserializeFromFile(xml, SerializeType.XML, ref read));
             Assert.Equal(NotWrittenCode, read.Info.ErrorInfo.ErrorCode);
+
+            var blank = Path.Combine(dir, "blank.xml");
+            read = null;
+            Assert.True(CSerialize.SerializeToFile(blank, SerializeType.XML_WITH_BLANK, written));
+            Assert.True(CSerialize.DeserializeFromFile(blank, SerializeType.XML_WITH_BLANK, ref read));
+            Assert.Equal(NotWrittenCode, read.Info.ErrorInfo.ErrorCode);
+
+            // Well-formed XML of another root does not map to AppResults.
+            File.WriteAllText(xml, "<Settings />");
+            Assert.False(CSerialize.DeserializeFromFile(xml, SerializeType.XML, ref read));
         }
     }
 }

@@ -85,7 +85,7 @@ namespace Operations_Result
                     throw new NullReferenceException("OperationResult is NULL! ");
 
                 EOLOperation eolOp = new EOLOperation();
-                eolOp.name = shortname;
+                eolOp.name = shortname ?? name;
                 eolOp.description = description;
                 eolOp.result = resultOp;
                 eolOp.ecu = ecu;

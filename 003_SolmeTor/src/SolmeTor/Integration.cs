@@ -304,9 +304,9 @@ namespace SolmeTor
                 objAssembly.Operations.Add(objectOperation);
                 objAssembly.Revision = _vehicleInstance.Revision;
                 objAssemblies.AssemblyCollection.Add(objAssembly);
-                // The return value is ignored, so a failed write still reaches the result file and
-                // returns true.
-                CSerialize.SerializeToFile(Path.Combine(_workingfolder, outputFileName), SerializeType.XML, objAssemblies);
+                // A failed write goes to the catch, which reports the error without a record file.
+                if (!CSerialize.SerializeToFile(Path.Combine(_workingfolder, outputFileName), SerializeType.XML, objAssemblies))
+                    throw new Exception("Error - File not Written " + outputFileName);
 
                 //  Written OperationResult File
                 var resultOperation = "NOT OK";
@@ -444,8 +444,9 @@ namespace SolmeTor
                 objAssembly.Operations.Add(objectOperation);
                 objAssembly.Revision = _vehicleInstance.Revision;
                 objAssemblies.AssemblyCollection.Add(objAssembly);
-                // The write result is ignored here as well.
-                CSerialize.SerializeToFile(Path.Combine(_workingfolder, outputFileName), SerializeType.XML, objAssemblies);
+                // A failed write goes to the catch here as well.
+                if (!CSerialize.SerializeToFile(Path.Combine(_workingfolder, outputFileName), SerializeType.XML, objAssemblies))
+                    throw new Exception("Error - File not Written " + outputFileName);
 
                 //  Written OperationResult File
                 var resultOperation = "NOT OK";

@@ -93,6 +93,7 @@ namespace IXRAREX.Type
                     }
                     break;
                 case SerializeType.XML:
+                case SerializeType.XML_WITH_BLANK:
                     try
                     {
                         xmlSer = new XmlSerializer(typeof(T));
@@ -193,9 +194,9 @@ namespace IXRAREX.Type
                         // fetched.
                         doc.XmlResolver = null;
                         doc.Load(pathFile);
-                        // Its false result is not checked, so a document that does not map to T
-                        // still returns true with obj unchanged.
-                        DeserializeFromXMLDocument(doc, ref obj);
+                        // A document that does not map to T returns false with obj unchanged.
+                        if (!DeserializeFromXMLDocument(doc, ref obj))
+                            return false;
                     }
                     catch (Exception e)
                     {
