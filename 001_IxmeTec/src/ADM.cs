@@ -79,7 +79,7 @@ namespace IxmeTec
                          {
                              if (data[i + j] < 48 || data[i + j] > 57)
                              {
-                                 i += 66;
+                                 break;
                              }
                              else IMEI += Convert.ToChar(data[i + j]).ToString();
                          }

@@ -58,9 +58,8 @@ namespace IxmeTec
                     int j = 4;
                     while (j <= 18)
                     {
-                        // A non-digit advances i by an extra 66 on top of the step below, and the
-                        // remaining digits are still appended.
-                        if ((data[i + j] < 48) || (data[i + j] > 57)) { i += 66; }
+                        // The serial ends at the first non-digit.
+                        if ((data[i + j] < 48) || (data[i + j] > 57)) { break; }
                         else IMEI += Convert.ToChar(data[i + j]).ToString();
                         j++;
                     }

@@ -52,5 +52,24 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal("sent OUT1 ON", host.Events.Last());
             Assert.True(host.W.CanSendCommand());
         }
+
+        /// <summary>
+        /// An identity frame whose serial is shorter than its field and padded with zeros: the
+        /// serial ends at the padding and the record after the frame is still read.
+        /// </summary>
+        [Fact]
+        public void SerialEndsAtItsPaddingAndTheNextFrameIsRead()
+        {
+            byte[] ident = Bytes((ushort)0, (byte)0x42, (byte)3, "12345678", Zeros(7), Zeros(47));
+            byte[] asc5 = Bytes((ushort)0, (byte)0x42, (byte)1, Zeros(28),
+                9 * 3600 + 30 * 60 + 5, 150324, 55.75f, 37.625f, 0f, 0f, 0f, 0f, (byte)0, (byte)0);
+
+            var host = new DecoderHost("ASC");
+            host.Feed(Bytes(ident, asc5));
+
+            MTInfo a = Assert.Single(host.Records);
+            Assert.Equal("12345678", a.IMEI);
+            Assert.Equal(55.75, V(a, "lat"));
+        }
     }
 }
