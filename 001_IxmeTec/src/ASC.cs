@@ -289,7 +289,7 @@ namespace IxmeTec
                     paket.addSensor("sat", 0);
                 }
                 //hdop
-                paket.addSensor("hdop", (int)data[24] / 10);//учитываемая достоверность
+                paket.addSensor("hdop", (int)data[24] / 10d);//учитываемая достоверность
                 //bat
                 lc = data[32] + data[33] * 256d;
                 paket.addSensor("intpwr", lc / 1000);
