@@ -460,7 +460,7 @@ namespace IxmeTec
             // Longitude comes as dddmm.mmmm followed by a hemisphere letter at index 10: degrees
             // plus minutes/60. For example 03730.6000E gives 37 + 30.6/60 = 37.51. The separator
             // comes from the current culture because this parse uses no format provider.
-            lon = int.Parse(splPaket[16].Substring(0, 3)) + double.Parse(splPaket[16].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + splPaket[16].Substring(6, 4)) / 60;
+            lon = int.Parse(splPaket[16].Substring(0, 3)) + double.Parse(splPaket[16].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + splPaket[16].Substring(6, 4)) / 60;
             if (splPaket[16][10] == 'W') lon *= -1;
           }
           else
@@ -473,7 +473,7 @@ namespace IxmeTec
           {
             // Latitude comes as ddmm.mmmm with the hemisphere letter at index 9; for example
             // 5545.1200N gives 55 + 45.12/60 = 55.752.
-            lat = int.Parse(splPaket[15].Substring(0, 2)) + double.Parse(splPaket[15].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + splPaket[15].Substring(5, 4)) / 60;
+            lat = int.Parse(splPaket[15].Substring(0, 2)) + double.Parse(splPaket[15].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + splPaket[15].Substring(5, 4)) / 60;
             if (splPaket[15][9] == 'S') lat *= -1;
           }
           else
@@ -564,7 +564,7 @@ namespace IxmeTec
           double lon = 0;
           if (splPaket[18].Length >= 11)
           {
-            lon = int.Parse(splPaket[18].Substring(0, 3)) + double.Parse(splPaket[18].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + splPaket[18].Substring(6, 4)) / 60;
+            lon = int.Parse(splPaket[18].Substring(0, 3)) + double.Parse(splPaket[18].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + splPaket[18].Substring(6, 4)) / 60;
             if (splPaket[18][10] == 'W') lon *= -1;
           }
           else
@@ -575,7 +575,7 @@ namespace IxmeTec
           double lat = 0;
           if (splPaket[17].Length >= 10)
           {
-            lat = int.Parse(splPaket[17].Substring(0, 2)) + double.Parse(splPaket[17].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + splPaket[17].Substring(5, 4)) / 60;
+            lat = int.Parse(splPaket[17].Substring(0, 2)) + double.Parse(splPaket[17].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + splPaket[17].Substring(5, 4)) / 60;
             if (splPaket[17][9] == 'S') lat *= -1;
           }
           else
@@ -690,7 +690,7 @@ namespace IxmeTec
           double lon = 0;
           if (splPaket[20].Length >= 11)
           {
-            lon = int.Parse(splPaket[20].Substring(0, 3)) + double.Parse(splPaket[20].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + splPaket[20].Substring(6, 4)) / 60;
+            lon = int.Parse(splPaket[20].Substring(0, 3)) + double.Parse(splPaket[20].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + splPaket[20].Substring(6, 4)) / 60;
             if (splPaket[20][10] == 'W') lon *= -1;
           }
           else
@@ -701,7 +701,7 @@ namespace IxmeTec
           double lat = 0;
           if (splPaket[19].Length >= 10)
           {
-            lat = int.Parse(splPaket[19].Substring(0, 2)) + double.Parse(splPaket[19].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + splPaket[19].Substring(5, 4)) / 60;
+            lat = int.Parse(splPaket[19].Substring(0, 2)) + double.Parse(splPaket[19].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + splPaket[19].Substring(5, 4)) / 60;
             if (splPaket[19][9] == 'S') lat *= -1;
           }
           else
@@ -813,7 +813,7 @@ namespace IxmeTec
           double lon = 0;
           if (splPaket[21].Length >= 11)
           {
-            lon = int.Parse(splPaket[21].Substring(0, 3)) + double.Parse(splPaket[21].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + splPaket[21].Substring(6, 4)) / 60;
+            lon = int.Parse(splPaket[21].Substring(0, 3)) + double.Parse(splPaket[21].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + splPaket[21].Substring(6, 4)) / 60;
             if (splPaket[21][10] == 'W') lon *= -1;
           }
           else
@@ -824,7 +824,7 @@ namespace IxmeTec
           double lat = 0;
           if (splPaket[20].Length >= 10)
           {
-            lat = int.Parse(splPaket[20].Substring(0, 2)) + double.Parse(splPaket[20].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + splPaket[20].Substring(5, 4)) / 60;
+            lat = int.Parse(splPaket[20].Substring(0, 2)) + double.Parse(splPaket[20].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + splPaket[20].Substring(5, 4)) / 60;
             if (splPaket[20][9] == 'S') lat *= -1;
           }
           else
@@ -949,7 +949,7 @@ namespace IxmeTec
             double lon = 0;
             if (splPaket[6].Length >= 11)
             {
-                lon = int.Parse(splPaket[6].Substring(0, 3)) + double.Parse(splPaket[6].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + splPaket[6].Substring(6, 4)) / 60;
+                lon = int.Parse(splPaket[6].Substring(0, 3)) + double.Parse(splPaket[6].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + splPaket[6].Substring(6, 4)) / 60;
                 if (splPaket[6][10] == 'W') lon *= -1;
             }
             else
@@ -960,7 +960,7 @@ namespace IxmeTec
             double lat = 0;
             if (splPaket[5].Length >= 10)
             {
-                lat = int.Parse(splPaket[5].Substring(0, 2)) + double.Parse(splPaket[5].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + splPaket[5].Substring(5, 4)) / 60;
+                lat = int.Parse(splPaket[5].Substring(0, 2)) + double.Parse(splPaket[5].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + splPaket[5].Substring(5, 4)) / 60;
                 if (splPaket[5][9] == 'S') lat *= -1;
             }
             else

@@ -159,14 +159,14 @@ namespace IxmeTec
                 if (loc[6] == "W")
                     znak = -1;
                 if (loc[5].Length > 2)
-                    rez.addSensor("lon", znak * (Int32.Parse(loc[5].Substring(0, 3)) + double.Parse(loc[5].Substring(3, 2) + CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + loc[5].Substring(6, 4)) / 60.0f));
+                    rez.addSensor("lon", znak * (Int32.Parse(loc[5].Substring(0, 3)) + double.Parse(loc[5].Substring(3, 2) + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + loc[5].Substring(6, 4)) / 60.0f));
                 else
                     rez.addSensor("lon", 0);
                 znak = 1;
                 if (loc[4] == "S")                
                     znak = -1;                
                 if (loc[3].Length > 2)
-                    rez.addSensor("lat", znak * (Int32.Parse(loc[3].Substring(0, 2)) + double.Parse(loc[3].Substring(2, 2) + CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + loc[3].Substring(5, 4)) / 60.0f));
+                    rez.addSensor("lat", znak * (Int32.Parse(loc[3].Substring(0, 2)) + double.Parse(loc[3].Substring(2, 2) + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + loc[3].Substring(5, 4)) / 60.0f));
                 else
                     rez.addSensor("lat", 0);
                 // Knots are converted to km/h: 10 kn × 1.852 = 18.52.
