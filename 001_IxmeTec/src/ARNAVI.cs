@@ -39,9 +39,7 @@ namespace IxmeTec
       while (i < len)
       {
         timeoutcounter++;
-        // The guard allows i + 3 == len, so data[i + 3] can be read one past len when a frame
-        // header sits at the very end of the received bytes.
-        if ((len >= (i + 3)) && (data[i] == '$') && (data[i + 1] == 'A') && (data[i + 2] == 'V') && (data[i + 3] == ','))
+        if ((len > (i + 3)) && (data[i] == '$') && (data[i + 1] == 'A') && (data[i + 2] == 'V') && (data[i + 3] == ','))
         {
           int c = i  ;
           byte check = 0;
@@ -49,10 +47,9 @@ namespace IxmeTec
 
           System.Text.StringBuilder sb = new StringBuilder();
 
-          // The scan bound subtracts the frame start from len, so a frame found late in the buffer
-          // gets a shorter window; the loop stops at '*' or at that bound, and data[c + 1] and
-          // data[c + 2] are then read as the two hex checksum digits.
-          while (c < (len - i - 2))
+          // The loop stops at '*' or two bytes before len, and data[c + 1] and data[c + 2] are
+          // then read as the two hex checksum digits.
+          while (c < (len - 2))
           {
              sb.Append(Convert.ToChar( data[c]));
             if (data[c] == '*') break;
@@ -93,11 +90,9 @@ namespace IxmeTec
               return false;
           }
         }
-        else
-          i ++;
+        i ++;
 
-        // Safety stop: each pass either advances i or tries a frame at i, so after len passes the
-        // scan is abandoned even if a failed checksum at a '$AV,' header leaves i unchanged.
+        // Safety stop: after len passes the scan is abandoned.
         if (timeoutcounter > len)
         {
           i = len;
@@ -147,13 +142,12 @@ namespace IxmeTec
                 if (Buff.getByte(c) == '*') break;
                 // A second '$' before '*' means the current frame was cut short; the buffer is
                 // moved to that '$' and processing restarts recursively with no new data, and
-                // whatever remains afterwards is dropped.
+                // a frame still incomplete afterwards stays buffered for the next chunk.
                 if (Buff.getByte(c) == '$')
                 {
                   Buff.NextByteStartSection(c);
-                  ProcessData(null, 0);
+                  ProcessData(new byte[0], 0);
                   
-                  if (Buff.BuffHaveData()) Buff.clear();
                   return 0;
                 }
                 else

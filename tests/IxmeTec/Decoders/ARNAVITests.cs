@@ -47,5 +47,23 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(2, host.Records.Count);
             Assert.Single(host.Answers);
         }
+
+        /// <summary>
+        /// A read that begins with the tail of a frame cut off before it still names the device by
+        /// the whole frame after it; a frame cut off by a new frame is dropped and the new frame is
+        /// recorded and answered.
+        /// </summary>
+        [Fact]
+        public void WholeFrameAfterACutFrameIsIdentifiedAndRecorded()
+        {
+            byte[] v2 = Frame("AV,V2,32768,12487,1250,410,-1,0,1,10,,,,7,093005,5545.1200N,03730.6000E,10,45,150324,SF");
+
+            var host = new DecoderHost("ARNAVI");
+            Assert.Equal("ARNAVI 32768", host.Identify(Bytes(v2.Skip(10).ToArray(), v2)));
+            host.Feed(Bytes(v2.Take(40).ToArray(), v2));
+
+            Assert.Equal(55.752, Math.Round(V(Assert.Single(host.Records), "lat"), 6));
+            Assert.Equal("RCPTOK\r\n", Encoding.ASCII.GetString(Assert.Single(host.Answers)));
+        }
     }
 }
