@@ -142,12 +142,13 @@ namespace IxmeTec
                 if (Buff.getByte(c) == '*') break;
                 // A second '$' before '*' means the current frame was cut short; the buffer is
                 // moved to that '$' and processing restarts recursively with no new data, and
-                // a frame still incomplete afterwards stays buffered for the next chunk.
+                // whatever remains afterwards is dropped.
                 if (Buff.getByte(c) == '$')
                 {
                   Buff.NextByteStartSection(c);
                   ProcessData(new byte[0], 0);
                   
+                  if (Buff.BuffHaveData()) Buff.clear();
                   return 0;
                 }
                 else
