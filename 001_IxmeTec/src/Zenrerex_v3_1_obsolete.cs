@@ -797,9 +797,9 @@ namespace IxmeTec
 
 												string vl1=ConvertBCDtoStr(data[di+i++]); 
 												// The minutes string is built with the current
-												// culture's currency separator so that double.Parse,
+												// culture's number separator so that double.Parse,
 												// which uses the current culture, accepts it.
-												vl1+=CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+												vl1+=CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
 												vl1+=ConvertBCDtoStr(data[di+i++]); 
 												vl1+=ConvertBCDtoStr(data[di+i++]); // Mins
 
@@ -819,7 +819,7 @@ namespace IxmeTec
 												double val2=double.Parse(vl2);
 	
 												string vl3=ConvertBCDtoStr(data[di+i++]); 
-												vl3+=CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+												vl3+=CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
 												vl3+=ConvertBCDtoStr(data[di+i++]); 
 												vl3+=ConvertBCDtoStr(data[di+i++]);	// Mins
 
@@ -845,16 +845,16 @@ namespace IxmeTec
 									if(ConstID==0x02)
 									{
 										// Float coordinates are in DDMM.mmm form. For example,
-										// 5027.5 gives 50 + 27.5/60. Taking the absolute value of
-										// the minutes keeps the sign on the degrees only.
+										// 5027.5 gives 50 + 27.5/60. The minutes keep the sign
+										// of the value, so -5027.5 gives -50 - 27.5/60.
 										float fCoord=BitConverter.ToSingle(new byte[] { data[di + i++], data[di + i++], data[di + i++], data[di + i++] },0);
 										int Degs=(int)(fCoord/100);
-										fCoord=Math.Abs(fCoord-Degs*100);
+										fCoord=fCoord-Degs*100;
 										rez.addSensor("lat",(double)(Degs+fCoord/60));
 
 										fCoord=BitConverter.ToSingle(new byte[] { data[di + i++], data[di + i++], data[di + i++], data[di + i++] },0);
 										Degs=(int)(fCoord/100);
-										fCoord=Math.Abs(fCoord-Degs*100);
+										fCoord=fCoord-Degs*100;
 										rez.addSensor("lon",(double)(Degs+fCoord/60));
 
 										// Integer division happens before the cast, so speed is

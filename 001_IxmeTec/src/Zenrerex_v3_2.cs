@@ -699,7 +699,7 @@ namespace IxmeTec
                                             double lat = 0;
                                             lat = double.Parse(ConvertBCDtoStr(data[l5f + i++]));
                                             String dd = ConvertBCDtoStr(data[l5f + i++]);
-                                            dd += CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                                            dd += CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                                             dd += ConvertBCDtoStr(data[l5f + i++]);
                                             dd += ConvertBCDtoStr(data[l5f + i++]);
                                             lat += (double)(double.Parse(dd) / 60.0);
@@ -712,7 +712,7 @@ namespace IxmeTec
                                             dd += ConvertBCDtoStr(data[l5f + i++]);
                                             double lon = double.Parse(dd);
                                             dd = ConvertBCDtoStr(data[l5f + i++]);
-                                            dd += CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                                            dd += CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                                             dd += ConvertBCDtoStr(data[l5f + i++]);
                                             dd += ConvertBCDtoStr(data[l5f + i++]);
                                             lon += (double)(double.Parse(dd) / 60.0);

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using System.Text;
+using System.Threading;
 using IxmeTec;
 using Xunit;
 using static Tests.IxmeTec.Decoders.DecoderHost;
@@ -60,6 +62,32 @@ namespace Tests.IxmeTec.Decoders
 
             Assert.Single(h.Records);
             Assert.Equal(new[] { "23 11", "21 21", "21 21" }, h.Answers.Select(Hex));
+        }
+
+        /// <summary>
+        /// A south/west position in the float (gadget) format, DDMM.mmmm, keeps the minutes on the
+        /// degrees' side; the BCD position reads under a culture whose currency separator is not
+        /// its number separator (mr-IN under Mono: "`" and ".").
+        /// </summary>
+        [Fact]
+        public void FloatPositionSouthWestAndBcdPositionUnderAnotherCurrencySeparator()
+        {
+            var h = new DecoderHost(new Zenrerex_v3_1_obsolete());
+            h.Feed(WithCrc(H("DA 04 0B 00 23 5A 1F 07 16 170524 102030 2F 0F 42",
+                Bytes(-3351.9f, -7039f, (ushort)600, (ushort)90, (short)150), "0000 13")));
+            var old = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("mr-IN");
+                h.Feed(H(F02));
+            }
+            finally { Thread.CurrentThread.CurrentCulture = old; }
+
+            Assert.Equal(2, h.Records.Count);
+            Assert.Equal(-33.865, V(h.Records[0], "lat"), 4);
+            Assert.Equal(-70.65, V(h.Records[0], "lon"), 4);
+            Assert.Equal(55 + 45.1234 / 60, V(h.Records[1], "lat"), 9);
+            Assert.Equal(37 + 36.5678 / 60, V(h.Records[1], "lon"), 9);
         }
     }
 }

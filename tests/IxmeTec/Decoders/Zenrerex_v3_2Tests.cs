@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Text;
+using System.Threading;
 using IxmeTec;
 using Xunit;
 using static Tests.IxmeTec.Decoders.DecoderHost;
@@ -117,6 +119,28 @@ namespace Tests.IxmeTec.Decoders
             // the change of "bb" answers the first frame too; only the answer to the last confirms
             Assert.Equal(new[] { "23 00", "23 01" }, h.Answers.Select(Hex));
             Assert.Equal(new[] { false, true }, h.Answers.Select(x => enc.checkMessageAnswer(x, x.Length)));
+        }
+
+        /// <summary>
+        /// The BCD position reads under a culture whose currency separator is not its number
+        /// separator (mr-IN under Mono: "`" and ".").
+        /// </summary>
+        [Fact]
+        public void BcdPositionUnderAnotherCurrencySeparator()
+        {
+            var h = new DecoderHost("ZENREREX-111");
+            h.Identify(H(F02));
+            var old = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("mr-IN");
+                h.Feed(H(F02));
+            }
+            finally { Thread.CurrentThread.CurrentCulture = old; }
+
+            MTInfo a = Assert.Single(h.Records);
+            Assert.Equal(55 + 45.1234 / 60, V(a, "lat"), 9);
+            Assert.Equal(37 + 36.5678 / 60, V(a, "lon"), 9);
         }
     }
 }
