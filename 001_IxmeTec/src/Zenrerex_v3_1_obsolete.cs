@@ -145,15 +145,12 @@ namespace IxmeTec
 
                         try
 							{
-							byte[] NewDat=new byte[PacketLen-3];
+							byte[] NewDat=new byte[PacketLen];
 
-							for(int j=0;j<PacketLen-3;j++) NewDat[j]=Dat[i+j];
-				
-							// Writes the length minus three into the copy's header, so the
-							// parser's body limit of len - 3 matches this trimmed array. For
-							// example, PacketLen 40 gives a 37-byte copy with header length 37.
-							NewDat[3] = (byte)(((PacketLen - 3) >> 8));
-							NewDat[4] = (byte)(PacketLen - 3);
+							// The whole packet: the parser's body limit of len - 3 leaves out the
+							// AA 55 trailer and the packet number, as it leaves out the checksum
+							// and the packet number of 04 packets.
+							for(int j=0;j<PacketLen;j++) NewDat[j]=Dat[i+j];
 
 							MTInfo mti1 = Razbor_Zenrerex_v3_1(NewDat);
 							ToDB(mti1);
@@ -182,7 +179,7 @@ namespace IxmeTec
 					// Tested independently of the 02 branch above, so exactly one of the two runs
 					// for each packet. Both share the i += PacketLen at the end, unless i has been
 					// set to Len.
-					if(Dat[i+1]==4) // формат flex 2.0
+					if(i < Len && Dat[i+1]==4) // формат flex 2.0
 					{
                         PrevDat = null;
 
@@ -857,9 +854,8 @@ namespace IxmeTec
 										fCoord=fCoord-Degs*100;
 										rez.addSensor("lon",(double)(Degs+fCoord/60));
 
-										// Integer division happens before the cast, so speed is
-										// truncated to whole units. For example, 123 gives 12.
-										rez.addSensor("speed",(double)(BitConverter.ToUInt16(new byte[] { data[di + i++], data[di + i++] },0)/10));
+										// Speed in tenths. For example, 123 gives 12.3.
+										rez.addSensor("speed",(double)(BitConverter.ToUInt16(new byte[] { data[di + i++], data[di + i++] },0)/10.0));
 										rez.addSensor("angle",(double)BitConverter.ToUInt16(new byte[] { data[di + i++], data[di + i++] },0));
 										rez.addSensor("alt",(double)BitConverter.ToInt16(new byte[] { data[di + i++], data[di + i++] },0));
 									}

@@ -44,10 +44,10 @@ namespace IxmeTec
         public override bool checkProtocol(byte[] data, Int32 len, out string _IMEI)
         {
             _IMEI = "";
-            if (len > 5 && data[0] == 0xda && data[1] == 0x02 && data[2] == 0x0b)
+            if (len > 13 && data[0] == 0xda && data[1] == 0x02 && data[2] == 0x0b)
             {
                 int hlen = data[3] * 256 + data[4];
-                if (hlen <= len)
+                if (hlen >= 3 && hlen <= len)
                 {
                     if (data[hlen - 3] == 0xaa && data[hlen - 2] == 0x55)
                     {
@@ -58,7 +58,7 @@ namespace IxmeTec
                     }
                 }
             }
-            if (len > 5 && data[0] == 0xda && data[1] == 0x04 && data[2] == 0x0b)
+            if (len > 13 && data[0] == 0xda && data[1] == 0x04 && data[2] == 0x0b)
             {
                 int hlen = data[3] * 256 + data[4];
                 if (hlen <= len)
@@ -109,11 +109,9 @@ namespace IxmeTec
                                     {
                                         byte[] pak;
                                         byte np = Buff.getByte(plen - 1);
-                                        Buff.getPaket(plen - 3, out pak);
+                                        Buff.getPaket(plen, out pak);
                                         if (pak.Length > 5)
                                         {
-                                            pak[3] = (byte)((plen - 3) >> 8);
-                                            pak[4] = (byte)(plen - 3);
                                             ToDB(Razbor_Zenrerex_v3_1(pak));
                                             if (Buff.getBuffLength() == plen || Buff.getLength() - plen < 9) V3sendAnswer(np, 1);
                                         }
@@ -742,7 +740,7 @@ namespace IxmeTec
                                             f1 = f1 - x * 100;
                                             paket.addSensor("lon", (double)(x + f1 / 60));
 
-                                            paket.addSensor("speed", (double)(BitConverter.ToUInt16(new byte[] { data[l5f + i++], data[l5f + i++] }, 0) / 10));
+                                            paket.addSensor("speed", (double)(BitConverter.ToUInt16(new byte[] { data[l5f + i++], data[l5f + i++] }, 0) / 10.0));
                                             paket.addSensor("angle", BitConverter.ToUInt16(new byte[] { data[l5f + i++], data[l5f + i++] }, 0));
                                             paket.addSensor("alt", BitConverter.ToInt16(new byte[] { data[l5f + i++], data[l5f + i++] }, 0));
                                         }
@@ -2425,7 +2423,7 @@ namespace IxmeTec
                         buf.Add(v2); //[1]	состояния входов для каждого входа отведен 1 бит.
                     }
                     t_di_count = 16;
-                    val = paket.getSensorValue("di");
+                    val = paket.getSensorValue("do");
                     if (Double.IsNaN(val)) t_di_count = 0;
                     if (t_di_count > 0)
                     {
