@@ -577,7 +577,7 @@ namespace IxmeTec
                             i += 4;
                             break;
                         case 0xDF:
-                            MT.addSensor("can24", FM.Digy.ByteConverter.getUintFromLI(data, i));
+                            MT.addSensor("can25", FM.Digy.ByteConverter.getUintFromLI(data, i));
                             i += 4;
                             break;
                         // These tags are skipped without decoding. Each case advances by that

@@ -71,5 +71,16 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal("sent Out 1,1", Assert.Single(host.Events));
             Assert.True(host.W.CanSendCommand());
         }
+
+        /// <summary>Tags 0xDE and 0xDF in one record are two CAN values, can24 and can25.</summary>
+        [Fact]
+        public void CanTagsDEAndDFAreKeptApart()
+        {
+            var host = new DecoderHost("GalileoSky");
+            host.Feed(Frame(0x01, (byte)0x20, 1710495005u, (byte)0xDE, 111u, (byte)0xDF, 222u));
+
+            MTInfo r = Assert.Single(host.Records);
+            Assert.Equal(new[] { 111.0, 222 }, new[] { "can24", "can25" }.Select(k => V(r, k)));
+        }
     }
 }
