@@ -99,7 +99,7 @@ namespace IxmeTec
                         ))
                     {
                         int dl = ByteConverter.getIntFromLI(new byte[4] { Buff.getByte(1), Buff.getByte(2), Buff.getByte(3), Buff.getByte(4) }, 0);
-                        if (Buff.getLength() >= dl)
+                        if (dl > 19 && Buff.getLength() >= dl)
                         {
                             byte[] dt;
                             Buff.getPaket(dl, out dt);
@@ -192,7 +192,7 @@ namespace IxmeTec
                                     Buff.NextByteStartSection();
                             }
                         }
-                        else
+                        else if (dl > 19)
                             loop = 0;
                     }
 
@@ -411,7 +411,7 @@ namespace IxmeTec
                         paket.addSensor("lon", ((double)lon * 0.00005) / 60);
 
                         if (lat == 0 && lon == 0)
-                            paket.addSensor("sat", 5);
+                            paket.addSensor("sat", 0);
                         else
                             paket.addSensor("sat", 5);
                     }
@@ -449,10 +449,10 @@ namespace IxmeTec
                     if (newProtocol)
                     {
                         //Возвращаем тип для двух старших битов:
-                        int cntmode = data[i + 8] & 0x0C;
+                        int cntmode = (data[i + 8] & 0x0C) >> 2;
                         if (cntmode == 0x03)
                             FC = "freq";
-                        cntmode = data[i + 8] & 0x30;
+                        cntmode = (data[i + 8] & 0x30) >> 4;
                         if (cntmode == 0x03)
                             FC2 = "freq";
                     }

@@ -69,5 +69,29 @@ namespace Tests.IxmeTec.Decoders
             Assert.Matches(@"^append 7_12\.jpg\S* 4 EE-FF$", host.Events[2]);
             Assert.Equal(new[] { "DATA ACCEPT=7\r\n", "DATA ACCEPT=8\r\n" }, host.Answers.Skip(1).Select(x => Encoding.ASCII.GetString(x)));
         }
+
+        /// <summary>A record whose position is zero, though flagged as found, has no satellites.</summary>
+        [Fact]
+        public void ZeroPositionIsNoFix()
+        {
+            DateTime t = DateTime.UtcNow.Date.AddDays(-1).AddHours(9);
+            var host = new DecoderHost("AutoGraph");
+            host.Feed(Frame(0, 5, Record(t, false, Bytes(0, 0x20000000), 0)));
+
+            MTInfo r = Assert.Single(host.Records);
+            Assert.Equal(new[] { 0.0, 0, 0 }, new[] { "lat", "lon", "sat" }.Select(k => V(r, k)));
+        }
+
+        /// <summary>A stray '$' whose length field is zero is stepped over, and the frame after it is stored and answered.</summary>
+        [Fact]
+        public void StrayStartWithZeroLengthIsSkipped()
+        {
+            DateTime t = DateTime.UtcNow.Date.AddDays(-1).AddHours(9);
+            var host = new DecoderHost("AutoGraph");
+            host.Feed(Bytes((byte)0x24, 0, 0x44332211, (byte)0, Frame(0, 6, Record(t, false, Bytes(66900000, 45150000 | 0x20000000), 0))));
+
+            Assert.Equal(t, Assert.Single(host.Records).MTDate);
+            Assert.Equal("DATA ACCEPT=6\r\n", Encoding.ASCII.GetString(Assert.Single(host.Answers)));
+        }
     }
 }
