@@ -142,9 +142,7 @@ namespace IxmeTec
                             }
 
     			        }
-                        // This test runs again after a code-8 batch has been consumed, so it reads
-                        // whatever bytes are now at the front of the buffer.
-                        if ((Buff.getLength()) > 15 && (Buff.getByte(8) == 7))
+                        else if ((Buff.getLength()) > 15 && (Buff.getByte(8) == 7))
                         {
                             if (clength <= Buff.getLength())
                             {
@@ -222,6 +220,11 @@ namespace IxmeTec
                             }
 
     			        }
+                    }
+                    else if ((Buff.getLength() < 17) && (Buff.getByte(0) == 0))
+                    {
+                        // The start of a handshake or batch; the rest comes with the next data.
+                        conn = 0;
                     }
                     else
                     {

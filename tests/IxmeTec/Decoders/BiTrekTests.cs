@@ -62,5 +62,18 @@ namespace Tests.IxmeTec.Decoders
                 new[] { "act", "sos", "lat", "lon", "angle", "speed", "sat", "gsm", "bat", "hdop" }.Select(k => V(d, k)));
             Assert.Equal(new byte[] { 0, 0, 0, 2 }, host.Answers.Last());
         }
+
+        /// <summary>A batch whose first bytes end a segment after the handshake is kept until the rest comes.</summary>
+        [Fact]
+        public void BatchBeginningAfterHandshakeWaitsForItsRest()
+        {
+            byte[] batch = Batch((byte)8, (byte)1, BE(1710495005000L), (byte)0, BE(376000000), BE(557000000), Zeros(7), Zeros(6), (byte)1);
+            var host = new DecoderHost("BiTrek");
+            host.Feed(Bytes((byte)0, (byte)0x0F, "352094080000001", batch.Take(10).ToArray()));
+            host.Feed(batch.Skip(10).ToArray());
+
+            Assert.Equal(new DateTime(2024, 3, 15, 9, 30, 5), Assert.Single(host.Records).MTDate);
+            Assert.Equal(new[] { new byte[] { 1 }, new byte[] { 0, 0, 0, 1 } }, host.Answers);
+        }
     }
 }
