@@ -40,9 +40,8 @@ namespace IxmeTec {
 						protocolNumber = 1;
 						return true;
 					}
-				} else {
-					j++;
 				}
+				j++;
 				if (i > len) j = len;
 			}
 			return false;
@@ -54,6 +53,9 @@ namespace IxmeTec {
 		/// </summary>
 		public override int ProcessData(byte[] data, int len) {			
 			Buff.add(data, 0, len);
+			// every byte held, the earlier reads' included, put back below while no packet is complete
+			byte[] received;
+			Buff.getPaket(Buff.getLength(), out received);
 			uint lastnumPaket = 0;
 			int lenPaket = 0;
 			int lenAll = 0;
@@ -246,7 +248,7 @@ namespace IxmeTec {
             }
 			if (sttByte == 0) {
 				Buff.clear();
-				Buff.add(data, 0, len);
+				Buff.add(received, 0, received.Length);
 			}
 			return 0;
 		}		
@@ -458,7 +460,7 @@ namespace IxmeTec {
 						mt.addSensor("therm8", (double)wireTemp8);
 					}
 					if ((str2 & 0x04) > 0) {	//RFID
-						ulong wireTemp9 = (ulong)(Paket[p + 6] << 8 | Paket[p + 5] | Paket[p + 4] << 24 | Paket[p + 3] << 16 | Paket[p + 2] << 8 | Paket[p + 1] & 255);
+						ulong wireTemp9 = (ulong)Paket[p + 6] << 40 | (ulong)Paket[p + 5] << 32 | (ulong)Paket[p + 4] << 24 | (ulong)Paket[p + 3] << 16 | (ulong)Paket[p + 2] << 8 | Paket[p + 1];
 						mt.addSensor("rfid", (double)wireTemp9);
 						p += 6;
 					}
@@ -604,7 +606,7 @@ namespace IxmeTec {
 						if (ext[2][0] != null)
 							mt.addSensor("temppcb", ext[2][0][0]);
 						if (ext[2][1] != null)
-							mt.addSensor("rfid", (double)(ulong)(ext[2][1][5] << 8 | ext[2][1][4] | ext[2][1][3] << 24 | ext[2][1][2] << 16 | ext[2][1][1] << 8 | ext[2][1][0] & 255));
+							mt.addSensor("rfid", (double)((ulong)ext[2][1][5] << 40 | (ulong)ext[2][1][4] << 32 | (ulong)ext[2][1][3] << 24 | (ulong)ext[2][1][2] << 16 | (ulong)ext[2][1][1] << 8 | ext[2][1][0]));
 						if (ext[2][2] != null) {
 							mt.addSensor("therm1", ext[2][2][0]);
 							mt.addSensor("therm2", ext[2][2][1]);
@@ -711,15 +713,12 @@ namespace IxmeTec {
 				sendBytes[0] = 0x02;
 				sendBytes[1] = 0x04;
 				com = sendcommand.Split(new char[] { '.' });
-				if (com.Length < 4) {
+				ushort time;
+				if (com.Length < 4 || !byte.TryParse(com[0], out sendBytes[2]) || !byte.TryParse(com[1], out sendBytes[3])
+					|| !byte.TryParse(com[2], out sendBytes[4]) || !byte.TryParse(com[3], out sendBytes[5]) || !ushort.TryParse(resetime, out time)) {
 					KomSended(command);
 					return false;
-				}				
-				sendBytes[2] = byte.Parse(com[0]);
-				sendBytes[3] = byte.Parse(com[1]);
-				sendBytes[4] = byte.Parse(com[2]);
-				sendBytes[5] = byte.Parse(com[3]);
-				ushort time = ushort.Parse(resetime);
+				}
 				sendBytes[6] = (byte)(time & 255);
 				sendBytes[7] = (byte)(time >> 8);
 				int crc = CRC.CRC_16_Modbus(sendBytes, 0, sendBytes.Length - 2);

@@ -76,5 +76,43 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(3, h.Answers.Count);
             Assert.Equal(new[] { "sent COM3 1.2.3.4,60", "sent COM3 none,60" }, h.Events);
         }
+
+        [Fact]
+        public void StoresTheSixByteRfidOfBothPacketKinds()
+        {
+            // one record, mask 03 04: binary state, power and the RFID 11 22 33 44 55 66
+            byte[] one = WithCrc(H("2540 0100 0304 0100").Concat(Rec(1700000000, 55751244, 37618423)).Concat(H("112233445566")));
+            // two-block packet (flags 0x50): extension mask 04, number 1, state, time, lat, lon,
+            // speed, then layer 02 with the RFID
+            byte[] two = WithCrc(H("1B50 0100 04 0100 00").Concat(BitConverter.GetBytes(1700000000)).Concat(BitConverter.GetBytes(55751244))
+                .Concat(BitConverter.GetBytes(37618423)).Concat(H("7D00 02 112233445566")));
+            var h = new DecoderHost("GT20");
+            h.Feed(one);
+            var h1 = new DecoderHost("GT20");
+            h1.Feed(two);
+            Assert.Equal(0x665544332211, V(Assert.Single(h.Records), "rfid"));
+            Assert.Equal(0x665544332211, V(Assert.Single(h1.Records), "rfid"));
+        }
+
+        [Fact]
+        public void FindsTheImeiPacketAfterOneWithABadCrc()
+        {
+            byte[] imei = WithCrc(H("1200 0100").Concat(Encoding.ASCII.GetBytes("123456789012345")).Concat(new byte[] { 0 }));
+            byte[] bad = (byte[])imei.Clone();
+            bad[21] ^= 1;
+            Assert.Equal("GT20 123456789012345", new DecoderHost("GT20").Identify(bad.Concat(imei).ToArray()));
+        }
+
+        [Fact]
+        public void KeepsAPacketThatComesInThreeReads()
+        {
+            byte[] data = WithCrc(H("1F40 0100 0300 0100").Concat(Rec(1700000000, 55751244, 37618423)));
+            var h = new DecoderHost("GT20");
+            h.Feed(data.Take(10).ToArray());
+            h.Feed(data.Skip(10).Take(10).ToArray());
+            h.Feed(data.Skip(20).ToArray());
+            Assert.Equal(55.751244, V(Assert.Single(h.Records), "lat"));
+            Assert.Equal("01-" + BitConverter.ToString(data, 33), Assert.Single(h.AnswersHex));
+        }
     }
 }
