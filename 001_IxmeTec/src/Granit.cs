@@ -62,10 +62,13 @@ namespace IxmeTec
                 while (base.Buff.BuffHaveData() && (num > 0))
                 {
                     num--;
-                    if ((((base.Buff.getLength() > 0x26) && (base.Buff.getByte(0) == 0x2b)) && (((base.Buff.getByte(1) == 0x52) &&
+                    if ((((base.Buff.getLength() > 5) && (base.Buff.getByte(0) == 0x2b)) && (((base.Buff.getByte(1) == 0x52) &&
                         (base.Buff.getByte(2) == 0x52)) && (((base.Buff.getByte(3) == 0x43) && (base.Buff.getByte(4) == 0x42)) && 
                         (base.Buff.getByte(5) == 0x7e)))))
                     {
+                        // A frame whose header is here but not yet all of its bytes waits for the
+                        // next read.
+                        if (base.Buff.getLength() <= 0x26) return 0;
                         byte[] tdb;
                         // 0x27 = 39 bytes: a 35-byte body, two ASCII hex digits of the XOR
                         // checksum at 35..36, and CR LF at 37..38.
@@ -94,10 +97,11 @@ namespace IxmeTec
                         }
                     }
                     else
-                        if ((((base.Buff.getLength() > 0x90) && (base.Buff.getByte(0) == 0x2b)) && (((base.Buff.getByte(1) == 0x44) &&
+                        if ((((base.Buff.getLength() > 5) && (base.Buff.getByte(0) == 0x2b)) && (((base.Buff.getByte(1) == 0x44) &&
                             (base.Buff.getByte(2) == 0x44)) && (((base.Buff.getByte(3) == 0x41) && (base.Buff.getByte(4) == 0x54)) &&
                             (base.Buff.getByte(5) == 0x7e)))))
                         {
+                            if (base.Buff.getLength() <= 0x90) return 0;
                             // Only a record count of 4 at offset 10 is accepted; any other value
                             // clears the buffer.
                             if (Buff.getByte(10) != 4)

@@ -84,5 +84,24 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal("*?V\r\n", h.Texts.Last());
             Assert.Equal("sent *?V", Assert.Single(h.Events));
         }
+
+        [Fact]
+        public void WaitsForTheRestOfAFrameWhoseHeaderCameFirst()
+        {
+            uint t = (uint)(DateTime.UtcNow.AddHours(-1) - Epoch).TotalSeconds;
+            byte[] id = { 0xD2, 0x04 }, time = BitConverter.GetBytes(t);
+            byte[] rrcb = Tail(Encoding.ASCII.GetBytes("+RRCB~").Concat(new byte[] { 0x1A, 0 }).Concat(id).Concat(time)
+                .Concat(Rec(37, 55, 30000, 45000)).ToArray());
+            byte[] ddat = Encoding.ASCII.GetBytes("+DDAT~").Concat(new byte[] { 0x8B, 0 }).Concat(id)
+                .Concat(new byte[] { 4, 0, 0x21, 0x00 }).Concat(time).Concat(Rec(38, 56, 0, 6000))
+                .Concat(Enumerable.Repeat(Rec(0, 0, 0, 0, true), 5).SelectMany(b => b)).Concat(new byte[] { 30, 0, 0, 0, 0, 13, 10 }).ToArray();
+            var h = new DecoderHost("Granit");
+            h.Feed(rrcb.Take(10).ToArray());
+            h.Feed(rrcb.Skip(10).ToArray());
+            h.Feed(ddat.Take(60).ToArray());
+            h.Feed(ddat.Skip(60).ToArray());
+            Assert.Equal(new[] { 37.5, 38 }, h.Records.Select(r => V(r, "lon")));
+            Assert.Equal(2, h.Answers.Count);
+        }
     }
 }
