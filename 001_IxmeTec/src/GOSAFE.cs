@@ -61,8 +61,10 @@ namespace IxmeTec
                 while ((Buff.BuffHaveData()) && (timeout > 0))
                 {
                     timeout--;
-                    if ((Buff.getLength() > 22) && (Buff.getByte(0) == '*') && (Buff.getByte(1) == 'G') && (Buff.getByte(2) == 'S') && (Buff.getByte(3) == '0') && (Buff.getByte(4) == '2') && (Buff.getByte(5) == ','))
+                    if ((Buff.getLength() > 5) && (Buff.getByte(0) == '*') && (Buff.getByte(1) == 'G') && (Buff.getByte(2) == 'S') && (Buff.getByte(3) == '0') && (Buff.getByte(4) == '2') && (Buff.getByte(5) == ','))
                     {
+                        // A message whose first 22 bytes are not all here yet waits for the next read.
+                        if (Buff.getLength() < 22) return 0;
                         // Byte 21 ends the device number. '#' means a message with no data, which
                         // is skipped as a 22-byte block. ',' means data fields follow up to the
                         // next '#'.
@@ -126,10 +128,10 @@ namespace IxmeTec
                 //*GS02,865112022009726,ful:0-960-0-960-0-0-0-0-1-603-604#
                 for (int i = 2; i < ss.Length; i++)
                 {
-                    // Each field is "name:value". A field with no ':' throws, and the outer catch
-                    // discards the whole message.
+                    // Each field is "name:value"; one with no ':', as "gfs;255;65535", matches no
+                    // name below and is skipped.
                     string name = ss[i].Split(':')[0].ToLower();
-                    string value = ss[i].Split(':')[1];
+                    string value = ss[i].Substring(ss[i].IndexOf(':') + 1);
                     switch (name)
                     {
                         case "gps":

@@ -41,5 +41,15 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(-70.6693, V(r, "lon"));
             Assert.Equal("250,01,1234,5678", r.StringSensors["cellid"]);
         }
+
+        [Fact]
+        public void SkipsAFieldWithoutAColonAndKeepsTheReport()
+        {
+            var h = new DecoderHost("GOSAFE");
+            h.Feed("*GS02,865112022009726,gps:080100;A;N55.751244;E37.618423;12.5;90.5;311224,mgr:1500,gfs;255;65535#");
+            var r = Assert.Single(h.Records);
+            Assert.Equal(55.751244, V(r, "lat"));
+            Assert.Equal(1500, V(r, "dist"));
+        }
     }
 }
