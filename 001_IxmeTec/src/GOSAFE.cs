@@ -139,17 +139,13 @@ namespace IxmeTec
                             {
                                 //gps:DDMMYYHHNNSS;validity;Latitude;Longitude;Speed;Angle
                                 string[] a = value.Split(';');
-                                // The date is read from a[6], which the sample
-                                // "gps:311210080100;A;..." does not have, so it throws into the
-                                // catch below. That catch logs the error and also skips
-                                // coordinates, speed and angle.
-                                int DD = int.Parse(a[6].Substring(0, 2));
-                                int MM = int.Parse(a[6].Substring(2, 2));
-                                int YY = int.Parse(a[6].Substring(4, 2));
+                                int DD = int.Parse(a[0].Substring(0, 2));
+                                int MM = int.Parse(a[0].Substring(2, 2));
+                                int YY = int.Parse(a[0].Substring(4, 2));
                                 if (YY < 90) YY += 2000; else YY += 1900;
-                                int h = int.Parse(a[0].Substring(0, 2));
-                                int m = int.Parse(a[0].Substring(2, 2));
-                                int s = int.Parse(a[0].Substring(4, 2));
+                                int h = int.Parse(a[0].Substring(6, 2));
+                                int m = int.Parse(a[0].Substring(8, 2));
+                                int s = int.Parse(a[0].Substring(10, 2));
                                 // A zero day, or a time of exactly 00:00:00, falls back to the
                                 // server's current UTC time.
                                 if ((DD > 0) && ((h > 0) || (m > 0) || (s > 0)))
@@ -160,9 +156,9 @@ namespace IxmeTec
                                 if (a[2].Length > 1)
                                 {
                                     // Lat/lon keep the hemisphere letter as their first character,
-                                    // e.g. "W01455.1100". The number after it is stored as parsed,
-                                    // with no conversion from minutes to degrees.
+                                    // e.g. "N7333.1095": degrees and minutes, 73 + 33.1095/60.
                                     double lat = double.Parse(a[2].Substring(1), cult.NumberFormat);
+                                    lat = Math.Truncate(lat / 100) + lat % 100 / 60;
                                     if (a[2][0] == 'S') lat *= -1;
                                     info.addSensor("lat", lat);
                                 }
@@ -171,6 +167,7 @@ namespace IxmeTec
                                 if (a[3].Length > 1)
                                 {
                                     double lon = double.Parse(a[3].Substring(1), cult.NumberFormat);
+                                    lon = Math.Truncate(lon / 100) + lon % 100 / 60;
                                     if (a[3][0] == 'W') lon *= -1;
                                     info.addSensor("lon", lon);
                                 }

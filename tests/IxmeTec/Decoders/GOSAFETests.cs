@@ -12,8 +12,8 @@ namespace Tests.IxmeTec.Decoders
         public void DecodesGpsCellAndAdcFieldsAndWaitsForTheTerminator()
         {
             var h = new DecoderHost("GOSAFE");
-            string first = "*GS02,865112022009726,gps:080100;A;N55.751244;E37.618423;12.5;90.5;311224,mgr:1500,adc:0;12.25;1;24.5#";
-            string second = "*GS02,865112022009726,gps:101500;V;S33.8688;W70.6693;0;0;010125,cll:101500010125;250;01;1234;5678#";
+            string first = "*GS02,865112022009726,gps:311224080100;A;N5545.0746;E03737.1054;12.5;90.5,mgr:1500,adc:0;12.25;1;24.5#";
+            string second = "*GS02,865112022009726,gps:010125101500;V;S3352.128;W07040.158;0;0,cll:101500010125;250;01;1234;5678#";
             Assert.Equal("GOSAFE 865112022009726", h.Identify(System.Text.Encoding.ASCII.GetBytes(first)));
 
             // a heartbeat with no data is skipped; the second message waits for its '#'
@@ -26,8 +26,8 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal("865112022009726", r.IMEI);
             Assert.Equal(new DateTime(2024, 12, 31, 8, 1, 0), r.MTDate);
             Assert.Equal(5, V(r, "sat"));
-            Assert.Equal(55.751244, V(r, "lat"));
-            Assert.Equal(37.618423, V(r, "lon"));
+            Assert.Equal(55 + 45.0746 / 60, V(r, "lat"), 9);
+            Assert.Equal(37 + 37.1054 / 60, V(r, "lon"), 9);
             Assert.Equal(12.5, V(r, "speed"));
             Assert.Equal(90.5, V(r, "angle"));
             Assert.Equal(1500, V(r, "dist"));
@@ -37,8 +37,8 @@ namespace Tests.IxmeTec.Decoders
             r = h.Records[1];
             Assert.Equal(new DateTime(2025, 1, 1, 10, 15, 0), r.MTDate);
             Assert.Equal(0, V(r, "sat"));
-            Assert.Equal(-33.8688, V(r, "lat"));
-            Assert.Equal(-70.6693, V(r, "lon"));
+            Assert.Equal(-(33 + 52.128 / 60), V(r, "lat"), 9);
+            Assert.Equal(-(70 + 40.158 / 60), V(r, "lon"), 9);
             Assert.Equal("250,01,1234,5678", r.StringSensors["cellid"]);
         }
 
@@ -46,9 +46,9 @@ namespace Tests.IxmeTec.Decoders
         public void SkipsAFieldWithoutAColonAndKeepsTheReport()
         {
             var h = new DecoderHost("GOSAFE");
-            h.Feed("*GS02,865112022009726,gps:080100;A;N55.751244;E37.618423;12.5;90.5;311224,mgr:1500,gfs;255;65535#");
+            h.Feed("*GS02,865112022009726,gps:311224080100;A;N5545.0746;E03737.1054;12.5;90.5,mgr:1500,gfs;255;65535#");
             var r = Assert.Single(h.Records);
-            Assert.Equal(55.751244, V(r, "lat"));
+            Assert.Equal(55 + 45.0746 / 60, V(r, "lat"), 9);
             Assert.Equal(1500, V(r, "dist"));
         }
     }

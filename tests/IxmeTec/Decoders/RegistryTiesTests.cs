@@ -17,7 +17,7 @@ namespace Tests.IxmeTec.Decoders
             Func<byte[], string[]> found = f => sp.checkProtocols(f, f.Length).Select(p => p.Proto + " " + p.IMEI).ToArray();
 
             Assert.Equal(new[] { "GOSAFE 865112022009726" },
-                found(Encoding.ASCII.GetBytes("*GS02,865112022009726,gps:080100;A;N55.751244;E37.618423;12.5;90.5;311224#")));
+                found(Encoding.ASCII.GetBytes("*GS02,865112022009726,gps:311224080100;A;N5545.0746;E03737.1054;12.5;90.5#")));
             Assert.Equal(new[] { "TK-102 359587010124900" }, found(Encoding.ASCII.GetBytes("##,imei:359587010124900,A;")));
             // the Teltonika handshake is also Novacom's and BiTrek's, listed in registration order
             byte[] hello = new byte[] { 0, 0x0F }.Concat(Encoding.ASCII.GetBytes("123456789012345")).ToArray();
