@@ -61,8 +61,10 @@ namespace IxmeTec
                 while ((Buff.BuffHaveData()) && (timeout > 0))
                 {
                     timeout--;
-                    if ((Buff.getLength() > 22) && (Buff.getByte(0) == '*') && (Buff.getByte(1) == 'G') && (Buff.getByte(2) == 'S') && (Buff.getByte(3) == '0') && (Buff.getByte(4) == '2') && (Buff.getByte(5) == ','))
+                    if ((Buff.getLength() > 5) && (Buff.getByte(0) == '*') && (Buff.getByte(1) == 'G') && (Buff.getByte(2) == 'S') && (Buff.getByte(3) == '0') && (Buff.getByte(4) == '2') && (Buff.getByte(5) == ','))
                     {
+                        // A message whose first 22 bytes are not all here yet waits for the next read.
+                        if (Buff.getLength() < 22) return 0;
                         // Byte 21 ends the device number. '#' means a message with no data, which
                         // is skipped as a 22-byte block. ',' means data fields follow up to the
                         // next '#'.
@@ -126,10 +128,10 @@ namespace IxmeTec
                 //*GS02,865112022009726,ful:0-960-0-960-0-0-0-0-1-603-604#
                 for (int i = 2; i < ss.Length; i++)
                 {
-                    // Each field is "name:value". A field with no ':' throws, and the outer catch
-                    // discards the whole message.
+                    // Each field is "name:value"; one with no ':', as "gfs;255;65535", matches no
+                    // name below and is skipped.
                     string name = ss[i].Split(':')[0].ToLower();
-                    string value = ss[i].Split(':')[1];
+                    string value = ss[i].Substring(ss[i].IndexOf(':') + 1);
                     switch (name)
                     {
                         case "gps":
@@ -137,17 +139,13 @@ namespace IxmeTec
                             {
                                 //gps:DDMMYYHHNNSS;validity;Latitude;Longitude;Speed;Angle
                                 string[] a = value.Split(';');
-                                // The date is read from a[6], which the sample
-                                // "gps:311210080100;A;..." does not have, so it throws into the
-                                // catch below. That catch logs the error and also skips
-                                // coordinates, speed and angle.
-                                int DD = int.Parse(a[6].Substring(0, 2));
-                                int MM = int.Parse(a[6].Substring(2, 2));
-                                int YY = int.Parse(a[6].Substring(4, 2));
+                                int DD = int.Parse(a[0].Substring(0, 2));
+                                int MM = int.Parse(a[0].Substring(2, 2));
+                                int YY = int.Parse(a[0].Substring(4, 2));
                                 if (YY < 90) YY += 2000; else YY += 1900;
-                                int h = int.Parse(a[0].Substring(0, 2));
-                                int m = int.Parse(a[0].Substring(2, 2));
-                                int s = int.Parse(a[0].Substring(4, 2));
+                                int h = int.Parse(a[0].Substring(6, 2));
+                                int m = int.Parse(a[0].Substring(8, 2));
+                                int s = int.Parse(a[0].Substring(10, 2));
                                 // A zero day, or a time of exactly 00:00:00, falls back to the
                                 // server's current UTC time.
                                 if ((DD > 0) && ((h > 0) || (m > 0) || (s > 0)))
@@ -158,9 +156,9 @@ namespace IxmeTec
                                 if (a[2].Length > 1)
                                 {
                                     // Lat/lon keep the hemisphere letter as their first character,
-                                    // e.g. "W01455.1100". The number after it is stored as parsed,
-                                    // with no conversion from minutes to degrees.
+                                    // e.g. "N7333.1095": degrees and minutes, 73 + 33.1095/60.
                                     double lat = double.Parse(a[2].Substring(1), cult.NumberFormat);
+                                    lat = Math.Truncate(lat / 100) + lat % 100 / 60;
                                     if (a[2][0] == 'S') lat *= -1;
                                     info.addSensor("lat", lat);
                                 }
@@ -169,6 +167,7 @@ namespace IxmeTec
                                 if (a[3].Length > 1)
                                 {
                                     double lon = double.Parse(a[3].Substring(1), cult.NumberFormat);
+                                    lon = Math.Truncate(lon / 100) + lon % 100 / 60;
                                     if (a[3][0] == 'W') lon *= -1;
                                     info.addSensor("lon", lon);
                                 }
