@@ -91,8 +91,7 @@ namespace IxmeTec
 
         /// <summary>
         /// Same pairs as GetStr but without the header and without lat, lon, sat and speed. The
-        /// leading comma is cut off, so with no sensors left Substring(1) throws on the empty
-        /// string.
+        /// leading comma is cut off; with no sensors left the line is empty.
         /// </summary>
         public string GetStrFm4()
         {
@@ -114,7 +113,7 @@ namespace IxmeTec
                 sb.Append(de.Value.ToString().Replace(',', '|'));
             }
 
-            return ( sb.ToString().Substring(1));
+            return (sb.Length > 0 ? sb.ToString().Substring(1) : "");
 
         }
 

@@ -50,6 +50,18 @@ namespace Tests.IxmeTec
         }
 
         [Fact]
+        public void GetStrFm4LeavesOutPositionAndIsEmptyWithNothingElse()
+        {
+            var mt = new MTInfo();
+            Assert.Equal("", mt.GetStrFm4());
+            mt.addSensor("lat", 55.125);
+            mt.addSensor("speed", 36);
+            Assert.Equal("", mt.GetStrFm4());
+            mt.addSensor("fuel", 30);
+            Assert.Equal("fuel=30", mt.GetStrFm4());
+        }
+
+        [Fact]
         public void TCamServerReadsItsLittleEndianRecord()
         {
             uint time = (44u << 25) | (3u << 21) | (5u << 16) | (6u << 11) | (7u << 5) | 4u;
