@@ -71,10 +71,10 @@ namespace IxmeTec
                 while (Buff.BuffHaveData() && trycnt > 0)
                 {
                     trycnt--;
-                    if (Buff.getLength() > 21)
+                    if (Buff.getLength() > 3)
                     {
-                        // A buffer of 21 bytes or fewer is dropped a byte at a time rather than
-                        // held back, so a short packet never reaches the parser.
+                        // A buffer of 3 bytes or fewer cannot hold a whole packet ("#P#" and its
+                        // '\r'), so it is held back until more bytes arrive.
                         if (Buff.getByte(0) == 35 )
                         {
                             string str = "";
@@ -97,7 +97,7 @@ namespace IxmeTec
                             Buff.NextByteStartSection();
                     }
                     else
-                        Buff.NextByteStartSection();
+                        return 0;
                 }
             }
             catch (Exception ex)
@@ -167,7 +167,7 @@ namespace IxmeTec
                     // Latitude is NMEA ddmm.mmmm, so "5530.0000" gives 55.5. "NA" or a short field
                     // gives 0.
                     if (sVals[2] != "NA" && sVals[2].Length > 8)
-                        lat = Int32.Parse(sVals[2].Substring(0, 2)) + double.Parse(sVals[2].Substring(2, 2) + CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + sVals[2].Substring(5, 4)) / 60.0f;
+                        lat = Int32.Parse(sVals[2].Substring(0, 2)) + double.Parse(sVals[2].Substring(2, 2) + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + sVals[2].Substring(5, 4)) / 60.0f;
                     else
                         lat = 0;
                     if (sVals[3].Length > 0 && sVals[3][0] == 'S')
@@ -176,7 +176,7 @@ namespace IxmeTec
 
                     double lon = 0;
                     if (sVals[4] != "NA" && sVals[4].Length > 9)
-                        lon = Int32.Parse(sVals[4].Substring(0, 3)) + double.Parse(sVals[4].Substring(3, 2) + CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + sVals[4].Substring(6, 4)) / 60.0f;
+                        lon = Int32.Parse(sVals[4].Substring(0, 3)) + double.Parse(sVals[4].Substring(3, 2) + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + sVals[4].Substring(6, 4)) / 60.0f;
                     else
                         lon = 0;
                     if (sVals[5].Length > 0 && sVals[5][0] == 'W')
@@ -300,7 +300,7 @@ namespace IxmeTec
 
                     double lat = 0;
                     if (sVals[2] != "NA" && sVals[2].Length > 8)
-                        lat = Int32.Parse(sVals[2].Substring(0, 2)) + double.Parse(sVals[2].Substring(2, 2) + CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + sVals[2].Substring(5, 4)) / 60.0f;
+                        lat = Int32.Parse(sVals[2].Substring(0, 2)) + double.Parse(sVals[2].Substring(2, 2) + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + sVals[2].Substring(5, 4)) / 60.0f;
                     else
                         lat = 0;
                     if (sVals[3].Length > 0 && sVals[3][0] == 'S')
@@ -309,7 +309,7 @@ namespace IxmeTec
 
                     double lon = 0;
                     if (sVals[4] != "NA" && sVals[4].Length > 9)
-                        lon = Int32.Parse(sVals[4].Substring(0, 3)) + double.Parse(sVals[4].Substring(3, 2) + CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + sVals[4].Substring(6, 4)) / 60.0f;
+                        lon = Int32.Parse(sVals[4].Substring(0, 3)) + double.Parse(sVals[4].Substring(3, 2) + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + sVals[4].Substring(6, 4)) / 60.0f;
                     else
                         lon = 0;
                     if (sVals[5].Length > 0 && sVals[5][0] == 'W')

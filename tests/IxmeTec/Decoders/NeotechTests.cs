@@ -42,5 +42,17 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(-(70 + 40.158 / 60), V(r, "lon"), 5);
             Assert.Equal(0, V(r, "sat"));
         }
+
+        [Fact]
+        public void AcknowledgesAShortPacketAndWaitsForAPacketSplitEarly()
+        {
+            var h = new DecoderHost("Neotech-TR10");
+            h.Feed("#P#\r");
+            Assert.Equal(new[] { "#AP#1" }, h.Texts);
+            h.Feed("#SD");
+            h.Feed("#150324;134601;3352.1280;S;07040.1580;W;0;0;0;0\r");
+            Assert.Equal(new[] { "#AP#1", "#ASD#1" }, h.Texts);
+            Assert.Equal(new DateTime(2024, 3, 15, 13, 46, 1), h.Records[1].MTDate);
+        }
     }
 }
