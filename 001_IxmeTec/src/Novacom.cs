@@ -74,13 +74,13 @@ namespace IxmeTec
                     {
                         // Example: bytes 5..7 = 00 01 2C give clength = 300.
                         Int32 clength = Buff.getByte(5) * 256 * 256 + Buff.getByte(6) * 256 + Buff.getByte(7);
-                        // Byte 8 must be 8; any other value leaves the buffer untouched in this
-                        // pass.
+                        // Byte 8 must be 8; any other value is skipped like a byte that starts no
+                        // header.
                         if ((Buff.getLength()) > 15 && (Buff.getByte(8) == 8))
                         {
                             // If the batch is not fully buffered, conn is set to 0 to wait for
                             // more input instead of skipping bytes.
-                            if (clength <= Buff.getLength())
+                            if (clength + 12 <= Buff.getLength())
                             {
                                 Byte paketscount = Buff.getByte(9);
                                 //оборачивем пакеты
@@ -134,13 +134,18 @@ namespace IxmeTec
                             }
 
     			        }
+                        else
+                            Buff.NextByteStartSection();
                     }
-                    else
+                    else if (Buff.getLength() >= 17)
                     {
                         // Bytes that start neither a handshake nor a batch are discarded one at a
-                        // time until a header lines up.
+                        // time until a header lines up; fewer than a handshake's 17 bytes wait for
+                        // more input.
                         Buff.NextByteStartSection();
                     }
+                    else
+                        conn = 0;
                 }
             }
             catch (Exception e56)

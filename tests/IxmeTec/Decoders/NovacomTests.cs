@@ -11,6 +11,16 @@ namespace Tests.IxmeTec.Decoders
     {
         static byte[] BE(long v, int n) { return BitConverter.GetBytes(v).Take(n).Reverse().ToArray(); }
 
+        static readonly byte[] Hello = new byte[] { 0, 0x0F }.Concat(Encoding.ASCII.GetBytes("123456789012345")).ToArray();
+
+        /// <summary>One record with a 16-bit external power of 12500, behind the given codec byte.</summary>
+        static byte[] OneRecordBatch(byte codec)
+        {
+            byte[] rec = BE(1700000000000, 8).Concat(new byte[] { 0 }).Concat(BE(376184230, 4)).Concat(BE(557512440, 4))
+                .Concat(H("0000 0000 00 0000 00 01 00 01 4230D4 00 00")).ToArray();
+            return H("00000000 00 000024").Concat(new byte[] { codec, 1 }).Concat(rec).Concat(H("01 0000ABCD")).ToArray();
+        }
+
         [Fact]
         public void AnswersTheHandshakeAndStoresABatchInTimeOrder()
         {
@@ -52,6 +62,31 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(60, V(r, "speed"));
             Assert.Equal(1, V(r, "di1"));
             Assert.Equal(12.5, V(r, "extpwr"));
+        }
+
+        [Fact]
+        public void ABatchWaitsForItsHeaderAndItsLastBytes()
+        {
+            byte[] batch = OneRecordBatch(8);
+            var h = new DecoderHost("Novacom");
+            h.Feed(Hello);
+            h.Feed(batch.Take(10).ToArray());
+            // all of the data length is here, but not the last record's value, count and CRC
+            h.Feed(batch.Skip(10).Take(29).ToArray());
+            Assert.Empty(h.Records);
+            h.Feed(batch.Skip(39).ToArray());
+            Assert.Equal(new[] { "01", "00-00-00-01" }, h.AnswersHex);
+            Assert.Equal(12.5, V(Assert.Single(h.Records), "extpwr"));
+        }
+
+        [Fact]
+        public void ABatchOfAnotherCodecIsSkippedAndTheNextOneRead()
+        {
+            var h = new DecoderHost("Novacom");
+            h.Feed(Hello);
+            h.Feed(OneRecordBatch(0x10).Concat(OneRecordBatch(8)).ToArray());
+            Assert.Equal(new[] { "01", "00-00-00-01" }, h.AnswersHex);
+            Assert.Equal(12.5, V(Assert.Single(h.Records), "extpwr"));
         }
     }
 }
