@@ -62,7 +62,7 @@ namespace IxmeTec
                 {
                     limit --;
                     // The header must match before the length is trusted. Otherwise the buffer
-                    // moves on one byte to find the next frame.
+                    // moves on one byte to find the next frame; fewer than 9 bytes wait for more.
                     if ((Buff.getLength() >= 9) && (Buff.getByte(0) == 0xAA) && (Buff.getByte(1) == 0x01) && (Buff.getByte(4) == 0x01))
                     {
                         int dataLen = Buff.getByte(2) + Buff.getByte(3) * 256;
@@ -80,8 +80,9 @@ namespace IxmeTec
                         }
                         else limit = 0;
                     }
-                    else
+                    else if (Buff.getLength() >= 9)
                         Buff.NextByteStartSection();
+                    else limit = 0;
                 }
             }
             catch (Exception error)
@@ -148,9 +149,7 @@ namespace IxmeTec
                             {
                                 ToDB(MT);
                                 MT = new MTInfo();
-                                // Records after the first get an empty identifier rather than the
-                                // worker's one.
-                                MT.IMEI = "";
+                                MT.IMEI = IMEI;
                             }
                             // Bit 7 flags a valid fix, and bits 3 to 6 give the satellite count.
                             if ((data[i+4] & 0x80) > 0)

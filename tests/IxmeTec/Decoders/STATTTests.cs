@@ -55,6 +55,7 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(new double[] { 1, 0, 1, 0, 1, 0 }, new[] { "di1", "di2", "di4", "di3", "do1", "do2" }.Select(k => V(r, k)));
             r = h.Records[1];
             Assert.Equal(t1.AddMinutes(1), r.MTDate);
+            Assert.Equal("123456789012345", r.IMEI);
             Assert.Equal(55.76, V(r, "lat"));
             Assert.Equal(new double[] { 1026, 769, 5, 1540 }, new[] { "ai1", "ai2", "ai3", "ai4" }.Select(k => V(r, k)));
 
@@ -63,6 +64,17 @@ namespace Tests.IxmeTec.Decoders
             h.Feed(bad);
             Assert.Equal(2, h.Records.Count);
             Assert.Equal(2, h.Answers.Count);
+        }
+
+        [Fact]
+        public void AFrameSplitInsideItsHeaderWaitsForTheRest()
+        {
+            byte[] frame = Frame(Pos(new DateTime(2024, 3, 15, 13, 45, 1), 33450000, 22500000, 100, 266, 5000));
+            var h = new DecoderHost("STATT");
+            h.Feed(frame.Take(5).ToArray());
+            h.Feed(frame.Skip(5).ToArray());
+            Assert.Equal(new[] { "TCP OK\r\n" }, h.Texts);
+            Assert.Equal(55.75, V(Assert.Single(h.Records), "lat"));
         }
     }
 }
