@@ -67,7 +67,7 @@ namespace IxmeTec
                 while (Buff.BuffHaveData() && (num > 0))
                 {
                     num--;
-                    if (Buff.getLength() >= 37 &&
+                    if (Buff.getLength() >= 7 &&
                         Buff.getByte(0) == '$' && (
                             (Buff.getByte(1) == 'T' && Buff.getByte(2) == 'A' && Buff.getByte(3) == 'C' && Buff.getByte(4) == 'H' && Buff.getByte(5) == 'O') ||
                             (Buff.getByte(1) == 'M' && Buff.getByte(2) == 'S' && Buff.getByte(3) == 'G')
@@ -89,7 +89,7 @@ namespace IxmeTec
 
                         // No terminator yet: keep the buffer as is and wait for the rest of the
                         // packet.
-                        if ((str.Length < 37) || (str[num2 - 6] != 'e') || (str[num2 - 5] != 'n') || (str[num2 - 4] != 'd'))
+                        if ((str.Length < 7) || (str[num2 - 6] != 'e') || (str[num2 - 5] != 'n') || (str[num2 - 4] != 'd'))
                         {
                             //в пакете нет окончания
                             return 0;
@@ -158,11 +158,13 @@ namespace IxmeTec
                         }
 
                         // Skips the whole handled packet; otherwise one byte is dropped to resync
-                        // on the next '$'.
+                        // on the next '$', and fewer than 7 bytes wait for more.
                         Buff.NextByteStartSection(num2);
                     }
-                    else
+                    else if (Buff.getLength() >= 7)
                         Buff.NextByteStartSection();
+                    else
+                        return 0;
                 }
             }
             catch (Exception ex)
@@ -240,13 +242,13 @@ namespace IxmeTec
                 // NMEA dddmm.mmmm to degrees, e.g. "03730.5000" gives 37 + 30.5/60 = 37.5083;
                 // latitude uses two degree digits. Sign is negative for W and S.
                 if (l2[5].Length > 2)
-                    mti.addSensor("lon", znak * (int.Parse(l2[5].Substring(0, 3)) + double.Parse(l2[5].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + l2[5].Substring(6, 4)) / 60));
+                    mti.addSensor("lon", znak * (int.Parse(l2[5].Substring(0, 3)) + double.Parse(l2[5].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + l2[5].Substring(6, 4)) / 60));
                 else
                     mti.addSensor("lon", 0);
                 znak = 1;
                 if (l2[4] == "S") znak = -1;
                 if (l2[3].Length > 2)
-                    mti.addSensor("lat", znak * (int.Parse(l2[3].Substring(0, 2)) + double.Parse(l2[3].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + l2[3].Substring(5, 4)) / 60));
+                    mti.addSensor("lat", znak * (int.Parse(l2[3].Substring(0, 2)) + double.Parse(l2[3].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + l2[3].Substring(5, 4)) / 60));
                 else
                     mti.addSensor("lat", 0);
                 //скорость

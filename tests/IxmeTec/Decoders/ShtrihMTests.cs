@@ -39,5 +39,22 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(new[] { 12.5, 3.5, 100, 200 }, new[] { V(r, "ai1"), V(r, "ai2"), V(r, "lls1"), V(r, "lls2") });
             Assert.Equal(12340, V(r, "dist"), 9);
         }
+
+        [Fact]
+        public void AShortMessageSplitEarlyIsPassedOnAndThePacketAfterItRead()
+        {
+            const string msg = "$MSG,\"A\",\"hi\"*00\r\n$<end>\r\n";
+            string data = "$TACHORUS,00012345,2,1,3.5,9600,0*00\r\n$GPRMC,134501,A,5545.1234,N,03737.5678,E,10.0,90.0,150324*00\r\n"
+                + "$GPIOP,10000101,0,12.5,100,200,3.5*00\r\n$ODM,123.4*00\r\n$<end>\r\n";
+            var h = new DecoderHost("ShtrihM");
+            h.Feed(msg.Substring(0, 3));
+            h.Feed(msg.Substring(3) + data);
+            Assert.Equal(new[] { "text A hi" }, h.Events);
+            Assert.Equal(new[] { "$RCD<end>\r\n" }, h.Texts);
+            Assert.Single(h.Records);
+            // and alone
+            h.Feed(msg);
+            Assert.Equal(new[] { "text A hi", "text A hi" }, h.Events);
+        }
     }
 }
