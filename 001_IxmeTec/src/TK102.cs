@@ -70,10 +70,9 @@ namespace IxmeTec
                         builder.Append(Convert.ToChar(data[k]));
                     }
                     text = builder.ToString().ToLower();
-                    if (text.Contains(",gprmc,") && text.Contains(",imei:"))
+                    if (text.Contains(",gprmc,") && text.Contains(",imei:") && (text.IndexOf(",imei:") + 21 <= text.Length))
                     {
-                        // Takes exactly 15 characters after ",imei:"; a shorter tail makes
-                        // Substring throw out of this method.
+                        // Takes exactly 15 characters after ",imei:"; a shorter tail is no match.
                         _IMEI = text.Substring(text.IndexOf(",imei:") + 6, 15);
                         return true;
                     }
@@ -135,13 +134,14 @@ namespace IxmeTec
                         string str2 = "";
                         int num3 = 0;
                         StringBuilder builder = new StringBuilder();
-                        // Reads up to ';'; if none has arrived yet, the whole buffer is taken as
-                        // the message.
+                        // Reads up to ';'; if none has arrived yet, the report is incomplete and
+                        // waits for more data.
                         while ((num3 < base.Buff.getLength()) && (Convert.ToChar(base.Buff.getByte(num3)) != ';'))
                         {
                             builder.Append(Convert.ToChar(base.Buff.getByte(num3++)));
                         }
                         str2 = builder.ToString();
+                        if (Convert.ToChar(base.Buff.getByte(num3)) != ';') return 0;
                         MTInfo info = this.Razbor_TK102(str2);
                         this.ToDB(info);
                         // Skips the message plus its ';' terminator.
@@ -153,12 +153,13 @@ namespace IxmeTec
                         int num4 = 0;
                         StringBuilder builder2 = new StringBuilder();
                         // A GPRMC report runs up to the carriage return, which is skipped together
-                        // with the text.
+                        // with the text; without it the report waits for more data.
                         while ((num4 < base.Buff.getLength()) && (Convert.ToChar(base.Buff.getByte(num4)) != '\r'))
                         {
                             builder2.Append(Convert.ToChar(base.Buff.getByte(num4++)));
                         }
                         str3 = builder2.ToString();
+                        if (Convert.ToChar(base.Buff.getByte(num4)) != '\r') return 0;
                         MTInfo info2 = this.Razbor_TK102v2(str3);
                         this.ToDB(info2);
                         base.Buff.NextByteStartSection(num4 + 1);
@@ -287,7 +288,7 @@ namespace IxmeTec
                 // 30.1234/60 ≈ 37.50206. Only four digits after the point are read.
                 if (strArray[9].Length>2)
                     info.addSensor("lon", num * (int.Parse(strArray[9].Substring(0, 3)) + 
-                        (double.Parse(strArray[9].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + strArray[9].Substring(6, 4)) / 60.0)));
+                        (double.Parse(strArray[9].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + strArray[9].Substring(6, 4)) / 60.0)));
                 else
                     info.addSensor("lon", 0);
 
@@ -299,7 +300,7 @@ namespace IxmeTec
                 // it negative.
                 if (strArray[7].Length > 2)
                     info.addSensor("lat", num * (int.Parse(strArray[7].Substring(0, 2)) + 
-                        (double.Parse(strArray[7].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + strArray[7].Substring(5, 4)) / 60.0)));
+                        (double.Parse(strArray[7].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + strArray[7].Substring(5, 4)) / 60.0)));
                 else
                     info.addSensor("lat", 0);
                 
@@ -363,7 +364,7 @@ namespace IxmeTec
                 // latitude, 7/8 longitude, 9 speed, 10 heading.
                 if (strArray[7].Length > 2)
                     info.addSensor("lon", num * (int.Parse(strArray[7].Substring(0, 3)) +
-                        (double.Parse(strArray[7].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + strArray[7].Substring(6, 4)) / 60.0)));
+                        (double.Parse(strArray[7].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + strArray[7].Substring(6, 4)) / 60.0)));
                 else
                     info.addSensor("lon", 0);
 
@@ -373,7 +374,7 @@ namespace IxmeTec
 
                 if (strArray[5].Length > 2) 
                     info.addSensor("lat", num * (int.Parse(strArray[5].Substring(0, 2)) + 
-                        (double.Parse(strArray[5].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + strArray[5].Substring(5, 4)) / 60.0)));
+                        (double.Parse(strArray[5].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + strArray[5].Substring(5, 4)) / 60.0)));
                 else
                     info.addSensor("lat", 0);
 

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Text;
+using System.Threading;
 using Xunit;
 using static Tests.IxmeTec.Decoders.DecoderHost;
 
@@ -44,6 +46,42 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(270, V(r, "angle"));
             Assert.Equal(7, V(r, "sat"));
             Assert.Equal(4.1, V(r, "intpwr"));
+        }
+
+        [Fact]
+        public void ReportsSplitOverTwoReadsAreDecodedWhole()
+        {
+            string report = "imei:359587010124900,tracker,2403151345,,F,134501.000,A,5545.1234,N,03737.5678,E,10.00,;";
+            string gprmc = "2403151345,+79001234567,GPRMC,134501.000,A,3352.1280,S,07040.1580,W,5.00,270.00,150324,,,A*62,F,imei:359587010124900,07,150.0,F:4.10V,0\r";
+            var h = new DecoderHost("TK-102");
+            h.Feed(report.Substring(0, 60));
+            h.Feed(report.Substring(60) + gprmc.Substring(0, 80));
+            h.Feed(gprmc.Substring(80));
+
+            Assert.Equal(2, h.Records.Count);
+            Assert.Equal(37 + 37.5678 / 60, V(h.Records[0], "lon"), 9);
+            Assert.Equal(18.52, V(h.Records[0], "speed"), 9);
+            Assert.Equal(-(70 + 40.158 / 60), V(h.Records[1], "lon"), 9);
+            Assert.Equal(4.1, V(h.Records[1], "intpwr"));
+        }
+
+        [Fact]
+        public void CoordinatesAreReadUnderACultureWhoseCurrencySeparatorDiffers()
+        {
+            var culture = (CultureInfo)CultureInfo.GetCultureInfo("ru-RU").Clone();
+            culture.NumberFormat.CurrencyDecimalSeparator = ".";
+            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+            var h = new DecoderHost("TK-102");
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                h.Feed("imei:359587010124900,tracker,2403151345,,F,134501.000,A,5545.1234,N,03737.5678,E,10.00,;"
+                    + "2403151345,+79001234567,GPRMC,134501.000,A,3352.1280,S,07040.1580,W,5.00,270.00,150324,,,A*62,F,imei:359587010124900\r");
+            }
+            finally { Thread.CurrentThread.CurrentCulture = saved; }
+            Assert.Equal(2, h.Records.Count);
+            Assert.Equal(55 + 45.1234 / 60, V(h.Records[0], "lat"), 9);
+            Assert.Equal(-(33 + 52.128 / 60), V(h.Records[1], "lat"), 9);
         }
     }
 }
