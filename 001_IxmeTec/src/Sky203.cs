@@ -27,7 +27,7 @@ namespace IxmeTec
             while (i < len)
             {
                 cl++;
-                if ((i + 16) < len)
+                if ((i + 18) < len)
                 {
                     if (data[i] == (byte)'S' && data[i + 1] == (byte)'K' && data[i + 2] == (byte)'r')
                     {
@@ -142,13 +142,13 @@ namespace IxmeTec
                     
 
                     double lon=0;
-                    if (paks[10].Length>2) lon=int.Parse(paks[10].Substring(1,3)) + double.Parse(paks[10].Substring(4,2)+CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + paks[10].Substring(7, 4)) / 60;
+                    if (paks[10].Length>2) lon=int.Parse(paks[10].Substring(1,3)) + double.Parse(paks[10].Substring(4,2)+CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + paks[10].Substring(7, 4)) / 60;
                     else lon=0;
                       if (paks[10][0] == 'W') lon *= -1;
                     uinfo.addSensor("lon", lon);
 
                     double lat=0;
-                    if (paks[9].Length > 2) lat = int.Parse(paks[9].Substring(1, 2)) + double.Parse(paks[9].Substring(3, 2) + CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + paks[9].Substring(6, 4)) / 60;
+                    if (paks[9].Length > 2) lat = int.Parse(paks[9].Substring(1, 2)) + double.Parse(paks[9].Substring(3, 2) + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + paks[9].Substring(6, 4)) / 60;
                     else lat=0;
                     if (paks[9][0] == 'S') lat *= -1;
                     uinfo.addSensor("lat", lat);

@@ -27,8 +27,8 @@ namespace IxmeTec
                 ch++;
 
                 // A packet starts with the ASCII bytes "GS" followed by 'i' (info) or 'r' (data);
-                // at least 17 bytes must be present from that point.
-                if ((i + 16 < len) && (data[i] == 0x47) && (data[i + 1] == 0x53) && ((data[i + 2] == 0x69) || (data[i + 2] == 0x72)))
+                // at least 19 bytes must be present from that point.
+                if ((i + 18 < len) && (data[i] == 0x47) && (data[i + 1] == 0x53) && ((data[i + 2] == 0x69) || (data[i + 2] == 0x72)))
                 {
                     // The serial number is taken from offsets 4 through 18; commas inside that
                     // span are skipped rather than ending the copy.
@@ -157,7 +157,7 @@ namespace IxmeTec
                     double ld;
                     // Longitude looks like "E03712.3456": degrees at offsets 1-3, minutes at 4-5,
                     // fraction at 7-10. Here that gives 37 + 12.3456/60 ≈ 37.2058.
-                    if (S[9].Length > 2) ld = int.Parse(S[9].Substring(1, 3)) + double.Parse(S[9].Substring(4, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + S[9].Substring(7, 4)) / 60;
+                    if (S[9].Length > 2) ld = int.Parse(S[9].Substring(1, 3)) + double.Parse(S[9].Substring(4, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + S[9].Substring(7, 4)) / 60;
                     else ld = 0;
                     if (S[9][0] == 'W') ld *= -1;
                     paket.addSensor("lon", ld);//долгота
@@ -165,7 +165,7 @@ namespace IxmeTec
                     double la;
                     // Latitude uses two degree digits, e.g. "N5545.1234" → 55 + 45.1234/60 ≈
                     // 55.7521.
-                    if (S[10].Length > 2) la = int.Parse(S[10].Substring(1, 2)) + double.Parse(S[10].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + S[10].Substring(6, 4)) / 60;
+                    if (S[10].Length > 2) la = int.Parse(S[10].Substring(1, 2)) + double.Parse(S[10].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + S[10].Substring(6, 4)) / 60;
                     else la = 0;
                     if (S[10][0] == 'S') la *= -1;
                     paket.addSensor("lat", la);//широта

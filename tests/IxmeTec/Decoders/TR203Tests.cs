@@ -1,6 +1,9 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using IxmeTec;
 using Xunit;
 using static Tests.IxmeTec.Decoders.DecoderHost;
 
@@ -42,6 +45,31 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(-(70 + 40.158 / 60), V(r, "lon"), 9);
             Assert.Equal(-(33 + 52.128 / 60), V(r, "lat"), 9);
             Assert.Equal(3.7, V(r, "bat"));
+        }
+
+        [Fact]
+        public void HeaderNearTheEndOfTheChunkIsNoMatch()
+        {
+            byte[] chunk = Encoding.ASCII.GetBytes("GSr,1234567890123");   // 17 bytes, the serial not all there
+            Assert.False(new TR203().checkProtocol(chunk, chunk.Length, out _));
+        }
+
+        [Fact]
+        public void CoordinatesAreReadUnderACultureWhoseCurrencySeparatorDiffers()
+        {
+            var culture = (CultureInfo)CultureInfo.GetCultureInfo("ru-RU").Clone();
+            culture.NumberFormat.CurrencyDecimalSeparator = ".";
+            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+            var h = new DecoderHost("TR-203");
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                h.Feed("GSr,123456789012345,1,0,0,0,3,150324,134501,E03737.5678,N5545.1234,150,10.0,90,7,1.2,3.9*00!");
+            }
+            finally { Thread.CurrentThread.CurrentCulture = saved; }
+            var r = Assert.Single(h.Records);
+            Assert.Equal(37 + 37.5678 / 60, V(r, "lon"), 9);
+            Assert.Equal(55 + 45.1234 / 60, V(r, "lat"), 9);
         }
     }
 }
