@@ -80,10 +80,13 @@ namespace IxmeTec
        
         /// <summary>
         /// Returns the number of bytes consumed. Bytes from a packet that does not fit completely
-        /// are not consumed and wait for more data.
+        /// are not consumed and wait in Buff for more data, which is read after them.
         /// </summary>
         public override int ProcessData(byte[] data, int len)
         {
+            Buff.add(data, 0, len);
+            Buff.getPaket(Buff.getLength(), out data);
+            len = data.Length;
             int ost=0,p=0;
             while (ost < len)
             {
@@ -116,9 +119,9 @@ namespace IxmeTec
                         }
                         catch { rlen = 0x36; }
                     }
-                    // If the blocks claim more bytes than were received, only the 54-byte body is
-                    // taken. The remaining bytes are then rescanned as the next data.
-                    if (rlen + ost > len) rlen = 0x36;
+                    // If the blocks claim more bytes than were received, the packet waits for the
+                    // rest.
+                    if (rlen + ost > len) break;
                     byte[] tdb = new byte[rlen];
                     for (int t = 0; t < rlen; t++) tdb[t] = data[ost + t];
                     // The packet is acknowledged even when decoding returns null. The device
@@ -128,6 +131,7 @@ namespace IxmeTec
                     V2sendAnsver(tdb);
                     ost += rlen;
                 }
+                else if (data[0 + ost] == 0x1D || data[0 + ost] == 0x2D) break;//the packet has not all arrived yet
                 else
                 {//пакет мусор.. убегем 3 начала
                     // 0x0C 0x00 is the device's confirmation of an executed command. It clears the
@@ -143,6 +147,7 @@ namespace IxmeTec
                 // Same runaway guard as in checkProtocol.
                 if (p > len) ost = len;
             }
+            Buff.NextByteStartSection(ost);
             return ost;
         }
         /// <summary>
@@ -246,7 +251,7 @@ namespace IxmeTec
                 IMEI = ConvertBCDtoStr(data[12]);
                 // The separator comes from the current culture, so double.Parse (which also uses
                 // the current culture) reads "45.1234" correctly on any server locale.
-                IMEI += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                IMEI += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                 IMEI += ConvertBCDtoStr(data[13]);
                 IMEI += ConvertBCDtoStr(data[14]);
                 dbl_tmp += (double.Parse(IMEI) / 60.0);
@@ -263,7 +268,7 @@ namespace IxmeTec
                 IMEI += ConvertBCDtoStr(data[16]);
                 dbl_tmp2 = double.Parse(IMEI);
                 IMEI = ConvertBCDtoStr(data[17]);
-                IMEI += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                IMEI += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                 IMEI += ConvertBCDtoStr(data[18]);
                 IMEI += ConvertBCDtoStr(data[19]);
                 dbl_tmp2 += (double.Parse(IMEI) / 60.0);
@@ -304,12 +309,12 @@ namespace IxmeTec
                 // The course angle at bytes 28-29 is read the same way.
                 IMEI = ConvertBCDtoStr(data[26]);
                 IMEI += ConvertBCDtoStr(data[27]);
-                IMEI = IMEI.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                IMEI = IMEI.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 mti.addSensor("speed", double.Parse(IMEI));
 
                 IMEI = ConvertBCDtoStr(data[28]);
                 IMEI += ConvertBCDtoStr(data[29]);
-                IMEI = IMEI.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                IMEI = IMEI.Insert(3, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 mti.addSensor("angle", double.Parse(IMEI));
 
                 znak = 1;
@@ -371,22 +376,22 @@ namespace IxmeTec
                 k += ConvertBCDtoStr(data[40]);
                 // Analog and voltage values are 4 digits with the point after two: 0x12, 0x34 ->
                 // 12.34.
-                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 mti.addSensor("ai1", double.Parse(k));
 
                 k = ConvertBCDtoStr(data[41]);
                 k += ConvertBCDtoStr(data[42]);
-                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 mti.addSensor("ai2", double.Parse(k));
 
                 k = ConvertBCDtoStr(data[43]);
                 k += ConvertBCDtoStr(data[44]);
-                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 mti.addSensor("ai3", double.Parse(k));
 
                 k = ConvertBCDtoStr(data[45]);
                 k += ConvertBCDtoStr(data[46]);
-                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 mti.addSensor("ai4", double.Parse(k));
 
                 //бинар do
@@ -413,20 +418,20 @@ namespace IxmeTec
                 //напряжение питания
                 k = ConvertBCDtoStr(data[49]);
                 k += ConvertBCDtoStr(data[50]);
-                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 mti.addSensor("intpwr", double.Parse(k));
 
                 k = ConvertBCDtoStr(data[51]);
                 k += ConvertBCDtoStr(data[52]);
-                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
+                k = k.Insert(2, System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                 mti.addSensor("extpwr", double.Parse(k));
 
                 //дополнительные поля
                 if (data.Length > 56 && data[55] == 0x1E)
                 {
-                    // Here at most 4 blocks are read after the first one, and each must fit within
-                    // data.
-                    int count = 4;
+                    // As in ProcessData, at most 5 blocks are read after the first one, and each
+                    // must fit within data.
+                    int count = 5;
                     int len = data[56];
                     int pos = 57 + len;
                     // A first block longer than the packet keeps the record with the main fields
@@ -543,7 +548,7 @@ namespace IxmeTec
                         val1 = (data[start + 10] & 0xF0) >> 4;
                         val2 = (data[start + 10] & 0x0F);
                         if (val1 != 0x0F) { }
-                        else s += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                        else s += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                         if (val2 > 9) { }
                         else s += val2.ToString();
                         try
@@ -623,7 +628,7 @@ namespace IxmeTec
                         val1 = (data[start + 19] & 0xF0) >> 4;
                         val2 = (data[start + 19] & 0x0F);
                         if (val1 != 0x0F) has_error = false;
-                        else s += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                        else s += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                         if (val2 > 9) has_error = false;
                         else s += val2.ToString();
                         if (has_error)
@@ -655,7 +660,7 @@ namespace IxmeTec
                         if (val1 > 9) { }
                         else s += val1.ToString();
                         if (val2 != 0x0F) { }
-                        else s += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                        else s += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                         val1 = (data[start + 25] & 0xF0) >> 4;
                         val2 = (data[start + 25] & 0x0F);
                         s += val1.ToString() + val2.ToString();
@@ -681,7 +686,7 @@ namespace IxmeTec
                         val1 = (data[start + 30] & 0xF0) >> 4;
                         val2 = (data[start + 30] & 0x0F);
                         if (val1 != 0x0F) { }
-                        else s += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                        else s += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                         if (val2 > 9) { }
                         else s += val2.ToString();
                         val1 = (data[start + 31] & 0xF0) >> 4;
@@ -790,7 +795,7 @@ namespace IxmeTec
                         val1 = (data[start + 7] & 0xF0) >> 4;
                         val2 = (data[start + 7] & 0x0F);
                         if (val1 != 0x0F) has_error = false;
-                        else s += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                        else s += System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                         if (val2 > 9) has_error = false;
                         else s += val2.ToString();
                         if (has_error)

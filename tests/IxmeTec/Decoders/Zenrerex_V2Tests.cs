@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using IxmeTec;
 using Xunit;
 using static Tests.IxmeTec.Decoders.DecoderHost;
@@ -66,6 +68,39 @@ namespace Tests.IxmeTec.Decoders
             Assert.Empty(h.Records);
             Assert.Equal("FF FF FF FF FF FF FF FF 1D 07 00", Hex(Assert.Single(h.Answers)));
             Assert.Empty(h.Events);
+        }
+
+        [Fact]
+        public void PacketSplitOverReadsWaitsForItsRest()
+        {
+            var h = new DecoderHost("ZENREREX-300");
+            byte[] a = H(A), b = H(B);
+            h.Feed(a.Take(30).ToArray());
+            h.Feed(a.Skip(30).Concat(b.Take(58)).ToArray());   // B's extra block not all there yet
+            h.Feed(b.Skip(58).ToArray());
+
+            Assert.Equal(2, h.Records.Count);
+            Assert.Equal(55 + 45.1234 / 60, V(h.Records[0], "lat"), 9);
+            Assert.Equal(528, V(h.Records[1], "lls1"));
+            Assert.Equal(new[] { "FF FF FF FF FF FF FF FF 1D 07 00", "FF FF FF FF FF FF FF FF 2D 08 00" }, h.Answers.Select(Hex));
+        }
+
+        [Fact]
+        public void PacketIsReadUnderACultureWhoseCurrencySeparatorDiffers()
+        {
+            var culture = (CultureInfo)CultureInfo.GetCultureInfo("ru-RU").Clone();
+            culture.NumberFormat.CurrencyDecimalSeparator = ".";
+            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+            var h = new DecoderHost("ZENREREX-300");
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                h.Feed(H(A));
+            }
+            finally { Thread.CurrentThread.CurrentCulture = saved; }
+            var r = Assert.Single(h.Records);
+            Assert.Equal(new[] { 55 + 45.1234 / 60, 37 + 36.5678 / 60, 12.3, 12.34, 4.15 },
+                new[] { "lat", "lon", "speed", "ai1", "intpwr" }.Select(k => V(r, k)));
         }
     }
 }
