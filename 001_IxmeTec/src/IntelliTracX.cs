@@ -43,7 +43,7 @@ namespace IxmeTec
                 {
                     // If a ninth byte exists, it must start the next frame (0xFA) or a text report
                     // ("1"); otherwise this is not taken as this protocol.
-                    if (len > 0x08)
+                    if (len > index + 0x08)
                     {
                         if (!(data[index + 8] == 0xfa))
                         {
@@ -56,9 +56,7 @@ namespace IxmeTec
                                 return false;
                         }
                     }
-                    // Reads from offset 4 of the array, not index + 4, so the ID is right only
-                    // when the frame starts the data.
-                    _IMEI = FM.Digy.ByteConverter.getUintFromLI(data, 4).ToString();
+                    _IMEI = FM.Digy.ByteConverter.getUintFromLI(data, index + 4).ToString();
                     _IMEI = _IMEI.PadLeft(10, '0');
                     return true;
                 }
@@ -134,6 +132,10 @@ namespace IxmeTec
                                 builder2.Append(Convert.ToChar(base.Buff.getByte(num3++)));
                             }
                             str2 = builder2.ToString();
+                            if (Convert.ToChar(base.Buff.getByte(num3)) != '\r')
+                            {
+                                return 0;
+                            }
                             this.RecivedText(str2);
                             base.Buff.NextByteStartSection(num3 + 1);
                         }

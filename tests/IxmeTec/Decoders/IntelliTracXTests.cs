@@ -44,5 +44,22 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal("sent $ST+SPEED=0000,80", h.Events.Last());
             Assert.True(h.W.CanSendCommand());
         }
+
+        [Fact]
+        public void BinaryFrameAfterLeadingBytesGivesItsOwnId()
+        {
+            byte[] bin = H("FAF8 0001 01CA9A3B");
+            byte[] data = H("0D0A", bin, bin);
+            Assert.Equal("1000000001", new IntelliTracX().checkProtocol(data, data.Length, out string id) ? id : null);
+        }
+
+        [Fact]
+        public void ReplySplitOverTwoReadsIsPassedOnWhole()
+        {
+            var h = new DecoderHost("IntelliTrac-X");
+            h.Feed("$MSG he");
+            h.Feed("llo\r");
+            Assert.Equal(new[] { "text $MSG hello" }, h.Events);
+        }
     }
 }
