@@ -86,13 +86,10 @@ namespace IxmeTec
                             continue;
                         }
                         else length += 16;
-                        // If the frame is longer than the bytes buffered, the whole buffer is
-                        // dropped instead of waiting for the rest. A frame split across reads is
-                        // therefore lost.
-                        if (length > Buff.getLength()) //если длина сообщения больше длины буфера, то очищаем буфер
+                        // If the frame is longer than the bytes buffered, it waits for the rest.
+                        if (length > Buff.getLength()) //если длина сообщения больше длины буфера, то ждём остаток
                         {
-                            Buff.clear();
-                            continue;
+                            return 0;
                         }
                         byte[] bpaket;
                         Buff.getPaket(length, out bpaket);
@@ -197,8 +194,8 @@ namespace IxmeTec
                 if ((u & 0x0200) > 0) info.addSensor("do2", 1); else info.addSensor("do2", 0);
                 if ((u & 0x0400) > 0) info.addSensor("do3", 1); else info.addSensor("do3", 0);
                 //Аналоговые входы
-                info.addSensor("ai1", Math.Round(FM.Digy.ByteConverter.getUshortFromBI(data, 46) * 0.001));//AIN1
-                info.addSensor("ai2", Math.Round(FM.Digy.ByteConverter.getUshortFromBI(data, 48) * 0.001)); 
+                info.addSensor("ai1", Math.Round(FM.Digy.ByteConverter.getUshortFromBI(data, 46) * 0.001, 3));//AIN1
+                info.addSensor("ai2", Math.Round(FM.Digy.ByteConverter.getUshortFromBI(data, 48) * 0.001, 3)); 
                 // 172 - parking message
                 // 173 - Move message
                 //178 - DIN1 On

@@ -39,11 +39,18 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(1.2, V(r, "hdop"), 6);
             Assert.Equal(9, V(r, "sat"));
             Assert.Equal(new double[] { 1, 0, 1, 1, 0 }, new[] { V(r, "di1"), V(r, "di2"), V(r, "di5"), V(r, "do1"), V(r, "do2") });
-            Assert.Equal(new double[] { 12, 3 }, new[] { V(r, "ai1"), V(r, "ai2") });
+            Assert.Equal(new double[] { 12, 3.4 }, new[] { V(r, "ai1"), V(r, "ai2") });
             Assert.Equal(new double[] { 1, 2, 3, 4 }, new[] { V(r, "cnt1"), V(r, "cnt2"), V(r, "cnt3"), V(r, "cnt4") });
             Assert.Equal(12.5, V(r, "extpwr"));
             Assert.Equal(4.1, V(r, "intpwr"));
             Assert.Equal(1, V(r, "di6"));
+
+            // a frame split over two reads is decoded once its rest has come
+            h = new DecoderHost("IntelliTrac-A1");
+            h.Feed(io.Take(40).ToArray());
+            h.Feed(io.Skip(40).ToArray());
+            Assert.Equal(123456, V(Assert.Single(h.Records), "dist"));
+            Assert.Equal(new[] { "00-07-00-03-00-00" }, h.AnswersHex);
         }
     }
 }
