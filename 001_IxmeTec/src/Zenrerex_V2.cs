@@ -429,9 +429,9 @@ namespace IxmeTec
                 //дополнительные поля
                 if (data.Length > 56 && data[55] == 0x1E)
                 {
-                    // As in ProcessData, at most 5 blocks are read after the first one, and each
-                    // must fit within data.
-                    int count = 5;
+                    // Here at most 4 blocks are read after the first one, and each must fit within
+                    // data.
+                    int count = 4;
                     int len = data[56];
                     int pos = 57 + len;
                     // A first block longer than the packet keeps the record with the main fields
