@@ -88,7 +88,7 @@ namespace IxmeTec
                             Buff.NextByteStartSection();
                     }
                     else
-                        Buff.NextByteStartSection();
+                        trycnt = 0;
                 }
             } catch (Exception ex)
             {
@@ -165,21 +165,24 @@ namespace IxmeTec
                     if (data[st] == 8)
                         st += 15;
                     // A type-7 block has no fixed length. It ends at the first byte of 8 or less
-                    // found from st+11 onward, and that byte is taken as the next block type.
+                    // found from st+11 onward, and that byte is taken as the next block type;
+                    // without one the block runs up to the checksum.
                     if (data[st] == 7)
                     {
+                        int next = len - 2;
                         for (int i=st+11;i<len-2;i++)
                         {
                             if (data[i]<=8)
                             {
-                                st = i;
+                                next = i;
                                 break;
                             }
                         }                        
+                        st = next;
                     }
-                    // An unknown type byte is skipped one byte at a time, which keeps the loop
-                    // moving forward.
-                    if (data[st] > 7)
+                    // An unknown type byte (0 or above 8) is skipped one byte at a time, which
+                    // keeps the loop moving forward.
+                    if (data[st] > 8 || data[st] == 0)
                         st++;
                 }
             } catch (Exception)

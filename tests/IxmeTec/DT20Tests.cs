@@ -63,6 +63,8 @@ namespace Tests.IxmeTec
             Assert.Equal(700, r.getSensorValue("dist"));
             Assert.Equal(new double[] { 1, 0, 1 }, new[] { r.getSensorValue("di1"), r.getSensorValue("di2"), r.getSensorValue("di3") });
             Assert.Equal(5001, r.getSensorValue("ai5"));
+            // a read that ends with fewer than 7 bytes of the frame
+            Assert.Single(Feed(frame.Take(4).ToArray(), frame.Skip(4).ToArray()));
 
             byte[] bad = Frame(123456, 1700000000, badSum: true);
             Assert.False(new DT20().checkProtocol(bad, bad.Length, out _));

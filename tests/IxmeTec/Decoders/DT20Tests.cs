@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Threading.Tasks;
 using IxmeTec;
 using Xunit;
 using static Tests.IxmeTec.Decoders.DecoderHost;
@@ -41,6 +43,28 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(new[] { 55.75, 37.625, 90, 180, 0 }, new[] { V(a, "lat"), V(a, "lon"), Math.Round(V(a, "speed"), 6), V(a, "angle"), V(a, "sos") });
             Assert.Equal(new[] { 55.5, 37.5, 0, 90, 1 }, new[] { V(b, "lat"), V(b, "lon"), V(b, "speed"), V(b, "angle"), V(b, "sos") });
             Assert.Empty(host.Answers);
+        }
+
+        /// <summary>
+        /// A type-7 block ended by a type-8 block, a zero byte between blocks and a type-7 block
+        /// that runs to the checksum: both positions are records and the frame is done with.
+        /// </summary>
+        [Fact]
+        public void TypeSevenAndZeroBytesEndWhereTheNextBlockStarts()
+        {
+            byte[] payload = Bytes(
+                Position(1, 5001, 1700000000, 55.75f, 37.625f, 250, 0, 0),
+                (byte)7, Zeros(10), "TEXT", (byte)8, (byte)3, Zeros(13), (byte)0,
+                Position(2, 5001, 1700000060, 55.5f, 37.5f, 0, 270, 1),
+                (byte)7, Zeros(10), "TEXT");
+            byte[] frame = Bytes("DT", (byte)payload.Length, (ushort)0, payload);
+            frame = Bytes(frame, CRC.CRCwordSumm(frame, 0, frame.Length));
+
+            var host = new DecoderHost("DT20");
+            Assert.True(Task.Run(() => host.Feed(frame)).Wait(5000));
+
+            Assert.Equal(2, host.Records.Count);
+            Assert.Equal(new[] { 55.5, 37.5, 90, 1 }, new[] { "lat", "lon", "angle", "sos" }.Select(k => V(host.Records[1], k)));
         }
     }
 }
