@@ -101,16 +101,16 @@ namespace IxmeTec
                         }
                         paket = sb.ToString();
                         // A complete message has 14 or 16 commas before its terminator; that is 15
-                        // or 17 fields after Split. Any other count returns at once and leaves the
-                        // buffer untouched, so a message still arriving is read again on the next
-                        // call.
+                        // or 17 fields after Split. With no terminator yet the call returns and
+                        // leaves the buffer untouched, so a message still arriving is read again on
+                        // the next call; a terminated message with another count is dropped.
                         if ((k == 14) || (k == 16))
                         {
                             MTInfo mt = Razbor_AutoPeleng(paket);
                             ToDB(mt);
                         }
-                        else
-                            return 0;//неправильное сообщение, выходим
+                        else if (i == Buff.getLength())
+                            return 0;//сообщение пришло не полностью, выходим
                         // Drops the message, but not its terminator; the terminator is skipped one
                         // byte at a time on later passes.
                         Buff.NextByteStartSection(i);
@@ -190,10 +190,11 @@ namespace IxmeTec
                 double lon = 0;
                 // Degrees are the first three characters; minutes are two digits plus the four
                 // fraction digits after the dot. For example, "04549.8720" gives 45 + 49.8720/60 ≈
-                // 45.8312. A leading space such as " 04549.8720" would shift these offsets. The
+                // 45.8312. A leading space such as " 04549.8720" is trimmed first. The
                 // separator comes from the current culture so the text parses there.
+                ss[6] = ss[6].Trim();
                 if (ss[6].Length > 2) //5 для минут, 1 до точки, 1 после точки и 6 положение после точки для секунд
-                    lon = int.Parse(ss[6].Substring(0, 3)) + double.Parse(ss[6].Substring(3, 2) + CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + ss[6].Substring(6, 4)) / 60;
+                    lon = int.Parse(ss[6].Substring(0, 3)) + double.Parse(ss[6].Substring(3, 2) + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + ss[6].Substring(6, 4)) / 60;
                 else
                     lon = 0;
                 // West longitude and (below) south latitude are stored as negative values.
@@ -204,7 +205,7 @@ namespace IxmeTec
                 // Latitude has two degree digits, e.g. "5117.52430" gives 51 + 17.5243/60 ≈
                 // 51.2921. Only four fraction digits are read.
                 if (ss[4].Length > 2)//5 для минут, 1 до точки, 1 после точки и 6 положение после точки для секунд
-                    lat = int.Parse(ss[4].Substring(0, 2)) + double.Parse(ss[4].Substring(2, 2) + CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator + ss[4].Substring(5, 4)) / 60;
+                    lat = int.Parse(ss[4].Substring(0, 2)) + double.Parse(ss[4].Substring(2, 2) + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + ss[4].Substring(5, 4)) / 60;
                 else
                     lat = 0;
                 if (ss[5] == "S") lat *= -1;

@@ -38,5 +38,21 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(2, host.Records.Count);
             Assert.Empty(host.Answers);
         }
+
+        /// <summary>
+        /// A whole message of another field count (the 20-field form ending in ###) is dropped and
+        /// the next one is read; a longitude with a leading space is read as without it.
+        /// </summary>
+        [Fact]
+        public void OtherFieldCountIsDroppedAndLongitudeMayLeadWithASpace()
+        {
+            var host = new DecoderHost("Autopeleng");
+            host.Feed("#359346011070235,130726,101124,3,5117.52430,N, 04549.8720,E,  0,20,0000000000000001,2A,00000,18,E7,0000,0067,0097,0000,###\r\n" +
+                "#359346011070235,240315,093105,3,5117.52430,N, 04549.8720,E,  0,20,0067,2A,00120,E7,05\r\n");
+
+            MTInfo m = Assert.Single(host.Records);
+            Assert.Equal(new DateTime(2024, 3, 15, 9, 31, 5), m.MTDate);
+            Assert.Equal(new[] { 51.292072, 45.8312 }, new[] { "lat", "lon" }.Select(k => Math.Round(V(m, k), 6)));
+        }
     }
 }
