@@ -90,7 +90,7 @@ namespace IxmeTec
                         {
                             // A frame that has not fully arrived sets PacketTotal to 0 and leaves
                             // the bytes in Buff for the next call.
-                            if (DataLegth <= Buff.getLength())
+                            if (DataLegth + 12 <= Buff.getLength())
                             {
                                 int count = Buff.getByte(9);
 
@@ -156,10 +156,15 @@ namespace IxmeTec
                                 PacketTotal = 0;
                             } // DataLeght
                         } // 0x08
+                        else
+                            Buff.NextByteStartSection();
                     }
                     else
                     {
-                        Buff.NextByteStartSection();
+                        // Fewer than 17 bytes may be a login or the first bytes of a frame still
+                        // arriving, so they wait for the next call.
+                        if (Buff.getLength() < 17) PacketTotal = 0;
+                        else Buff.NextByteStartSection();
                     }
 
                 }

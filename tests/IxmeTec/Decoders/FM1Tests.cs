@@ -34,5 +34,23 @@ namespace Tests.IxmeTec.Decoders
                 .Select(k => V(a, k)));
             Assert.Equal(new[] { "01", "00 00 00 02" }, h.Answers.Select(Hex));
         }
+
+        /// <summary>
+        /// Reads that end inside the login, inside a batch's first 16 bytes and just before its
+        /// last 12 bytes wait for the rest; a codec 7 batch before it is stepped over.
+        /// </summary>
+        [Fact]
+        public void PartsOfTheLoginAndOfABatchWaitAndAnotherCodecIsSteppedOver()
+        {
+            var h = new DecoderHost("Teltonika-FM1");
+            byte[] other = Batch(7, R2), all = H(Login, other, Batch(8, R2, R1));
+            int[] cuts = { 0, 10, Login.Length + other.Length + 10, all.Length - 12, all.Length };
+            for (int i = 1; i < cuts.Length; i++) h.Feed(all.Skip(cuts[i - 1]).Take(cuts[i] - cuts[i - 1]).ToArray());
+
+            Assert.Equal(2, h.Records.Count);
+            Assert.All(h.Records, r => Assert.Equal(Imei, r.IMEI));
+            Assert.Equal(123456789012, V(h.Records[1], "rfid"));
+            Assert.Equal(new[] { "01", "00 00 00 02" }, h.Answers.Select(Hex));
+        }
     }
 }
