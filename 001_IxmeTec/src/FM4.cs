@@ -52,9 +52,9 @@ namespace IxmeTec
         public override int ProcessData(byte[] data, int len)
         {
             Buff.add(data, 0, len);
-            // nCount caps the loop at one pass per received byte. Each pass either consumes a
-            // frame or drops one byte, so a buffer that never forms a valid frame cannot loop
-            // forever.
+            // nCount caps the loop at one pass per received byte. Each pass consumes a frame, drops
+            // one byte or stops to wait for more, so a buffer that never forms a valid frame cannot
+            // loop forever.
             int nCount = len;
             try
             {
@@ -178,8 +178,7 @@ namespace IxmeTec
 
                             
                         }
-
-                        if (Buff.getLength() > 15 && Buff.getByte(8) == 0x07)
+                        else if (Buff.getLength() > 15 && Buff.getByte(8) == 0x07)
                         {
                             if (dataLen <= Buff.getLength())
                             {
@@ -261,11 +260,17 @@ namespace IxmeTec
                             }
 
                         }
+                        // A whole frame of another codec (its CRC matched) is stepped over.
+                        else
+                            Buff.NextByteStartSection(dataLen + 12);
 
                     }
                     else
                     {
-                        Buff.NextByteStartSection();
+                        // Fewer than 17 bytes may be a handshake or the first bytes of a frame
+                        // still arriving, so they wait for the next call.
+                        if (Buff.getLength() < 17) nCount = 0;
+                        else Buff.NextByteStartSection();
                     }
                 }
             }

@@ -80,6 +80,23 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal("00 00 00 01", Hex(Assert.Single(h.Answers)));
         }
 
+        /// <summary>
+        /// Reads that end inside the login and inside a batch's first 16 bytes wait for the rest;
+        /// a codec 12 frame (a command's answer) before the batch is stepped over.
+        /// </summary>
+        [Fact]
+        public void PartsOfTheLoginAndOfABatchWaitAndAnotherCodecIsSteppedOver()
+        {
+            var h = new DecoderHost("Teltonika-FM4");
+            byte[] other = Batch(12, "06 00000004 4F4B2121"), all = H(Login, other, Batch(8, R1, R2));
+            int[] cuts = { 0, 10, Login.Length + other.Length + 10, all.Length };
+            for (int i = 1; i < cuts.Length; i++) h.Feed(all.Skip(cuts[i - 1]).Take(cuts[i] - cuts[i - 1]).ToArray());
+
+            Assert.Equal(2, h.Records.Count);
+            Assert.All(h.Records, r => Assert.Equal(Imei, r.IMEI));
+            Assert.Equal(new[] { "01", "00 00 00 02" }, h.Answers.Select(Hex));
+        }
+
         /// <summary>getFirstMessage and getMessage decode back in a second worker; its answers confirm them.</summary>
         [Fact]
         public void EncodedRecordsDecodeBackAndTheAnswersConfirmThem()
