@@ -110,6 +110,7 @@ namespace Tests.ZalveNix
                 Assert.Equal(new[] { Unknown }, form.Invoke((Func<string[]>)(() =>
                     ((DataTable)((DataGridView)Find(form, "dataGridView")).DataSource).Rows.Cast<DataRow>().Select(r => r["imei"].ToString()).ToArray())));
                 program.CloseDialog(form);
+                Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(ProgramHost.Folder, "inf.cfg")));
             }
         }
 

@@ -7,6 +7,7 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 using System.Globalization;
+using System.Security.Cryptography;
 using System.Data.SQLite;
 using System.Data.Common;
 using System.Windows.Forms;
@@ -64,8 +65,17 @@ namespace ZalveNix
             // The file must hold exactly two lines, the login and then the password; any other
             // line count counts as no saved credentials.
             if (lines.Length != 2) return res;
+            try
+            {
+                // The password is kept protected for the current user, in base64.
+                pass = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(lines[1]), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception)
+            {
+                // A password saved unprotected, or by another user, counts as no saved credentials.
+                return res;
+            }
             login = lines[0];
-            pass = lines[1];
             res = true;
             return res;
         }
@@ -77,9 +87,9 @@ namespace ZalveNix
         {
             try
             {
-                // Overwrites inf.cfg with the login on the first line and the password on the
-                // second, the layout getLoginPass expects.
-                File.WriteAllLines(PasswordFile, new string[] { login, pass });
+                // Overwrites inf.cfg with the login on the first line and the password, protected
+                // for the current user (base64), on the second, the layout getLoginPass expects.
+                File.WriteAllLines(PasswordFile, new string[] { login, Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(pass), null, DataProtectionScope.CurrentUser)) });
             }
             catch (Exception ex)
             {
@@ -142,14 +152,14 @@ namespace ZalveNix
                 // ContentLength must be set before GetRequestStream, because the body length is
                 // fixed once the stream is opened.
                 httpWebRequest2.ContentLength = data.Length;
-                var stream = httpWebRequest2.GetRequestStream();
-                stream.Write(data, 0, data.Length);
+                using (var stream = httpWebRequest2.GetRequestStream())
+                    stream.Write(data, 0, data.Length);
                 
-                var httpWebResponse2 = (HttpWebResponse)httpWebRequest2.GetResponse();
-                var streamResponse = httpWebResponse2.GetResponseStream();
-                var streamReader = new StreamReader(streamResponse);
-                string receiveStream2 = streamReader.ReadToEnd();
-                httpWebResponse2.Close();
+                string receiveStream2;
+                using (var httpWebResponse2 = (HttpWebResponse)httpWebRequest2.GetResponse())
+                using (var streamResponse = httpWebResponse2.GetResponseStream())
+                using (var streamReader = new StreamReader(streamResponse))
+                    receiveStream2 = streamReader.ReadToEnd();
                 res = jsonSerializer.Deserialize<FTAutosVinLoaderHistory>(receiveStream2);
             }
             catch (Exception ex)
@@ -203,14 +213,14 @@ namespace ZalveNix
                 string url = "{" + string.Format("\"login\": \"{0}\", \"password\": \"{1}\", \"idents\": \"{2}\"", login, pass, idents) + "}";
                 var data = Encoding.UTF8.GetBytes(url);
                 httpWebRequest2.ContentLength = data.Length;
-                var stream = httpWebRequest2.GetRequestStream();
-                stream.Write(data, 0, data.Length);
+                using (var stream = httpWebRequest2.GetRequestStream())
+                    stream.Write(data, 0, data.Length);
 
-                var httpWebResponse2 = (HttpWebResponse)httpWebRequest2.GetResponse();
-                var streamResponse = httpWebResponse2.GetResponseStream();
-                var streamReader = new StreamReader(streamResponse);
-                string receiveStream2 = streamReader.ReadToEnd();
-                httpWebResponse2.Close();
+                string receiveStream2;
+                using (var httpWebResponse2 = (HttpWebResponse)httpWebRequest2.GetResponse())
+                using (var streamResponse = httpWebResponse2.GetResponseStream())
+                using (var streamReader = new StreamReader(streamResponse))
+                    receiveStream2 = streamReader.ReadToEnd();
                 // Error checks are substring matches on the raw reply. Any reply that contains
                 // "Error" or "NoAuth" anywhere is treated as that failure, and "Error" is checked
                 // first.
