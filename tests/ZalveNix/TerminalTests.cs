@@ -172,14 +172,15 @@ namespace Tests.ZalveNix
         [Fact]
         public void BadCrcAnswerIsIgnoredAndTheRequestRepeated()
         {
-            // The energy type's answers leave with a wrong CRC: the prefix's diesel stays shown.
-            ProgramHost.Reset(terminal: Terminal(Imei, "vin=" + Vin, "vehicle_type=1", "energy_type=1", "bad_crc=115"));
+            // The energy type's answers leave with a wrong CRC: the prefix's diesel stays shown,
+            // also past a state poll, which leaves the request waiting to be asked again.
+            ProgramHost.Reset(new[] { "show_selftests=True" }, Terminal(Imei, "vin=" + Vin, "vehicle_type=1", "energy_type=1", "bad_crc=115"));
             using (var program = ProgramHost.Start())
             {
                 Assert.True(program.StatusIs("readyForWrite"), "not ready");
                 Click(program, "readParamsbutton");
                 Assert.True(program.StatusIs("requestEnergySource"), "energy type not asked");
-                Thread.Sleep(2000);
+                Thread.Sleep(6000);
                 Assert.True(program.Get(f => Checked(f, 2) && !Checked(f, 1)));
                 Assert.Equal(program.Resource("requestEnergySource"), program.Text("statusLabel"));
 

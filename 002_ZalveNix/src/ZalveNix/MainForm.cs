@@ -29,7 +29,7 @@ namespace ZalveNix
 
         /// <summary>
         /// Per-connection state, recreated in configureDevice. lastCommand is what the timeout
-        /// handler resends.
+        /// handler resends, null while no command waits for its reply.
         /// </summary>
         private class deviceState
         {
@@ -514,6 +514,7 @@ namespace ZalveNix
             {
                 MessageBox.Show(getResourceText("alreadyStarted"));
                 this.Close();
+                return;
             }
             if (!Directory.Exists(Application.StartupPath + "\\Logs"))
                 Directory.CreateDirectory(Application.StartupPath + "\\Logs");
@@ -706,6 +707,7 @@ namespace ZalveNix
         private void cancelCommandTimeoutTimer()
         {
             TimeoutCommand_Timer.Change(-1, -1);
+            currentState.lastCommand = null;
         }
 
         private void TimeoutCommandTimer_Tick(object stateInfo)
@@ -764,7 +766,8 @@ namespace ZalveNix
                 }
 
                 configureDevice();
-                zenrerexEG.connect();
+                if (!zenrerexEG.connect())
+                    throw new Exception(EGFirmwareLoader.usbUtils.lastError);
 
                 addToLog("Найден ZENREREX-112EG");
 
@@ -778,6 +781,11 @@ namespace ZalveNix
             catch (Exception ex)
             {
                 addToLog("Ошибка поиска ZENREREX-112EG: " + ex.ToString());
+                // The device is dropped and the search goes on.
+                if (zenrerexEG != null)
+                    zenrerexEG.disconnect();
+                zenrerexEG = null;
+                FindEG_Timer.Change(1000, -1);
             }
         }
 
@@ -1138,6 +1146,10 @@ namespace ZalveNix
             catch (Exception ex)
             {
                 addToLog("Ошибка при чтении параметра: " + ex.ToString());
+                // A state reply that could not be decoded never reached parsePacket, which re-arms
+                // the poll.
+                if (id == (int)commandIDs.READ_STATE)
+                    getState_Timer.Change(5000, -1);
             }
         }
 
@@ -2429,6 +2441,13 @@ namespace ZalveNix
         {
             if (zenrerexEG == null)
                 return;
+            // A read or write still waiting for its reply keeps its timeout and lastCommand: the
+            // poll comes 5 s later.
+            if (currentState.lastCommand != null)
+            {
+                getState_Timer.Change(5000, -1);
+                return;
+            }
 
             cancelCommandTimeoutTimer();
             
