@@ -125,6 +125,7 @@ namespace ZalveNix
             catch (Exception e)
             {
                 MainForm.wrtiteToLogFile(String.Format("[{0}] Ошибка сохранения информации в БД! (imei: {2}). {1}", DateTime.Now.ToString("HH:mm:ss"), e.ToString(), imei));
+                conn.Close();
                 return false;
             }
         }

@@ -82,8 +82,8 @@ namespace ZalveNix
                 if (conn == null) return null;
                 SQLiteDataAdapter a = new SQLiteDataAdapter(strQuery,conn);
                 DataTable dt = new DataTable();
-                a.Fill(dt);
-                conn.Close();
+                try { a.Fill(dt); }
+                finally { conn.Close(); }
                 return dt;
             }
             catch (Exception e)
@@ -130,8 +130,8 @@ namespace ZalveNix
                 SQLiteDataAdapter a = new SQLiteDataAdapter(strQuery,conn);
                 a.SelectCommand.Parameters.AddWithValue("@imei", imei ?? "");
                 DataTable dt = new DataTable();
-                a.Fill(dt);
-                conn.Close();
+                try { a.Fill(dt); }
+                finally { conn.Close(); }
                 if (dt == null) return null;
                 if (dt.Rows.Count == 0) return null;
                 ui = parse(dt.Rows[0]);
@@ -157,8 +157,8 @@ namespace ZalveNix
                 if (conn == null) return null;
                 SQLiteDataAdapter a = new SQLiteDataAdapter(strQuery,conn);
                 DataTable dt = new DataTable();
-                a.Fill(dt);
-                conn.Close();
+                try { a.Fill(dt); }
+                finally { conn.Close(); }
                 if (dt == null) return lst;
                 if (dt.Rows.Count == 0) return lst;
                 foreach (DataRow dr in dt.Rows)
