@@ -62,7 +62,7 @@ namespace EGFirmwareLoader
                 string[] buf;
                 string name="";
                 // On some devices SerialString may be null, and the exception ends the loop.
-                buf = usbRegistry.Device.Info.SerialString.Split(new char[] { '!' });
+                buf = usbRegistry.Device.Info.SerialString.Split(new char[] { '!' }, 2);
                 if (buf.Length < 2) name = ""; else name = buf[1];
                 usbZenrerexDevice dev = new usbZenrerexDevice();
                 dev.device = usbRegistry.Device;

@@ -131,6 +131,9 @@ namespace EGFirmwareLoader
             {
                 usbUtils.lastError = ex.Message;
                 AddToLog("usbZenrerexDevice connect error: " + ex.ToString());
+                // The handle opened above is not left open.
+                if (device.IsOpen)
+                    device.Close();
             }
             return false;
         }
@@ -192,19 +195,19 @@ namespace EGFirmwareLoader
         /// </summary>
         private void OnRxEndPointData(object sender, EndpointDataEventArgs e)
         {
-            try
+            for (int i = 0; i < e.Count; i++)
             {
-                for (int i = 0; i < e.Count; i++)
+                try
                 {
                     byte buf = e.Buffer[i];
                     ProcessNextByte(buf);
                 }
-            }
-            catch (Exception ex) 
-            {
-                AddToLog("rcverror: " + ex.ToString());
-                packet.Clear();
-                rcv_state = 0;
+                catch (Exception ex) 
+                {
+                    AddToLog("rcverror: " + ex.ToString());
+                    packet.Clear();
+                    rcv_state = 0;
+                }
             }
         }
 
@@ -596,8 +599,8 @@ namespace EGFirmwareLoader
 
                             else
                             {
-                                for (int i = 0; i < length - 5; i++)
-                                    data_string += packet[i + 8].ToString("x2") + " ";
+                                for (int i = 0; i < len; i++)
+                                    data_string += packet[i + index].ToString("x2") + " ";
                             }
                 DebugLineAdd(task, text_name, data_string, time,"","");
                 #endregion
