@@ -39,6 +39,10 @@ namespace Tests.ZalveNix
             if (settings != null)
                 File.WriteAllLines(Path.Combine(Folder, "settings.cfg"), settings);
             SetTerminal(terminal);
+            // Mono's file dialog opens in the folder it used last (~/.mono/mwf_config); one since
+            // deleted, as an earlier clone's, opens it behind an error box that nothing answers.
+            string dialogMemory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "mwf_config");
+            if (File.Exists(dialogMemory)) File.Delete(dialogMemory);
             MainForm.cfg = new Config(); // static: the settings of the run before would stay without a file
         }
 
