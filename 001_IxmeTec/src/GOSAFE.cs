@@ -195,20 +195,27 @@ namespace IxmeTec
                             try
                             {
                                 // Offsets assume "HHNNSSDDMMYY" then one separator character, then
-                                // cell data from index 13. Semicolons are changed to commas. A
-                                // cell value holding "65535" is not stored.
-                                int DD = int.Parse(value.Substring(6, 2));
-                                int MM = int.Parse(value.Substring(8, 2));
-                                int YY = int.Parse(value.Substring(10, 2));
-                                if (YY < 90) YY += 2000; else YY += 1900;
-                                int h = int.Parse(value.Substring(0, 2));
-                                int m = int.Parse(value.Substring(2, 2));
-                                int s = int.Parse(value.Substring(4, 2));
-                                if (DD > 0)
-                                    info.MTDate = new DateTime(YY, MM, DD, h, m, s);
-                                else
-                                    info.MTDate = DateTime.Now.ToUniversalTime();
-                                string cellid = value.Substring(13).Replace(';', ',');
+                                // cell data from index 13. The plain cell field, digits only as in
+                                // "cll:250023003136993", is the cell id alone and leaves the time
+                                // as it is. Semicolons are changed to commas. A cell value holding
+                                // "65535" is not stored.
+                                string cellid = value;
+                                if (value.Length > 13 && !char.IsDigit(value[12]))
+                                {
+                                    int DD = int.Parse(value.Substring(6, 2));
+                                    int MM = int.Parse(value.Substring(8, 2));
+                                    int YY = int.Parse(value.Substring(10, 2));
+                                    if (YY < 90) YY += 2000; else YY += 1900;
+                                    int h = int.Parse(value.Substring(0, 2));
+                                    int m = int.Parse(value.Substring(2, 2));
+                                    int s = int.Parse(value.Substring(4, 2));
+                                    if (DD > 0)
+                                        info.MTDate = new DateTime(YY, MM, DD, h, m, s);
+                                    else
+                                        info.MTDate = DateTime.Now.ToUniversalTime();
+                                    cellid = value.Substring(13);
+                                }
+                                cellid = cellid.Replace(';', ',');
                                 if (!cellid.Contains("65535")) info.addSensor("cellid", cellid);
                             }
                             catch (Exception ex) { ToL("cll error (" + ss[i] + ")", ex); }

@@ -12,7 +12,7 @@ namespace Tests.IxmeTec.Decoders
         public void DecodesGpsCellAndAdcFieldsAndWaitsForTheTerminator()
         {
             var h = new DecoderHost("GOSAFE");
-            string first = "*GS02,865112022009726,gps:311224080100;A;N5545.0746;E03737.1054;12.5;90.5,mgr:1500,adc:0;12.25;1;24.5#";
+            string first = "*GS02,865112022009726,gps:311224080100;A;N5545.0746;E03737.1054;12.5;90.5,cll:250023003136993,mgr:1500,adc:0;12.25;1;24.5#";
             string second = "*GS02,865112022009726,gps:010125101500;V;S3352.128;W07040.158;0;0,cll:101500010125;250;01;1234;5678#";
             Assert.Equal("GOSAFE 865112022009726", h.Identify(System.Text.Encoding.ASCII.GetBytes(first)));
 
@@ -33,6 +33,7 @@ namespace Tests.IxmeTec.Decoders
             Assert.Equal(1500, V(r, "dist"));
             Assert.Equal(12.25, V(r, "extpwr"));
             Assert.Equal(24.5, V(r, "temppcb"));
+            Assert.Equal("250023003136993", r.StringSensors["cellid"]); // the plain cell field keeps the gps time
 
             r = h.Records[1];
             Assert.Equal(new DateTime(2025, 1, 1, 10, 15, 0), r.MTDate);
