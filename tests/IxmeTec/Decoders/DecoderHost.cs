@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using IxmeTec;
 
 namespace Tests.IxmeTec.Decoders
@@ -52,6 +54,23 @@ namespace Tests.IxmeTec.Decoders
 
         public void Feed(params byte[] data) { W.ProcessData(data, data.Length); }
         public void Feed(string text) { Feed(Encoding.ASCII.GetBytes(text)); }
+
+        /// <summary>
+        /// Feeds the bytes under a culture whose currency separator is not its number separator
+        /// (a ru-RU copy: number ",", currency "."), then gives the thread its culture back.
+        /// </summary>
+        public void FeedUnderAnotherCurrencySeparator(byte[] data)
+        {
+            var culture = (CultureInfo)CultureInfo.GetCultureInfo("ru-RU").Clone();
+            culture.NumberFormat.CurrencyDecimalSeparator = ".";
+            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                Feed(data);
+            }
+            finally { Thread.CurrentThread.CurrentCulture = saved; }
+        }
 
         public IEnumerable<string> Texts { get { return Answers.Select(a => Encoding.ASCII.GetString(a)); } }
         public IEnumerable<string> AnswersHex { get { return Answers.Select(a => BitConverter.ToString(a)); } }

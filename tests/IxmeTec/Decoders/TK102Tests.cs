@@ -1,7 +1,5 @@
 using System;
-using System.Globalization;
 using System.Text;
-using System.Threading;
 using Xunit;
 using static Tests.IxmeTec.Decoders.DecoderHost;
 
@@ -68,17 +66,9 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void CoordinatesAreReadUnderACultureWhoseCurrencySeparatorDiffers()
         {
-            var culture = (CultureInfo)CultureInfo.GetCultureInfo("ru-RU").Clone();
-            culture.NumberFormat.CurrencyDecimalSeparator = ".";
-            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
             var h = new DecoderHost("TK-102");
-            try
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-                h.Feed("imei:359587010124900,tracker,2403151345,,F,134501.000,A,5545.1234,N,03737.5678,E,10.00,;"
-                    + "2403151345,+79001234567,GPRMC,134501.000,A,3352.1280,S,07040.1580,W,5.00,270.00,150324,,,A*62,F,imei:359587010124900\r");
-            }
-            finally { Thread.CurrentThread.CurrentCulture = saved; }
+            h.FeedUnderAnotherCurrencySeparator(Encoding.ASCII.GetBytes("imei:359587010124900,tracker,2403151345,,F,134501.000,A,5545.1234,N,03737.5678,E,10.00,;"
+                + "2403151345,+79001234567,GPRMC,134501.000,A,3352.1280,S,07040.1580,W,5.00,270.00,150324,,,A*62,F,imei:359587010124900\r"));
             Assert.Equal(2, h.Records.Count);
             Assert.Equal(55 + 45.1234 / 60, V(h.Records[0], "lat"), 9);
             Assert.Equal(-(33 + 52.128 / 60), V(h.Records[1], "lat"), 9);

@@ -1,8 +1,6 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using IxmeTec;
 using Xunit;
 using static Tests.IxmeTec.Decoders.DecoderHost;
@@ -57,16 +55,8 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void CoordinatesAreReadUnderACultureWhoseCurrencySeparatorDiffers()
         {
-            var culture = (CultureInfo)CultureInfo.GetCultureInfo("ru-RU").Clone();
-            culture.NumberFormat.CurrencyDecimalSeparator = ".";
-            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
             var h = new DecoderHost("TR-203");
-            try
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-                h.Feed("GSr,123456789012345,1,0,0,0,3,150324,134501,E03737.5678,N5545.1234,150,10.0,90,7,1.2,3.9*00!");
-            }
-            finally { Thread.CurrentThread.CurrentCulture = saved; }
+            h.FeedUnderAnotherCurrencySeparator(Encoding.ASCII.GetBytes("GSr,123456789012345,1,0,0,0,3,150324,134501,E03737.5678,N5545.1234,150,10.0,90,7,1.2,3.9*00!"));
             var r = Assert.Single(h.Records);
             Assert.Equal(37 + 37.5678 / 60, V(r, "lon"), 9);
             Assert.Equal(55 + 45.1234 / 60, V(r, "lat"), 9);

@@ -1,7 +1,5 @@
 using System;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using IxmeTec;
 using Xunit;
 using static Tests.IxmeTec.Decoders.DecoderHost;
@@ -88,16 +86,8 @@ namespace Tests.IxmeTec.Decoders
         [Fact]
         public void PacketIsReadUnderACultureWhoseCurrencySeparatorDiffers()
         {
-            var culture = (CultureInfo)CultureInfo.GetCultureInfo("ru-RU").Clone();
-            culture.NumberFormat.CurrencyDecimalSeparator = ".";
-            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
             var h = new DecoderHost("ZENREREX-300");
-            try
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-                h.Feed(H(A));
-            }
-            finally { Thread.CurrentThread.CurrentCulture = saved; }
+            h.FeedUnderAnotherCurrencySeparator(H(A));
             var r = Assert.Single(h.Records);
             Assert.Equal(new[] { 55 + 45.1234 / 60, 37 + 36.5678 / 60, 12.3, 12.34, 4.15 },
                 new[] { "lat", "lon", "speed", "ai1", "intpwr" }.Select(k => V(r, k)));

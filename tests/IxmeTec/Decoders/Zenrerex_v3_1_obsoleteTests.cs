@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using System.Globalization;
 using System.Text;
-using System.Threading;
 using IxmeTec;
 using Xunit;
 using static Tests.IxmeTec.Decoders.DecoderHost;
@@ -67,7 +65,7 @@ namespace Tests.IxmeTec.Decoders
         /// <summary>
         /// A south/west position in the float (gadget) format, DDMM.mmmm, keeps the minutes on the
         /// degrees' side; the BCD position reads under a culture whose currency separator is not
-        /// its number separator (mr-IN under Mono: "`" and ".").
+        /// its number separator.
         /// </summary>
         [Fact]
         public void FloatPositionSouthWestAndBcdPositionUnderAnotherCurrencySeparator()
@@ -75,13 +73,7 @@ namespace Tests.IxmeTec.Decoders
             var h = new DecoderHost(new Zenrerex_v3_1_obsolete());
             h.Feed(WithCrc(H("DA 04 0B 00 23 5A 1F 07 16 170524 102030 2F 0F 42",
                 Bytes(-3351.9f, -7039f, (ushort)600, (ushort)90, (short)150), "0000 13")));
-            var old = Thread.CurrentThread.CurrentCulture;
-            try
-            {
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("mr-IN");
-                h.Feed(H(F02));
-            }
-            finally { Thread.CurrentThread.CurrentCulture = old; }
+            h.FeedUnderAnotherCurrencySeparator(H(F02));
 
             Assert.Equal(2, h.Records.Count);
             Assert.Equal(-33.865, V(h.Records[0], "lat"), 4);

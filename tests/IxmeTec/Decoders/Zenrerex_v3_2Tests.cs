@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Globalization;
 using System.Text;
-using System.Threading;
 using IxmeTec;
 using Xunit;
 using static Tests.IxmeTec.Decoders.DecoderHost;
@@ -123,20 +121,14 @@ namespace Tests.IxmeTec.Decoders
 
         /// <summary>
         /// The BCD position reads under a culture whose currency separator is not its number
-        /// separator (mr-IN under Mono: "`" and ".").
+        /// separator.
         /// </summary>
         [Fact]
         public void BcdPositionUnderAnotherCurrencySeparator()
         {
             var h = new DecoderHost("ZENREREX-111");
             h.Identify(H(F02));
-            var old = Thread.CurrentThread.CurrentCulture;
-            try
-            {
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("mr-IN");
-                h.Feed(H(F02));
-            }
-            finally { Thread.CurrentThread.CurrentCulture = old; }
+            h.FeedUnderAnotherCurrencySeparator(H(F02));
 
             MTInfo a = Assert.Single(h.Records);
             Assert.Equal(55 + 45.1234 / 60, V(a, "lat"), 9);
