@@ -98,6 +98,9 @@ namespace IxmeTec
                                 break;
                         }
                     }
+                    // Fewer than 6 bytes that begin "*GS02," wait for the rest.
+                    else if ((Buff.getLength() <= 5) && Enumerable.Range(0, Buff.getLength()).All(k => Buff.getByte(k) == "*GS02,"[k]))
+                        return 0;
                     else
                         Buff.NextByteStartSection();
                 }

@@ -97,7 +97,9 @@ namespace IxmeTec
                     // The extra blocks follow the body as [0x1E][length][content]. The first
                     // length sits at byte 56 and its content starts at 57. For example, length 10
                     // gives rlen 67. If another 0x1E at 67 has length 8, rlen becomes 77.
-                    if (ost + 56 <= len && data[55 + ost] == 0x1E)
+                    // A read that ends on the 0x00 before the first marker also looks for it, so
+                    // the packet waits for its blocks.
+                    if ((ost + 56 <= len && data[55 + ost] == 0x1E) || (ost + 55 == len && data[54 + ost] == 0x00))
                     {//есть доп поле
                         try
                         {
@@ -108,16 +110,16 @@ namespace IxmeTec
                             byte dlina = data[56 + ost];
                             rlen = 57 + dlina;
                             c--;
-                            // A following block is counted only if its marker and length byte are
-                            // both inside the buffer.
-                            while (ost + rlen + 1 < len && c >= 0 && data[rlen + ost] == 0x1E)
+                            // A following block is counted when its marker is inside the buffer.
+                            while (ost + rlen < len && c >= 0 && data[rlen + ost] == 0x1E)
                             {
                                 dlina = data[rlen + ost + 1];
                                 rlen += (dlina + 2);
                                 c--;
                             }
                         }
-                        catch { rlen = 0x36; }
+                        // A marker or length byte not here yet: the packet waits for the rest.
+                        catch { rlen = len - ost + 1; }
                     }
                     // If the blocks claim more bytes than were received, the packet waits for the
                     // rest.

@@ -72,14 +72,16 @@ namespace Tests.IxmeTec.Decoders
         public void PacketSplitOverReadsWaitsForItsRest()
         {
             var h = new DecoderHost("ZENREREX-300");
-            byte[] a = H(A), b = H(B);
+            byte[] a = H(A), b = H(B, "1E 02 04 01");   // B with a second block: restart
             h.Feed(a.Take(30).ToArray());
-            h.Feed(a.Skip(30).Concat(b.Take(58)).ToArray());   // B's extra block not all there yet
-            h.Feed(b.Skip(58).ToArray());
+            // B's reads end on its 0x00, on its first marker, inside its first block, on its second marker
+            int[] cuts = { 55, 56, 58, 62, b.Length };
+            h.Feed(a.Skip(30).Concat(b.Take(cuts[0])).ToArray());
+            for (int i = 1; i < cuts.Length; i++) h.Feed(b.Skip(cuts[i - 1]).Take(cuts[i] - cuts[i - 1]).ToArray());
 
             Assert.Equal(2, h.Records.Count);
             Assert.Equal(55 + 45.1234 / 60, V(h.Records[0], "lat"), 9);
-            Assert.Equal(528, V(h.Records[1], "lls1"));
+            Assert.Equal(new[] { 528.0, 1 }, new[] { "lls1", "restart" }.Select(k => V(h.Records[1], k)));
             Assert.Equal(new[] { "FF FF FF FF FF FF FF FF 1D 07 00", "FF FF FF FF FF FF FF FF 2D 08 00" }, h.Answers.Select(Hex));
         }
 
