@@ -18,28 +18,28 @@ namespace IxmeTec
         {
             _IMEI = "";
             int index = 0;
-            int num2 = 0;
+            int loop = 0;
             while (index < len)
             {
-                num2++;
+                loop++;
                 if ((((index + 12) < len) && ((((data[index] == 0x2b) && (data[index + 1] == 0x52)) && ((data[index + 2] == 0x52) &&
                     (data[index + 3] == 0x43))) && ((data[index + 4] == 0x42) && (data[index + 5] == 0x7e)))))
                 {
                     // The device ID is a little-endian ushort at offset 8, so at most 65535.
-                    uint num3 = FM.Digy.ByteConverter.getUshortFromLI(data, index + 8);
-                    _IMEI = num3.ToString();
+                    uint deviceId = FM.Digy.ByteConverter.getUshortFromLI(data, index + 8);
+                    _IMEI = deviceId.ToString();
                     return true;
                 }
                 if ((((index + 12) < len) && ((((data[index] == 0x2b) && (data[index + 1] == 0x44)) && ((data[index + 2] == 0x44) &&
                    (data[index + 3] == 0x41))) && ((data[index + 4] == 0x54) && (data[index + 5] == 0x7e)))))
                 {
-                    uint num4 = FM.Digy.ByteConverter.getUshortFromLI(data, index + 8);
-                    _IMEI = num4.ToString();
+                    uint deviceId = FM.Digy.ByteConverter.getUshortFromLI(data, index + 8);
+                    _IMEI = deviceId.ToString();
                     return true;
                 }
 
                 index++;
-                if (num2 > len)
+                if (loop > len)
                 {
                     index = len;
                 }
@@ -56,12 +56,12 @@ namespace IxmeTec
         public override int ProcessData(byte[] data, int len)
         {
             base.Buff.add(data, 0, len);
-            int num = len;
+            int attempts = len;
             try
             {
-                while (base.Buff.BuffHaveData() && (num > 0))
+                while (base.Buff.BuffHaveData() && (attempts > 0))
                 {
-                    num--;
+                    attempts--;
                     if ((((base.Buff.getLength() > 5) && (base.Buff.getByte(0) == 0x2b)) && (((base.Buff.getByte(1) == 0x52) &&
                         (base.Buff.getByte(2) == 0x52)) && (((base.Buff.getByte(3) == 0x43) && (base.Buff.getByte(4) == 0x42)) && 
                         (base.Buff.getByte(5) == 0x7e)))))
@@ -83,8 +83,8 @@ namespace IxmeTec
                         }
                         // The XOR covers bytes 0..33 and is compared with the two hex characters,
                         // e.g. 0x3A must appear as "3A".
-                        byte num2 = CRC.CRCxor(tdb, 0, 34);
-                        if (num2.ToString("X2") == System.Convert.ToChar(base.Buff.getByte(35)).ToString() + System.Convert.ToChar(base.Buff.getByte(36)).ToString())
+                        byte crc = CRC.CRCxor(tdb, 0, 34);
+                        if (crc.ToString("X2") == System.Convert.ToChar(base.Buff.getByte(35)).ToString() + System.Convert.ToChar(base.Buff.getByte(36)).ToString())
                         {
                             MTInfo info = this.Razbor_Granit(tdb);
                             this.ToDB(info);
@@ -126,7 +126,7 @@ namespace IxmeTec
                             // Each record is rebuilt as a 39-byte "+DDAT~" frame so Razbor_Granit
                             // can decode it with the same offsets; "bb" is then set to 1.
                             byte[] tdb = new byte[0x27];
-                            uint num3 = 14;
+                            uint step = 14;
                             tdb[0] = 0x2b;
                             tdb[1] = 0x44;
                             tdb[2] = 0x44;
@@ -149,20 +149,20 @@ namespace IxmeTec
                             MTInfo info2 = this.Razbor_Granit(tdb);
                             this.ToDB(info2);
 
-                            uint num4 = FM.Digy.ByteConverter.getUintFromLI(tdb, 10);
+                            uint time = FM.Digy.ByteConverter.getUintFromLI(tdb, 10);
                             // Step in seconds between records, little-endian at 138..139. Each
                             // later record's time is the previous time plus this step, e.g. base
                             // 1000 and step 30 give 1030, 1060, and so on.
-                            num3 = base.Buff.getByte(138 ) + (uint)base.Buff.getByte(139 ) * 0x100;
+                            step = base.Buff.getByte(138 ) + (uint)base.Buff.getByte(139 ) * 0x100;
                             for (int i = 0; i <= 19; i++)
                                 tdb[i + 14] = base.Buff.getByte(i + 0x26);
-                            num4 += num3;
+                            time += step;
                             // The new time is written back little-endian so getUintFromLI reads
                             // the advanced value.
-                            tdb[13] = (byte)((num4 & Convert.ToUInt32("FF000000", 16)) >> 24);
-                            tdb[12] = (byte)((num4 & Convert.ToUInt32("FF0000", 16)) >> 16);
-                            tdb[11] = (byte)((num4 & Convert.ToUInt32("FF00", 16)) >> 8);
-                            tdb[10] = (byte)(num4 & Convert.ToUInt32("FF", 16));
+                            tdb[13] = (byte)((time & Convert.ToUInt32("FF000000", 16)) >> 24);
+                            tdb[12] = (byte)((time & Convert.ToUInt32("FF0000", 16)) >> 16);
+                            tdb[11] = (byte)((time & Convert.ToUInt32("FF00", 16)) >> 8);
+                            tdb[10] = (byte)(time & Convert.ToUInt32("FF", 16));
 
                             // Empty records are skipped but still advance the time, so later
                             // records keep their own time.
@@ -177,11 +177,11 @@ namespace IxmeTec
 
                             for (int i = 0; i <= 19; i++)
                                 tdb[i + 14] = base.Buff.getByte(i + 0x3A);
-                            num4 += num3;
-                            tdb[13] = (byte)((num4 & Convert.ToUInt32("FF000000", 16)) >> 24);
-                            tdb[12] = (byte)((num4 & Convert.ToUInt32("FF0000", 16)) >> 16);
-                            tdb[11] = (byte)((num4 & Convert.ToUInt32("FF00", 16)) >> 8);
-                            tdb[10] = (byte)(num4 & Convert.ToUInt32("FF", 16));
+                            time += step;
+                            tdb[13] = (byte)((time & Convert.ToUInt32("FF000000", 16)) >> 24);
+                            tdb[12] = (byte)((time & Convert.ToUInt32("FF0000", 16)) >> 16);
+                            tdb[11] = (byte)((time & Convert.ToUInt32("FF00", 16)) >> 8);
+                            tdb[10] = (byte)(time & Convert.ToUInt32("FF", 16));
                             
                             if (tdb[16] == 0xfe && tdb[17] == 0xfe && tdb[30] == 0xfe)
                             {
@@ -194,11 +194,11 @@ namespace IxmeTec
 
                             for (int i = 0; i <= 19; i++)
                                 tdb[i + 14] = base.Buff.getByte(i + 0x4E);
-                            num4 += num3;
-                            tdb[13] = (byte)((num4 & Convert.ToUInt32("FF000000", 16)) >> 24);
-                            tdb[12] = (byte)((num4 & Convert.ToUInt32("FF0000", 16)) >> 16);
-                            tdb[11] = (byte)((num4 & Convert.ToUInt32("FF00", 16)) >> 8);
-                            tdb[10] = (byte)(num4 & Convert.ToUInt32("FF", 16));
+                            time += step;
+                            tdb[13] = (byte)((time & Convert.ToUInt32("FF000000", 16)) >> 24);
+                            tdb[12] = (byte)((time & Convert.ToUInt32("FF0000", 16)) >> 16);
+                            tdb[11] = (byte)((time & Convert.ToUInt32("FF00", 16)) >> 8);
+                            tdb[10] = (byte)(time & Convert.ToUInt32("FF", 16));
 
                             if (tdb[16] == 0xfe && tdb[17] == 0xfe && tdb[30] == 0xfe)
                             {
@@ -211,11 +211,11 @@ namespace IxmeTec
 
                             for (int i = 0; i <= 19; i++)
                                 tdb[i + 14] = base.Buff.getByte(i + 0x62);
-                            num4 += num3;
-                            tdb[13] = (byte)((num4 & Convert.ToUInt32("FF000000", 16)) >> 24);
-                            tdb[12] = (byte)((num4 & Convert.ToUInt32("FF0000", 16)) >> 16);
-                            tdb[11] = (byte)((num4 & Convert.ToUInt32("FF00", 16)) >> 8);
-                            tdb[10] = (byte)(num4 & Convert.ToUInt32("FF", 16));
+                            time += step;
+                            tdb[13] = (byte)((time & Convert.ToUInt32("FF000000", 16)) >> 24);
+                            tdb[12] = (byte)((time & Convert.ToUInt32("FF0000", 16)) >> 16);
+                            tdb[11] = (byte)((time & Convert.ToUInt32("FF00", 16)) >> 8);
+                            tdb[10] = (byte)(time & Convert.ToUInt32("FF", 16));
                             if (tdb[16] == 0xfe && tdb[17] == 0xfe && tdb[30] == 0xfe)
                             {
                             }
@@ -227,11 +227,11 @@ namespace IxmeTec
 
                             for (int i = 0; i <= 19; i++)
                                 tdb[i + 14] = base.Buff.getByte(i + 0x76);
-                            num4 += num3;
-                            tdb[13] = (byte)((num4 & Convert.ToUInt32("FF000000", 16)) >> 24);
-                            tdb[12] = (byte)((num4 & Convert.ToUInt32("FF0000", 16)) >> 16);
-                            tdb[11] = (byte)((num4 & Convert.ToUInt32("FF00", 16)) >> 8);
-                            tdb[10] = (byte)(num4 & Convert.ToUInt32("FF", 16));
+                            time += step;
+                            tdb[13] = (byte)((time & Convert.ToUInt32("FF000000", 16)) >> 24);
+                            tdb[12] = (byte)((time & Convert.ToUInt32("FF0000", 16)) >> 16);
+                            tdb[11] = (byte)((time & Convert.ToUInt32("FF00", 16)) >> 8);
+                            tdb[10] = (byte)(time & Convert.ToUInt32("FF", 16));
 
                             if (tdb[16] == 0xfe && tdb[17] == 0xfe && tdb[30] == 0xfe)
                             {
@@ -314,7 +314,7 @@ namespace IxmeTec
         /// <summary>
         /// Otvet paketa granit 126
         /// </summary>
-        private void Granit126SendConfirm(byte[] tdb, byte[] num)
+        private void Granit126SendConfirm(byte[] tdb, byte[] packetNum)
         {
             try
             {
@@ -331,8 +331,8 @@ namespace IxmeTec
                 answBytes[7] = System.Convert.ToByte('~');
                 answBytes[8] = 4;
                 answBytes[9] = 0;
-                answBytes[10] = num[0];
-                answBytes[11] = num[1];
+                answBytes[10] = packetNum[0];
+                answBytes[11] = packetNum[1];
                 answBytes[12] = tdb[8];
                 answBytes[13] = tdb[9];
                 answBytes[14] = System.Convert.ToByte('*');
@@ -376,7 +376,7 @@ namespace IxmeTec
                 {
                     // Seconds since 1970; times more than 182 days away from the server clock are
                     // cleared.
-                    uint UT = (uint)FM.Digy.ByteConverter.getUintFromLI(data, 10);
+                    uint UT = FM.Digy.ByteConverter.getUintFromLI(data, 10);
                     DateTime dtPrev = new DateTime(1970, 1, 1, 0, 0, 0);
                     info.MTDate = dtPrev.AddSeconds(UT);
                     if (Math.Abs((DateTime.Now - info.MTDate).TotalDays) > 182)
@@ -387,59 +387,59 @@ namespace IxmeTec
                     info.MTDate = DateTime.MinValue;
                 }
 
-                int num = data[14];
+                int flags = data[14];
                 info.addSensor("sat", (double)((byte)((data[15] & 240) >> 4)));
                 // Minutes are stored as thousandths in a little-endian ushort, e.g. degrees 37 and
                 // raw 30000 give 37 + 30/60 = 37.5.
-                double num2 = data[18] + (data[19] * 0x100);
-                num2 = (double)(num2 / 1000.0);
-                num2 = (double)(num2 / 60.0);
-                num2 += data[16];
-                info.addSensor("lon", num2);
-                double num3 = data[20] + (data[21] * 0x100);
-                num3 = (double)(num3 / 1000.0);
-                num3 = (double)(num3 / 60.0);
-                num3 += data[17];
-                info.addSensor("lat", num3);
+                double lon = data[18] + (data[19] * 0x100);
+                lon = (double)(lon / 1000.0);
+                lon = (double)(lon / 60.0);
+                lon += data[16];
+                info.addSensor("lon", lon);
+                double lat = data[20] + (data[21] * 0x100);
+                lat = (double)(lat / 1000.0);
+                lat = (double)(lat / 60.0);
+                lat += data[17];
+                info.addSensor("lat", lat);
                 info.addSensor("speed", (double)(data[22] * 1.852));
-                int num4 = data[0x17];
+                int angle = data[0x17];
                 info.addSensor("dist", (double)(data[0x18] + (data[0x19] * 0x100)));
                 // The 8-bit analogue values take two high bits each from byte 30, giving 10 bits
                 // scaled by 1/100; raw 1023 gives 10.23.
-                int num5 = data[0x1d] + (((data[30] & 0xc0) >> 6) * 0x100);
-                info.addSensor("ai4", ((double)num5) / 100.0);
-                num5 = data[0x1c] + (((data[30] & 0x30) >> 4) * 0x100);
-                info.addSensor("ai3", ((double)num5) / 100.0);
-                num5 = data[0x1b] + (((data[30] & 12) >> 2) * 0x100);
-                info.addSensor("ai2", ((double)num5) / 100.0);
-                num5 = data[0x1a] + ((data[30] & 3) * 0x100);
-                info.addSensor("ai1", ((double)num5) / 100.0);
+                int adc = data[0x1d] + (((data[30] & 0xc0) >> 6) * 0x100);
+                info.addSensor("ai4", ((double)adc) / 100.0);
+                adc = data[0x1c] + (((data[30] & 0x30) >> 4) * 0x100);
+                info.addSensor("ai3", ((double)adc) / 100.0);
+                adc = data[0x1b] + (((data[30] & 12) >> 2) * 0x100);
+                info.addSensor("ai2", ((double)adc) / 100.0);
+                adc = data[0x1a] + ((data[30] & 3) * 0x100);
+                info.addSensor("ai1", ((double)adc) / 100.0);
                 info.addSensor("alt", (double)(data[0x1f] * 10));
                 info.addSensor("act", (double)data[0x21]);
                 // Flag bits 0x80, 0x10 and 0x20 must all be set; if any is clear, the satellite
                 // count is set to 0.
-                if ((num & 0x80) == 0)
+                if ((flags & 0x80) == 0)
                     info.addSensor("sat", 0.0);
-                if ((num & 2) > 0)
+                if ((flags & 2) > 0)
                     info.addSensor("sos", 1.0);
                 else
                     info.addSensor("sos", 0.0);
-                if ((num & 0x10) == 0)
+                if ((flags & 0x10) == 0)
                 {
                     info.addSensor("sat", 0.0);
                 }
-                if ((num & 0x20) == 0)
+                if ((flags & 0x20) == 0)
                 {
                     info.addSensor("sat", 0.0);
                 }
                 // Bit 0x40 is the ninth bit of the heading, so a stored 10 becomes 266.
-                if ((num & 0x40) > 0)
-                    info.addSensor("angle", (double)(num4 + 0x100));
+                if ((flags & 0x40) > 0)
+                    info.addSensor("angle", (double)(angle + 0x100));
                 else
-                    info.addSensor("angle", (double)num4);
+                    info.addSensor("angle", (double)angle);
                 // Positions outside longitude 1..180 or latitude 20..70 are treated as having no
                 // fix.
-                if ((num2 < 1.0) || (num3 < 20.0) || (num2 > 180.0) || (num3 > 70.0))
+                if ((lon < 1.0) || (lat < 20.0) || (lon > 180.0) || (lat > 70.0))
                     info.addSensor("sat", 0.0);
             }
             catch (Exception exception)
