@@ -24,10 +24,10 @@ namespace IxmeTec
         {
             _IMEI = "";
             int index = 0;
-            int num2 = 0;
+            int loop = 0;
             while (index < len)
             {
-                num2++;
+                loop++;
                 // Text report: a 10-character ID that starts "10", a comma at offset 10, "20" at
                 // 11..12 and a comma at 25, so the first field is the ID.
                 if (((((index + 0x19) < len) && (data[index] == 0x31)) && ((data[index + 1] == 0x30) && (data[index + 10] == 0x2c) &&
@@ -61,7 +61,7 @@ namespace IxmeTec
                     return true;
                 }
                 index++;
-                if (num2 > len)
+                if (loop > len)
                 {
                     index = len;
                 }
@@ -77,12 +77,12 @@ namespace IxmeTec
         public override int ProcessData(byte[] data, int len)
         {
             base.Buff.add(data, 0, len);
-            int num = len;
+            int attempts = len;
             try
             {
-                while (base.Buff.BuffHaveData() && (num > 0))
+                while (base.Buff.BuffHaveData() && (attempts > 0))
                 {
-                    num--;
+                    attempts--;
                     if (((((base.Buff.getLength() > 0x19) && (base.Buff.getByte(0) == 0x31)) && ((base.Buff.getByte(1) == 0x30) &&
                         (base.Buff.getByte(10) == 0x2c) && (base.Buff.getByte(11) == 50))) && ((base.Buff.getByte(12) == 0x30) && 
                         (base.Buff.getByte(0x19) == 0x2c))))
@@ -124,20 +124,20 @@ namespace IxmeTec
                         }
                         else
                         {
-                            string str2 = "";
-                            int num3 = 0;
-                            StringBuilder builder2 = new StringBuilder();
-                            while ((num3 < base.Buff.getLength()) && (Convert.ToChar(base.Buff.getByte(num3)) != '\r'))
+                            string text = "";
+                            int index = 0;
+                            StringBuilder builder = new StringBuilder();
+                            while ((index < base.Buff.getLength()) && (Convert.ToChar(base.Buff.getByte(index)) != '\r'))
                             {
-                                builder2.Append(Convert.ToChar(base.Buff.getByte(num3++)));
+                                builder.Append(Convert.ToChar(base.Buff.getByte(index++)));
                             }
-                            str2 = builder2.ToString();
-                            if (Convert.ToChar(base.Buff.getByte(num3)) != '\r')
+                            text = builder.ToString();
+                            if (Convert.ToChar(base.Buff.getByte(index)) != '\r')
                             {
                                 return 0;
                             }
-                            this.RecivedText(str2);
-                            base.Buff.NextByteStartSection(num3 + 1);
+                            this.RecivedText(text);
+                            base.Buff.NextByteStartSection(index + 1);
                         }
                     }
                     else
@@ -209,19 +209,19 @@ namespace IxmeTec
             {
                 string[] strArray = Paket.Split(new char[] { ',' });
                 info.IMEI = strArray[0];
-                int num = int.Parse(strArray[8]);
-                info.addSensor("act", (double)num);
+                int reason = int.Parse(strArray[8]);
+                info.addSensor("act", (double)reason);
                 // Reason code 1 sets the "bb" flag.
-                if (num == 1)
+                if (reason == 1)
                     info.addSensor("bb", 1.0);
                 else
                     info.addSensor("bb", 0.0);
                 try
                 {
-                    string info2 = "";
-                    info2 = strArray[1].Substring(0, 4) + "." + strArray[1].Substring(4, 2) + "." + strArray[1].Substring(6, 2) +
+                    string dateText = "";
+                    dateText = strArray[1].Substring(0, 4) + "." + strArray[1].Substring(4, 2) + "." + strArray[1].Substring(6, 2) +
                         " " + strArray[1].Substring(8, 2) + ":" + strArray[1].Substring(10, 2) + ":" + strArray[1].Substring(12, 2);
-                    info.MTDate = DateTime.Parse(info2, this.cult);
+                    info.MTDate = DateTime.Parse(dateText, this.cult);
                 }
                 catch
                 {
@@ -247,32 +247,32 @@ namespace IxmeTec
                     info.addSensor("sat", 0);
                 }
 
-                string output = "";
+                string inputs = "";
                 // Values over 255 make byte.Parse throw, and the whole message is dropped.
-                byte num2 = byte.Parse(strArray[9]);
-                output = Convert.ToString(num2, 2);
-                while (output.Length < 8)
+                byte bits = byte.Parse(strArray[9]);
+                inputs = Convert.ToString(bits, 2);
+                while (inputs.Length < 8)
                 {
-                    output = "0" + output;
+                    inputs = "0" + inputs;
                 }
-                int num3 = 1;
+                int sensorNo = 1;
                 // Walks from the low bit up, so input value 5 (00000101) gives di1=1, di2=0, di3=1
                 // and di4..di8=0.
                 for (int i = 7; i >= 0; i--)
                 {
-                    info.addSensor("di" + num3++, (double)((output[i] == '1') ? 1 : 0));
+                    info.addSensor("di" + sensorNo++, (double)((inputs[i] == '1') ? 1 : 0));
                 }
-                string str2 = "";
-                num2 = byte.Parse(strArray[10]);
-                str2 = Convert.ToString(num2, 2);
-                while (str2.Length < 8)
+                string outputs = "";
+                bits = byte.Parse(strArray[10]);
+                outputs = Convert.ToString(bits, 2);
+                while (outputs.Length < 8)
                 {
-                    str2 = "0" + str2;
+                    outputs = "0" + outputs;
                 }
-                num3 = 1;
+                sensorNo = 1;
                 for (int j = 7; j >= 0; j--)
                 {
-                    info.addSensor("do" + num3++, (double)((str2[j] == '1') ? 1 : 0));
+                    info.addSensor("do" + sensorNo++, (double)((outputs[j] == '1') ? 1 : 0));
                 }
                 info.addSensor("ai1", double.Parse(strArray[11], this.cult.NumberFormat));
                 info.addSensor("ai2", double.Parse(strArray[12], this.cult.NumberFormat));
