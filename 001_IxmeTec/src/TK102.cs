@@ -30,10 +30,10 @@ namespace IxmeTec
         {
             _IMEI = "";
             int index = 0;
-            int num2 = 0;
+            int loop = 0;
             while (index < len)
             {
-                num2++;
+                loop++;
                 // Login frame: "##,imei:" then a 15-character IMEI at offsets 8..22, then ",A;" at
                 // 23..25, so 26 bytes must be present from the match position.
                 if (((((index + 25) < len) && (data[index] == 0x23)) && (((data[index + 1] == 0x23) && (data[index + 2] == 0x2c)) && ((data[index + 3] == 0x69) &&
@@ -79,7 +79,7 @@ namespace IxmeTec
                 }
                 index++;
                 // Extra stop so the scan never runs more iterations than there are bytes.
-                if (num2 > len)
+                if (loop > len)
                 {
                     index = len;
                 }
@@ -99,12 +99,12 @@ namespace IxmeTec
         public override int ProcessData(byte[] data, int len)
         {
             base.Buff.add(data, 0, len);
-            int num = len;
+            int attempts = len;
             try
             {
-                while (base.Buff.BuffHaveData() && (num > 0))
+                while (base.Buff.BuffHaveData() && (attempts > 0))
                 {
-                    num--;
+                    attempts--;
                     // Remembered so the end of the pass can tell whether any branch consumed
                     // bytes.
                     int startSection = base.Buff.getStartSection();
@@ -131,38 +131,38 @@ namespace IxmeTec
                         (base.Buff.getByte(2) == 0x65)) && (((base.Buff.getByte(3) == 0x69) && (base.Buff.getByte(4) == 0x3a)) &&
                         (base.Buff.getByte(20) == 0x2c)))))
                     {
-                        string str2 = "";
-                        int num3 = 0;
+                        string text = "";
+                        int index = 0;
                         StringBuilder builder = new StringBuilder();
                         // Reads up to ';'; if none has arrived yet, the report is incomplete and
                         // waits for more data.
-                        while ((num3 < base.Buff.getLength()) && (Convert.ToChar(base.Buff.getByte(num3)) != ';'))
+                        while ((index < base.Buff.getLength()) && (Convert.ToChar(base.Buff.getByte(index)) != ';'))
                         {
-                            builder.Append(Convert.ToChar(base.Buff.getByte(num3++)));
+                            builder.Append(Convert.ToChar(base.Buff.getByte(index++)));
                         }
-                        str2 = builder.ToString();
-                        if (Convert.ToChar(base.Buff.getByte(num3)) != ';') return 0;
-                        MTInfo info = this.Razbor_TK102(str2);
+                        text = builder.ToString();
+                        if (Convert.ToChar(base.Buff.getByte(index)) != ';') return 0;
+                        MTInfo info = this.Razbor_TK102(text);
                         this.ToDB(info);
                         // Skips the message plus its ';' terminator.
-                        base.Buff.NextByteStartSection(num3 + 1);
+                        base.Buff.NextByteStartSection(index + 1);
                     }
                     if (((base.Buff.getLength() > 31) && ((base.Buff.getByte(10) == 0x2c) || (base.Buff.getByte(12) == 0x2c))))
                     {
-                        string str3 = "";
-                        int num4 = 0;
-                        StringBuilder builder2 = new StringBuilder();
+                        string text = "";
+                        int index = 0;
+                        StringBuilder builder = new StringBuilder();
                         // A GPRMC report runs up to the carriage return, which is skipped together
                         // with the text; without it the report waits for more data.
-                        while ((num4 < base.Buff.getLength()) && (Convert.ToChar(base.Buff.getByte(num4)) != '\r'))
+                        while ((index < base.Buff.getLength()) && (Convert.ToChar(base.Buff.getByte(index)) != '\r'))
                         {
-                            builder2.Append(Convert.ToChar(base.Buff.getByte(num4++)));
+                            builder.Append(Convert.ToChar(base.Buff.getByte(index++)));
                         }
-                        str3 = builder2.ToString();
-                        if (Convert.ToChar(base.Buff.getByte(num4)) != '\r') return 0;
-                        MTInfo info2 = this.Razbor_TK102v2(str3);
+                        text = builder.ToString();
+                        if (Convert.ToChar(base.Buff.getByte(index)) != '\r') return 0;
+                        MTInfo info2 = this.Razbor_TK102v2(text);
                         this.ToDB(info2);
-                        base.Buff.NextByteStartSection(num4 + 1);
+                        base.Buff.NextByteStartSection(index + 1);
                     }
                     // A 16-byte chunk ending in ';' at offset 15 is answered with "ON" and dropped
                     // without decoding.
@@ -260,14 +260,14 @@ namespace IxmeTec
                     info.addSensor("sat", 0.0);
                 try
                 {
-                    string info2 = "";
+                    string dateText = "";
                     // Field 2 is read as YYMMDD and rebuilt day-first; with "240315" and time
                     // "134501" the string is "15.03.24 13:45:01".
-                    info2 = strArray[2].Substring(4, 2) + "." + strArray[2].Substring(2, 2) + "." + strArray[2].Substring(0, 2) +
+                    dateText = strArray[2].Substring(4, 2) + "." + strArray[2].Substring(2, 2) + "." + strArray[2].Substring(0, 2) +
                         " " + strArray[5].Substring(0, 2) + ":" + strArray[5].Substring(2, 2) + ":" + strArray[5].Substring(4, 2);
                     // A day of "00" leaves MTDate unset.
-                    if (int.Parse(info2.Substring(0, 2)) > 0)
-                        info.MTDate = DateTime.Parse(info2, this.cult);
+                    if (int.Parse(dateText.Substring(0, 2)) > 0)
+                        info.MTDate = DateTime.Parse(dateText, this.cult);
                     // Device time more than 30 minutes from server UTC is cleared to
                     // DateTime.MinValue.
                     if (Math.Abs((DateTime.Now.ToUniversalTime()- info.MTDate).TotalMinutes) > 30)
@@ -279,27 +279,27 @@ namespace IxmeTec
                 {
                 }
 
-                int num = 1;
+                int sign = 1;
                 
                 if (strArray[10] == "W")
-                    num = -1;
+                    sign = -1;
 
                 // Longitude is dddmm.mmmm: degrees plus minutes/60, e.g. "03730.1234" gives 37 +
                 // 30.1234/60 ≈ 37.50206. Only four digits after the point are read.
                 if (strArray[9].Length>2)
-                    info.addSensor("lon", num * (int.Parse(strArray[9].Substring(0, 3)) + 
+                    info.addSensor("lon", sign * (int.Parse(strArray[9].Substring(0, 3)) + 
                         (double.Parse(strArray[9].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + strArray[9].Substring(6, 4)) / 60.0)));
                 else
                     info.addSensor("lon", 0);
 
-                num = 1;
+                sign = 1;
                 if (strArray[8] == "S")
-                    num = -1;
+                    sign = -1;
 
                 // Latitude is ddmm.mmmm, e.g. "5545.5000" gives 55 + 45.5/60 ≈ 55.7583; "S" makes
                 // it negative.
                 if (strArray[7].Length > 2)
-                    info.addSensor("lat", num * (int.Parse(strArray[7].Substring(0, 2)) + 
+                    info.addSensor("lat", sign * (int.Parse(strArray[7].Substring(0, 2)) + 
                         (double.Parse(strArray[7].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + strArray[7].Substring(5, 4)) / 60.0)));
                 else
                     info.addSensor("lat", 0);
@@ -343,37 +343,37 @@ namespace IxmeTec
 
                 try
                 {
-                    string info2 = "";
+                    string dateText = "";
                     // Field 11 is the GPRMC date, DDMMYY, so it is placed into the string in its
                     // own order; field 3 is hhmmss.
-                    info2 = strArray[11].Substring(0, 2) + "." + strArray[11].Substring(2, 2) + "." + strArray[11].Substring(4, 2) +
+                    dateText = strArray[11].Substring(0, 2) + "." + strArray[11].Substring(2, 2) + "." + strArray[11].Substring(4, 2) +
                         " " + strArray[3].Substring(0, 2) + ":" + strArray[3].Substring(2, 2) + ":" + strArray[3].Substring(4, 2);
-                    if (int.Parse(info2.Substring(0, 2)) > 0)
-                        info.MTDate = DateTime.Parse(info2, this.cult);
+                    if (int.Parse(dateText.Substring(0, 2)) > 0)
+                        info.MTDate = DateTime.Parse(dateText, this.cult);
                 }
                 catch
                 {
                 }
 
-                int num = 1;
+                int sign = 1;
                 
                 if (strArray[8] == "W")
-                    num = -1;
+                    sign = -1;
 
                 // Same degree and minute layout as in Razbor_TK102, with the fields shifted: 5/6
                 // latitude, 7/8 longitude, 9 speed, 10 heading.
                 if (strArray[7].Length > 2)
-                    info.addSensor("lon", num * (int.Parse(strArray[7].Substring(0, 3)) +
+                    info.addSensor("lon", sign * (int.Parse(strArray[7].Substring(0, 3)) +
                         (double.Parse(strArray[7].Substring(3, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + strArray[7].Substring(6, 4)) / 60.0)));
                 else
                     info.addSensor("lon", 0);
 
-                num = 1;
+                sign = 1;
                 if (strArray[6] == "S")
-                    num = -1;
+                    sign = -1;
 
                 if (strArray[5].Length > 2) 
-                    info.addSensor("lat", num * (int.Parse(strArray[5].Substring(0, 2)) + 
+                    info.addSensor("lat", sign * (int.Parse(strArray[5].Substring(0, 2)) + 
                         (double.Parse(strArray[5].Substring(2, 2) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + strArray[5].Substring(5, 4)) / 60.0)));
                 else
                     info.addSensor("lat", 0);
