@@ -30,43 +30,43 @@ namespace IxmeTec
         public override bool checkProtocol(byte[] data, int len, out string _IMEI)
         {
             _IMEI = "";
-            int num = 0;
-            int num2 = 0;
-            while (num < len)
+            int index = 0;
+            int loop = 0;
+            while (index < len)
             {
-                num2++;
-                if ((num + 20 < len) &&
-                    (data[num + 0] == '$') && (data[num + 1] == 'T') && (data[num + 2] == 'A') && (data[num + 3] == 'C') &&
-                    (data[num + 4] == 'H') && (data[num + 5] == 'O')
+                loop++;
+                if ((index + 20 < len) &&
+                    (data[index + 0] == '$') && (data[index + 1] == 'T') && (data[index + 2] == 'A') && (data[index + 3] == 'C') &&
+                    (data[index + 4] == 'H') && (data[index + 5] == 'O')
                     )
                 {
                     for (int i = 10; i <= 17; i++)
                     {
-                        _IMEI += Convert.ToChar(data[num + i]).ToString();
+                        _IMEI += Convert.ToChar(data[index + i]).ToString();
                     }
                     _IMEI = _IMEI.TrimStart('0');
                     return true;
                 }
-                num++;
-                if (num2 > len) num = len;
+                index++;
+                if (loop > len) index = len;
             }
             return false;
         }
 
         /// <summary>
         /// Packets start with "$TACHO" or "$MSG" and end at "end" near the tail; incomplete data
-        /// stays in Buff until more arrives. The num counter caps the loop at one pass per received
+        /// stays in Buff until more arrives. The attempts counter caps the loop at one pass per received
         /// byte.
         /// </summary>
         public override int ProcessData(byte[] data, int len)
         {
             Buff.add(data, 0, len);
-            int num = len;
+            int attempts = len;
             try
             {
-                while (Buff.BuffHaveData() && (num > 0))
+                while (Buff.BuffHaveData() && (attempts > 0))
                 {
-                    num--;
+                    attempts--;
                     if (Buff.getLength() >= 7 &&
                         Buff.getByte(0) == '$' && (
                             (Buff.getByte(1) == 'T' && Buff.getByte(2) == 'A' && Buff.getByte(3) == 'C' && Buff.getByte(4) == 'H' && Buff.getByte(5) == 'O') ||
@@ -75,21 +75,21 @@ namespace IxmeTec
                     {
 
                         string str = "";
-                        int num2 = 0;
+                        int index = 0;
                         StringBuilder sb = new StringBuilder();
-                        while (num2 < Buff.getLength())
+                        while (index < Buff.getLength())
                         {
-                            sb.Append(Convert.ToChar(Buff.getByte(num2++)));
+                            sb.Append(Convert.ToChar(Buff.getByte(index++)));
                             // The check looks back 6 bytes, so "end" is recognised with three more
                             // bytes after it (the closing '>' and CRLF).
-                            if ((num2 > 6) && (Convert.ToChar(Buff.getByte(num2 - 6)) == 'e') && (Convert.ToChar(Buff.getByte(num2 - 5)) == 'n') && (Convert.ToChar(Buff.getByte(num2 - 4)) == 'd'))
+                            if ((index > 6) && (Convert.ToChar(Buff.getByte(index - 6)) == 'e') && (Convert.ToChar(Buff.getByte(index - 5)) == 'n') && (Convert.ToChar(Buff.getByte(index - 4)) == 'd'))
                                 break;
                         }
                         str = sb.ToString();
 
                         // No terminator yet: keep the buffer as is and wait for the rest of the
                         // packet.
-                        if ((str.Length < 7) || (str[num2 - 6] != 'e') || (str[num2 - 5] != 'n') || (str[num2 - 4] != 'd'))
+                        if ((str.Length < 7) || (str[index - 6] != 'e') || (str[index - 5] != 'n') || (str[index - 4] != 'd'))
                         {
                             //в пакете нет окончания
                             return 0;
@@ -159,7 +159,7 @@ namespace IxmeTec
 
                         // Skips the whole handled packet; otherwise one byte is dropped to resync
                         // on the next '$', and fewer than 7 bytes wait for more.
-                        Buff.NextByteStartSection(num2);
+                        Buff.NextByteStartSection(index);
                     }
                     else if (Buff.getLength() >= 7)
                         Buff.NextByteStartSection();
