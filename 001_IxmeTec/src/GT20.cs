@@ -253,7 +253,7 @@ namespace IxmeTec {
 			return 0;
 		}		
 
-		private MTInfo Razbor_NaviSet0(byte[] Paket, byte str1, byte str2) {
+		private MTInfo Razbor_NaviSet0(byte[] Paket, byte mask1, byte mask2) {
 			MTInfo mt = new MTInfo();
 			mt.IMEI = IMEI;
 			try {
@@ -292,7 +292,7 @@ namespace IxmeTec {
 					HDOP = (double)((Paket[20] * 0.1));
 					mt.addSensor("hdop", HDOP);
 					int p = 20;
-					if ((str1 & 0x01) > 0) {	// Binary state
+					if ((mask1 & 0x01) > 0) {	// Binary state
 						p++;
 						byte pr1 = 0;
 						pr1 = (byte)Paket[p];
@@ -323,7 +323,7 @@ namespace IxmeTec {
 						else
 							mt.addSensor("state7", 1);
 					}
-					if ((str1 & 0x02) > 0) {	// Power
+					if ((mask1 & 0x02) > 0) {	// Power
 					//внешнее напряжение, /1000
 						double extern_ = 0;	
 						extern_ = (double)((Paket[p + 2] << 8 | Paket[p + 1] & 255) / 1000d);
@@ -334,14 +334,14 @@ namespace IxmeTec {
 						mt.addSensor("intpwr", intrn);
 						p += 4;
 					}
-					if ((str1 & 0x04) > 0) {	//Temperature
+					if ((mask1 & 0x04) > 0) {	//Temperature
 						p++;
 						//Температура внутри терминала
 						byte Temterminal = 0;
 						Temterminal = (byte)Paket[p];
 						mt.addSensor("temppcb", (double)Temterminal);
 					}
-					if ((str1 & 0x08) > 0) {	// Digital Input
+					if ((mask1 & 0x08) > 0) {	// Digital Input
 						p++;
 						byte diygit = 0;
 						diygit = (byte)Paket[p];
@@ -379,7 +379,7 @@ namespace IxmeTec {
 							mt.addSensor("di8", 0);
 						p++;
 					}
-					if ((str1 & 0x10) > 0) {	//Analog Input 1
+					if ((mask1 & 0x10) > 0) {	//Analog Input 1
 						double analog1 = 0;
 						analog1 = (double)((Paket[p + 2] << 8 | Paket[p + 1] & 255) / 1000d);
 						mt.addSensor("ai1", analog1);
@@ -388,7 +388,7 @@ namespace IxmeTec {
 						mt.addSensor("ai2", analog2);
 						p += 4;
 					}
-					if ((str1 & 0x20) > 0) {
+					if ((mask1 & 0x20) > 0) {
 						double analog3 = 0;
 						analog3 = (double)((Paket[p + 2] << 8 | Paket[p + 1] & 255) / 1000d);
 						mt.addSensor("ai3", analog3);
@@ -397,7 +397,7 @@ namespace IxmeTec {
 						mt.addSensor("ai4", analog4);
 						p += 4;
 					}
-					if ((str1 & 0x40) > 0) {
+					if ((mask1 & 0x40) > 0) {
 						double analog5 = 0;
 						analog5 = (double)((Paket[p + 2] << 8 | Paket[p + 1] & 255) / 1000d);
 						mt.addSensor("ai5", analog5);
@@ -406,7 +406,7 @@ namespace IxmeTec {
 						mt.addSensor("ai6", analog6);
 						p += 4;
 					}
-					if ((str1 & 0x80) > 0) {
+					if ((mask1 & 0x80) > 0) {
 						double analog7 = 0;
 						analog7 = (double)((Paket[p + 2] << 8 | Paket[p + 1] & 255) / 1000d);
 						mt.addSensor("ai7", analog7);
@@ -415,7 +415,7 @@ namespace IxmeTec {
 						mt.addSensor("ai8", analog8);
 						p += 4;
 					}
-					if ((str2 & 0x01) > 0) {	//1wire
+					if ((mask2 & 0x01) > 0) {	//1wire
 						p++;
 						//температура 1
 						byte wireTemp1 = 0;
@@ -437,7 +437,7 @@ namespace IxmeTec {
 						wireTemp4 = (byte)Paket[p];
 						mt.addSensor("therm4", (double)wireTemp4);
 					}
-					if ((str2 & 0x02) > 0) {
+					if ((mask2 & 0x02) > 0) {
 						p++;
 						//температура 5
 						byte wireTemp5 = 0;
@@ -459,12 +459,12 @@ namespace IxmeTec {
 						wireTemp8 = (byte)Paket[p];
 						mt.addSensor("therm8", (double)wireTemp8);
 					}
-					if ((str2 & 0x04) > 0) {	//RFID
+					if ((mask2 & 0x04) > 0) {	//RFID
 						ulong wireTemp9 = (ulong)Paket[p + 6] << 40 | (ulong)Paket[p + 5] << 32 | (ulong)Paket[p + 4] << 24 | (ulong)Paket[p + 3] << 16 | (ulong)Paket[p + 2] << 8 | Paket[p + 1];
 						mt.addSensor("rfid", (double)wireTemp9);
 						p += 6;
 					}
-					if ((str2 & 0x08) > 0) {	//Frequency
+					if ((mask2 & 0x08) > 0) {	//Frequency
 						//Частота с LLS 1 и 2, Гц
 						double wireTemp10 = (double)(Paket[p + 2] << 8 | Paket[p + 1] & 255);
 						mt.addSensor("freq1", wireTemp10);
@@ -474,7 +474,7 @@ namespace IxmeTec {
 						mt.addSensor("cnt2", wireTemp11);
 						p += 4;
 					}
-					if ((str2 & 0x10) > 0) {	//LLS
+					if ((mask2 & 0x10) > 0) {	//LLS
 						//5.1.	u16 Значение топливоуровнемера с LSS 1. 
 						double lls1 = (double)(Paket[p + 2] << 8 | Paket[p + 1] & 255);
 						mt.addSensor("lls1", lls1);
@@ -483,7 +483,7 @@ namespace IxmeTec {
 						mt.addSensor("lls2", lls2);
 						p += 4;
 					}
-					if ((str2 & 0x20) > 0) {	//LLS temperature
+					if ((mask2 & 0x20) > 0) {	//LLS temperature
 						//5.3.	u8 Температура LSS 1. 
 						p++;
 						byte lls1Tm = 0;
@@ -495,7 +495,7 @@ namespace IxmeTec {
 						lls2Tm = (byte)Paket[p];
 						mt.addSensor("thermlls2", (double)lls2Tm);
 					}
-					if ((str2 & 0x40) > 0) {	//FMS Standard
+					if ((mask2 & 0x40) > 0) {	//FMS Standard
 						//6.1.	u8 Уровень топлива по FMS /0.4
 						p++;
 						byte fuelLvl = 0;
@@ -510,7 +510,7 @@ namespace IxmeTec {
 						coolTmp = (byte)Paket[p];
 						mt.addSensor("can_eng_temp", (double)coolTmp);
 					}
-					if ((str2 & 0x80) > 0) {	//Driven distance
+					if ((mask2 & 0x80) > 0) {	//Driven distance
 						//6.4.	u32 Полный пробег ТС
 						uint MIL = (uint)(Paket[p + 4] << 24 | Paket[p + 3] << 16 | Paket[p + 2] << 8 | Paket[p + 1] & 255);
 						mt.addSensor("can_drt", (double)MIL / 2);
