@@ -295,7 +295,7 @@ namespace IxmeTec {
 					if ((mask1 & 0x01) > 0) {	// Binary state
 						p++;
 						byte pr1 = 0;
-						pr1 = (byte)Paket[p];
+						pr1 = Paket[p];
 						if ((pr1 & 0x01) > 0)
 							mt.addSensor("state1", 0);
 						else
@@ -338,13 +338,13 @@ namespace IxmeTec {
 						p++;
 						//Температура внутри терминала
 						byte Temterminal = 0;
-						Temterminal = (byte)Paket[p];
+						Temterminal = Paket[p];
 						mt.addSensor("temppcb", (double)Temterminal);
 					}
 					if ((mask1 & 0x08) > 0) {	// Digital Input
 						p++;
 						byte diygit = 0;
-						diygit = (byte)Paket[p];
+						diygit = Paket[p];
 						if ((diygit & 0x01) > 0)
 							mt.addSensor("di1", 1);
 						else
@@ -419,44 +419,44 @@ namespace IxmeTec {
 						p++;
 						//температура 1
 						byte wireTemp1 = 0;
-						wireTemp1 = (byte)Paket[p];
+						wireTemp1 = Paket[p];
 						mt.addSensor("therm1", (double)wireTemp1);
 						p++;
 						//температура 2
 						byte wireTemp2 = 0;
-						wireTemp2 = (byte)Paket[p];
+						wireTemp2 = Paket[p];
 						mt.addSensor("therm2", (double)wireTemp2);
 						p++;
 						//температура 3
 						byte wireTemp3 = 0;
-						wireTemp3 = (byte)Paket[p];
+						wireTemp3 = Paket[p];
 						mt.addSensor("therm3", (double)wireTemp3);
 						p++;
 						//температура 4
 						byte wireTemp4 = 0;
-						wireTemp4 = (byte)Paket[p];
+						wireTemp4 = Paket[p];
 						mt.addSensor("therm4", (double)wireTemp4);
 					}
 					if ((mask2 & 0x02) > 0) {
 						p++;
 						//температура 5
 						byte wireTemp5 = 0;
-						wireTemp5 = (byte)Paket[p];
+						wireTemp5 = Paket[p];
 						mt.addSensor("therm5", (double)wireTemp5);
 						p++;
 						//температура 6
 						byte wireTemp6 = 0;
-						wireTemp6 = (byte)Paket[p];
+						wireTemp6 = Paket[p];
 						mt.addSensor("therm6", (double)wireTemp6);
 						p++;
 						//температура 7
 						byte wireTemp7 = 0;
-						wireTemp7 = (byte)Paket[p];
+						wireTemp7 = Paket[p];
 						mt.addSensor("therm7", (double)wireTemp7);
 						p++;
 						//температура 8
 						byte wireTemp8 = 0;
-						wireTemp8 = (byte)Paket[p];
+						wireTemp8 = Paket[p];
 						mt.addSensor("therm8", (double)wireTemp8);
 					}
 					if ((mask2 & 0x04) > 0) {	//RFID
@@ -487,19 +487,19 @@ namespace IxmeTec {
 						//5.3.	u8 Температура LSS 1. 
 						p++;
 						byte lls1Tm = 0;
-						lls1Tm = (byte)Paket[p];
+						lls1Tm = Paket[p];
 						mt.addSensor("thermlls1", (double)lls1Tm);
 						//5.4.	u8 Температура LSS 2.
 						p++;
 						byte lls2Tm = 0;
-						lls2Tm = (byte)Paket[p];
+						lls2Tm = Paket[p];
 						mt.addSensor("thermlls2", (double)lls2Tm);
 					}
 					if ((mask2 & 0x40) > 0) {	//FMS Standard
 						//6.1.	u8 Уровень топлива по FMS /0.4
 						p++;
 						byte fuelLvl = 0;
-						fuelLvl = (byte)Paket[p];
+						fuelLvl = Paket[p];
 						mt.addSensor("can_tank", (double)(fuelLvl * 0.4));
 						//6.2.	u16 Обороты двигателя (RPM)
 						double engSpeed = (double)(Paket[p + 2] << 8 | Paket[p + 1] & 255);
@@ -507,7 +507,7 @@ namespace IxmeTec {
 						p += 3;
 						//6.3.	u8 Температура охлаждающей жидкости двигателя
 						byte coolTmp = 0;
-						coolTmp = (byte)Paket[p];
+						coolTmp = Paket[p];
 						mt.addSensor("can_eng_temp", (double)coolTmp);
 					}
 					if ((mask2 & 0x80) > 0) {	//Driven distance
