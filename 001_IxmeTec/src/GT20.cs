@@ -460,18 +460,18 @@ namespace IxmeTec {
 						mt.addSensor("therm8", (double)wireTemp8);
 					}
 					if ((mask2 & 0x04) > 0) {	//RFID
-						ulong wireTemp9 = (ulong)Paket[p + 6] << 40 | (ulong)Paket[p + 5] << 32 | (ulong)Paket[p + 4] << 24 | (ulong)Paket[p + 3] << 16 | (ulong)Paket[p + 2] << 8 | Paket[p + 1];
-						mt.addSensor("rfid", (double)wireTemp9);
+						ulong rfid = (ulong)Paket[p + 6] << 40 | (ulong)Paket[p + 5] << 32 | (ulong)Paket[p + 4] << 24 | (ulong)Paket[p + 3] << 16 | (ulong)Paket[p + 2] << 8 | Paket[p + 1];
+						mt.addSensor("rfid", (double)rfid);
 						p += 6;
 					}
 					if ((mask2 & 0x08) > 0) {	//Frequency
 						//Частота с LLS 1 и 2, Гц
-						double wireTemp10 = (double)(Paket[p + 2] << 8 | Paket[p + 1] & 255);
-						mt.addSensor("freq1", wireTemp10);
-						mt.addSensor("cnt1", wireTemp10);
-						double wireTemp11 = (double)(Paket[p + 4] << 8 | Paket[p + 3] & 255);
-						mt.addSensor("freq2", wireTemp11);
-						mt.addSensor("cnt2", wireTemp11);
+						double freq1 = (double)(Paket[p + 2] << 8 | Paket[p + 1] & 255);
+						mt.addSensor("freq1", freq1);
+						mt.addSensor("cnt1", freq1);
+						double freq2 = (double)(Paket[p + 4] << 8 | Paket[p + 3] & 255);
+						mt.addSensor("freq2", freq2);
+						mt.addSensor("cnt2", freq2);
 						p += 4;
 					}
 					if ((mask2 & 0x10) > 0) {	//LLS
