@@ -199,7 +199,7 @@ namespace IxmeTec
                     // The satellite count is stored only when both coordinates are non-zero, so a
                     // point at 0,0 counts as having no fix.
                     if (sVals[9]!= "NA" && sVals[9].Length>0 && lat !=0 && lon !=0)
-                        rez.addSensor("sat", (byte)byte.Parse(sVals[9]));
+                        rez.addSensor("sat", byte.Parse(sVals[9]));
                     else
                         rez.addSensor("sat", 0);
 
@@ -330,7 +330,7 @@ namespace IxmeTec
                         rez.addSensor("alt", 0);
 
                     if (sVals[9] != "NA" && sVals[9].Length > 0 && lat != 0 && lon != 0)
-                        rez.addSensor("sat", (byte)byte.Parse(sVals[9]));
+                        rez.addSensor("sat", byte.Parse(sVals[9]));
                     else
                         rez.addSensor("sat", 0);
 
