@@ -118,13 +118,13 @@ namespace IXRAREX.Type
                     }
                     break;
                 case SerializeType.XMLStringFile:
-                    XmlTextWriter xmlSer1 = null;
+                    XmlTextWriter xmlWriter = null;
                     try
                     {
                         xmlSer = new XmlSerializer(typeof(T));
                         // Writes UTF-8 through XmlTextWriter, which replaces an existing file.
-                        xmlSer1 = new XmlTextWriter(pathFile, Encoding.UTF8);
-                        xmlSer.Serialize(xmlSer1, obj);
+                        xmlWriter = new XmlTextWriter(pathFile, Encoding.UTF8);
+                        xmlSer.Serialize(xmlWriter, obj);
                     }
                     catch (Exception e)
                     {
@@ -133,11 +133,11 @@ namespace IXRAREX.Type
                     }
                     finally
                     {
-                        if (xmlSer1 != null)
+                        if (xmlWriter != null)
                         {
-                            xmlSer1.Close();
+                            xmlWriter.Close();
                         }
-                        xmlSer1 = null;
+                        xmlWriter = null;
                         xmlSer = null;
                     }
                     break;
