@@ -299,14 +299,14 @@ namespace FENNOVIO.Type
 		}
 		public File Add(File obj)
 		{
-			return (File)this.FileCollection.Add(obj);
+			return this.FileCollection.Add(obj);
 		}
 		[XmlIgnore]
 		public File this[int index]
 		{
 			get
 			{
-				return (File)this.FileCollection[index];
+				return this.FileCollection[index];
 			}
 		}
 		[XmlIgnore]
@@ -328,7 +328,7 @@ namespace FENNOVIO.Type
 		/// </summary>
 		public File Remove(int index)
 		{
-			File item = (File)this.FileCollection[index];
+			File item = this.FileCollection[index];
 			this.FileCollection.Remove(item);
 			return item;
 		}
@@ -455,14 +455,14 @@ namespace FENNOVIO.Type
 		}
 		public ExceptionInfo Add(ExceptionInfo obj)
 		{
-			return (ExceptionInfo)this.ExceptionInfoCollection.Add(obj);
+			return this.ExceptionInfoCollection.Add(obj);
 		}
 		[XmlIgnore]
 		public ExceptionInfo this[int index]
 		{
 			get
 			{
-				return (ExceptionInfo)this.ExceptionInfoCollection[index];
+				return this.ExceptionInfoCollection[index];
 			}
 		}
 		[XmlIgnore]
@@ -483,7 +483,7 @@ namespace FENNOVIO.Type
 		/// </summary>
 		public ExceptionInfo Remove(int index)
 		{
-			ExceptionInfo item = (ExceptionInfo)this.ExceptionInfoCollection[index];
+			ExceptionInfo item = this.ExceptionInfoCollection[index];
 			this.ExceptionInfoCollection.Remove(item);
 			return item;
 		}
