@@ -57,7 +57,7 @@ namespace SolmeTor {
         }
         public void Remove(Object obj)
         {
-            ((System.Collections.ArrayList)(this.AdditionalsDataCollection)).Remove(obj);
+            this.AdditionalsDataCollection.Remove(obj);
         }
 
         /// <summary>

@@ -92,12 +92,12 @@ namespace SolmeTor
         }
 
         /// <summary>
-        /// Casts the collection to ArrayList for an untyped removal. This only works while
+        /// An untyped removal through ArrayList.Remove(object). This only works while
         /// VDItemCollection derives from ArrayList. An object that is not in the list is ignored.
         /// </summary>
         public void Remove(object obj)
         {
-            ((System.Collections.ArrayList)(this.VDItemCollection)).Remove(obj);
+            this.VDItemCollection.Remove(obj);
         }
 
         [System.Xml.Serialization.XmlIgnore]
@@ -302,11 +302,11 @@ namespace SolmeTor
         }
 
         /// <summary>
-        /// Relies on EcuRelsCollection being an ArrayList underneath, or the cast throws.
+        /// Relies on EcuRelsCollection being an ArrayList underneath.
         /// </summary>
         public void Remove(object obj)
         {
-            ((System.Collections.ArrayList)(this.EcuRelsCollection)).Remove(obj);
+            this.EcuRelsCollection.Remove(obj);
         }
 
         /// <summary>
@@ -394,7 +394,7 @@ namespace SolmeTor
         /// </summary>
         public void Remove(object obj)
         {
-            ((System.Collections.ArrayList)(this.RelCollection)).Remove(obj);
+            this.RelCollection.Remove(obj);
         }
 
         [System.Xml.Serialization.XmlIgnore]

@@ -64,7 +64,7 @@ namespace SolmeTor {
         }
         public void Remove(Object obj)
         {
-            ((System.Collections.ArrayList)(this.ECUCollection)).Remove(obj);
+            this.ECUCollection.Remove(obj);
         }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

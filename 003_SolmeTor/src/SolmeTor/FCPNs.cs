@@ -55,7 +55,7 @@ namespace SolmeTor {
             return obj;
         }
         public void Remove(Object obj) {
-            ((System.Collections.ArrayList)(this.FCCollection)).Remove(obj);
+            this.FCCollection.Remove(obj);
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace SolmeTor {
         }
         public void Remove(Object obj)
         {
-            ((System.Collections.ArrayList)(this.FCPCollection)).Remove(obj);
+            this.FCPCollection.Remove(obj);
         }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

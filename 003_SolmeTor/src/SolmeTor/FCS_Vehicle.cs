@@ -57,7 +57,7 @@ namespace SolmeTor {
         }
         public void Remove(Object obj)
         {
-            ((System.Collections.ArrayList)(this.FCSvCollection)).Remove(obj);
+            this.FCSvCollection.Remove(obj);
         }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

@@ -65,7 +65,7 @@ namespace SolmeTor {
         }
         public void Remove(Object obj)
         {
-            ((System.Collections.ArrayList)(this.FunctionalCodeErrorsCollection)).Remove(obj);
+            this.FunctionalCodeErrorsCollection.Remove(obj);
         }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

@@ -387,7 +387,7 @@ namespace FENNOVIO.VehicleInstanceStructure {
         }
         
         public void Remove(object obj) {
-             ((System.Collections.ArrayList)this.EcuCollection).Remove(obj);
+             this.EcuCollection.Remove(obj);
         }
         
         /// <summary>
@@ -873,7 +873,7 @@ namespace FENNOVIO.VehicleInstanceStructure {
         }
         
         public void Remove(object obj) {
-             ((System.Collections.ArrayList)this.CommLinkCollection).Remove(obj);
+             this.CommLinkCollection.Remove(obj);
         }
         
         [XmlIgnore()]
@@ -980,7 +980,7 @@ namespace FENNOVIO.VehicleInstanceStructure {
         }
         
         public void Remove(object obj) {
-             ((System.Collections.ArrayList)this.ItemCollection).Remove(obj);
+             this.ItemCollection.Remove(obj);
         }
         
         [XmlIgnore()]
