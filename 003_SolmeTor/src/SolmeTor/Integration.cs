@@ -162,11 +162,11 @@ namespace SolmeTor
         {
             get
             {
-                var _vin = string.Empty;
+                var vin = string.Empty;
                 if (_vehicleInstance.VehicleData.VIN != null)
-                    _vin = _vehicleInstance.VehicleData.VIN;
+                    vin = _vehicleInstance.VehicleData.VIN;
 
-                return _vin;
+                return vin;
             }
         }
 
