@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.IxmeTec
 {
-    /// <summary>I3: the MTInfo text line and sensor look-up; the TCamServer record.</summary>
+    /// <summary>The MTInfo text line and sensor look-up; the TCamServer record.</summary>
     public class MTInfoTests
     {
         [Fact]

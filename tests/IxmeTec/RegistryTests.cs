@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.IxmeTec
 {
-    /// <summary>I1: SupportedProtocols identifies a frame, hands out workers, loads plug-ins.</summary>
+    /// <summary>SupportedProtocols identifies a frame, hands out workers, loads plug-ins.</summary>
     public class RegistryTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.IxmeTec.Decoders
 {
-    /// <summary>I1 as a whole: every sniffer that accepts a frame is listed; each display name registers its class.</summary>
+    /// <summary>The registry as a whole: every sniffer that accepts a frame is listed; each display name registers its class.</summary>
     public class RegistryTiesTests
     {
         [Fact]
