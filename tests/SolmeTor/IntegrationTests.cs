@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests.SolmeTor
 {
     /// <summary>
-    /// S1 to S3: Integration driven the way MainForm drives it, on copies of
+    /// Integration driven the way MainForm drives it, on copies of
     /// data/SolmeTor/workingFolder.
     /// </summary>
     public class IntegrationTests
