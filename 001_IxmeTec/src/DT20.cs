@@ -78,7 +78,7 @@ namespace IxmeTec
                                 // a real marker that started inside the rejected bytes.
                                 if (sum == CRC.CRCwordSumm (rdata, 0, dlen + 5))
                                 {
-                                    MTInfo info = Razbor_DT20 (rdata, dlen + 7);
+                                    Razbor_DT20 (rdata, dlen + 7);
                                     Buff.NextByteStartSection (dlen + 7);
                                 } else
                                     Buff.NextByteStartSection ();
