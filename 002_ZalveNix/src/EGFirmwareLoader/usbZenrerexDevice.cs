@@ -199,8 +199,7 @@ namespace EGFirmwareLoader
             {
                 try
                 {
-                    byte buf = e.Buffer[i];
-                    ProcessNextByte(buf);
+                    ProcessNextByte(e.Buffer[i]);
                 }
                 catch (Exception ex) 
                 {
@@ -576,23 +575,23 @@ namespace EGFirmwareLoader
                 else
                     if (len == 1)
                     {
-                        num = (UInt32)(Convert.ToUInt32(packet[index]));
+                        num = Convert.ToUInt32(packet[index]);
                         data_string += num.ToString();
                     }
                     else
                         if (len == 2)
                         {
-                            num = (UInt32)(Convert.ToUInt32(packet[index])
-                                  + Convert.ToUInt32(packet[index + 1]) * 0x100);
+                            num = Convert.ToUInt32(packet[index])
+                                  + Convert.ToUInt32(packet[index + 1]) * 0x100;
                             data_string += num.ToString();
                         }
                         else
                             if (len == 4)
                             {
-                                num = (UInt32)(Convert.ToUInt32(packet[index])
+                                num = Convert.ToUInt32(packet[index])
                                     + Convert.ToUInt32(packet[index + 1]) * 0x100
                                     + Convert.ToUInt32(packet[index + 2]) * 0x100 * 0x100
-                                    + Convert.ToUInt32(packet[index + 3]) * 0x100 * 0x100 * 0x100);
+                                    + Convert.ToUInt32(packet[index + 3]) * 0x100 * 0x100 * 0x100;
 
                                 data_string += num.ToString();
                             }
@@ -628,13 +627,13 @@ namespace EGFirmwareLoader
                     else
                         if (len == 2)
                         {
-                            num = (Int16)(BitConverter.ToInt16(packet.ToArray(), index));
+                            num = BitConverter.ToInt16(packet.ToArray(), index);
                             data_string += num.ToString();
                         }
                         else
                             if (len == 4)
                             {
-                                num = (Int32)(BitConverter.ToInt32(packet.ToArray(), index));
+                                num = BitConverter.ToInt32(packet.ToArray(), index);
                                 data_string += num.ToString();
                             }
                 DebugLineAdd(task, text_name, data_string, time,"","");
@@ -740,9 +739,8 @@ namespace EGFirmwareLoader
              hibit = (byte)(hibit | 0x40 | 0x80);
              data.Add(hibit);
              data.Add((byte)(parid % 256));
-             string cmd_str = cmd;
-             for (int i = 0; i < cmd_str.Length; i++)
-                 data.Add((byte)(cmd_str[i]));
+             for (int i = 0; i < cmd.Length; i++)
+                 data.Add((byte)(cmd[i]));
              data.Add(0);
              SendUserCommand(data);
          }
@@ -810,18 +808,17 @@ namespace EGFirmwareLoader
                  data.Add(hibit);
                  data.Add((byte)(parid % 256));
              }
-             string val_tmp=val;
              if (val_type == "s")
              {
-                 for (int i = 0; i < val_tmp.Length; i++)
-                     data.Add((byte)(val_tmp[i]));
+                 for (int i = 0; i < val.Length; i++)
+                     data.Add((byte)(val[i]));
                  data.Add(0);
              }
              if (val_type == "w")
              {
                  UInt16 ct = 0;
                  // Convert.ToUInt16 throws on text that is not a number or is outside 0..65535.
-                 ct = (UInt16)(Convert.ToUInt16(val_tmp));
+                 ct = Convert.ToUInt16(val);
                  data.Add((byte)(ct % 256));
                  data.Add((byte)(ct / 256));
              }
