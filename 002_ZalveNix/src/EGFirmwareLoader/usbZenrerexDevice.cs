@@ -42,7 +42,7 @@ namespace EGFirmwareLoader
         private int rcv_state = 0;
         private int packet_id = 0;
         private int debug_id = 0;
-        private int length1=0;
+        private int length_hi=0;
         private int length = 0;
         List<byte> packet = new List<byte>();
         /// <summary>
@@ -237,7 +237,7 @@ namespace EGFirmwareLoader
                 //User data
                 if (packet_id == 1 || packet_id == 4)
                 {
-                    length1 = buf;
+                    length_hi = buf;
                     packet.Add(buf);
                     rcv_state = 3;
                     return;
@@ -295,7 +295,7 @@ namespace EGFirmwareLoader
             {
                 // The header length includes 2 bytes beyond the body. For example, 0x00,0x05 gives
                 // 5 - 2 = 3 body bytes still to collect, followed by 1 final byte.
-                length = length1 * 256 + buf-2;
+                length = length_hi * 256 + buf-2;
                 if(length>MAX_LENGTH || length<0)
                 {
                     AddToLog(String.Format("Error length recived - {0}",length.ToString()));
@@ -321,7 +321,7 @@ namespace EGFirmwareLoader
                     return;
                 }
                 // Other debug frames carry a 2-byte length after the debug id and reuse state 3.
-                length1 = buf;
+                length_hi = buf;
                 packet.Add(buf);
                 rcv_state = 3;
             }
@@ -372,8 +372,8 @@ namespace EGFirmwareLoader
                 // The id decides how the value is shown: s is text ending at 0x00 or 0xFF, w is a
                 // 16-bit little-endian number, b2 is all bytes in hex, and b (the default) keeps
                 // only the last byte in hex.
-                bool is_double = id == 0x71 | id == 0xb8 | id == 0x107 | id == 0x7f | id == 0x120;
-                if (is_double)
+                bool is_text = id == 0x71 | id == 0xb8 | id == 0x107 | id == 0x7f | id == 0x120;
+                if (is_text)
                     mode_str = "s";
                 if (id == 0x72 | id == 0x73 | id == 0x8c)
                     mode_str = "w";
@@ -457,14 +457,14 @@ namespace EGFirmwareLoader
             if (packet[2] == 0x11)
             {
                 #region Indexed String
-                int reserved = packet[6];
+                int name_length = packet[6];
                 // [6] is the length of the name that starts at offset 7. The value text follows
                 // the name.
-                if (reserved + 4 > length) return;
+                if (name_length + 4 > length) return;
 
                 // Code page 1251 (Cyrillic) decodes the unit's text.
-                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, reserved);
-                string data_string = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7 + reserved, length - 7 - reserved + 3);
+                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, name_length);
+                string data_string = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7 + name_length, length - 7 - name_length + 3);
                 data_string=data_string.Replace("\r", " ");
                 data_string = data_string.Replace("\n", " ");
                 DebugLineAdd(task, text_name, data_string, time,"","");
@@ -496,12 +496,12 @@ namespace EGFirmwareLoader
             if (packet[2] == 0x13)
             {
                 #region Hex data String
-                int reserved = packet[6];
-                if (reserved + 7 > packet.Count) return;
-                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, reserved);
+                int name_length = packet[6];
+                if (name_length + 7 > packet.Count) return;
+                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, name_length);
                 string data_string = "";
-                for (int i = 0; i < length - 7 - reserved + 3; i++)
-                    data_string += packet[i + 7 + reserved].ToString("x2") + " ";
+                for (int i = 0; i < length - 7 - name_length + 3; i++)
+                    data_string += packet[i + 7 + name_length].ToString("x2") + " ";
                 DebugLineAdd(task, text_name, data_string, time,"","");
                 #endregion
             }
@@ -560,16 +560,16 @@ namespace EGFirmwareLoader
             if (packet[2] == 0x17)
             {
                 #region Unsigned int String
-                int reserved = packet[6];
-                if (reserved + 7 > packet.Count) return;
-                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, reserved);
+                int name_length = packet[6];
+                if (name_length + 7 > packet.Count) return;
+                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, name_length);
                 string data_string = "";
                 uint num = 0;
                 // Value width, for example length 12 with a 3-byte name gives 12 - 7 - 3 + 3 = 5.
                 // Widths of 0, 1, 2 and 4 are read as little-endian unsigned. Any other width is
                 // dumped in hex.
-                int len = length - 7 - reserved + 3;
-                int index = reserved+4+3;
+                int len = length - 7 - name_length + 3;
+                int index = name_length+4+3;
                 if (len == 0)
                     data_string = "0";
                 else
@@ -608,13 +608,13 @@ namespace EGFirmwareLoader
             if (packet[2] == 0x18)
             {
                 #region Signed int String
-                int reserved = packet[6];
-                if (reserved + 7 > packet.Count) return;
-                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, reserved);
+                int name_length = packet[6];
+                if (name_length + 7 > packet.Count) return;
+                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, name_length);
                 string data_string = "";
                 int num = 0;
-                int len = length - 7 - reserved + 3;
-                int index = reserved + 4 + 3;
+                int len = length - 7 - name_length + 3;
+                int index = name_length + 4 + 3;
                 if (len == 0)
                     data_string = "0";
                 else
@@ -643,12 +643,12 @@ namespace EGFirmwareLoader
             if (packet[2] == 0x19)
             {
                 #region 2-Signed int List String
-                int reserved = packet[6];
-                if (reserved + 7 > packet.Count) return;
-                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, reserved);
+                int name_length = packet[6];
+                if (name_length + 7 > packet.Count) return;
+                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, name_length);
                 string data_string = "";
-                int len = length - 7 - reserved + 3;
-                int index = reserved + 4 + 3;
+                int len = length - 7 - name_length + 3;
+                int index = name_length + 4 + 3;
                 for (int i = index; i < index + len; i = i + 2)
                      data_string += BitConverter.ToInt16(packet.ToArray(), i).ToString() + ",";
                 #endregion
@@ -658,12 +658,12 @@ namespace EGFirmwareLoader
             if (packet[2] == 0x1a)
             {
                 #region 4-Signed int List String
-                int reserved = packet[6];
-                if (reserved + 7 > packet.Count) return;
-                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, reserved);
+                int name_length = packet[6];
+                if (name_length + 7 > packet.Count) return;
+                string text_name = Encoding.GetEncoding(1251).GetString(packet.ToArray(), 7, name_length);
                 string data_string = "";
-                int len = length - 7 - reserved + 3;
-                int index = reserved + 4 + 3;
+                int len = length - 7 - name_length + 3;
+                int index = name_length + 4 + 3;
                 for (int i = index; i < index + len; i = i + 4)
                     data_string += BitConverter.ToInt32(packet.ToArray(), i).ToString() + ",";
                 #endregion
