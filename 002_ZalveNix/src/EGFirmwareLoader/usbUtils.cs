@@ -83,11 +83,11 @@ namespace EGFirmwareLoader
             try
             {
                 UsbRegDeviceList allDevices = UsbDevice.AllDevices;
-                UsbRegDeviceList deviceList_zenrerex112 = allDevices.FindAll(usbFinderZenrerex112);
-                devices.AddRange(parseFromListRegisties(deviceList_zenrerex112));
+                UsbRegDeviceList deviceList = allDevices.FindAll(usbFinderZenrerex112);
+                devices.AddRange(parseFromListRegisties(deviceList));
                 // The 112 units are listed before the 111 units.
-                deviceList_zenrerex112 = allDevices.FindAll(usbFinderZenrerex111);//111
-                devices.AddRange(parseFromListRegisties(deviceList_zenrerex112));
+                deviceList = allDevices.FindAll(usbFinderZenrerex111);//111
+                devices.AddRange(parseFromListRegisties(deviceList));
 
             }
             catch(Exception)
