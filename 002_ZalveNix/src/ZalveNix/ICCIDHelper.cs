@@ -124,15 +124,15 @@ namespace ZalveNix
             // A certificate is accepted only when it has no policy errors.
             System.Net.ServicePointManager.ServerCertificateValidationCallback = ((sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None);
 
-            HttpWebRequest httpWebRequest2 = (HttpWebRequest)WebRequest.Create(MainForm.cfg.testServerUrl + methodName);
-            httpWebRequest2.KeepAlive = true;
-            httpWebRequest2.ServicePoint.Expect100Continue = false;
-            httpWebRequest2.Method = requestType;
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(MainForm.cfg.testServerUrl + methodName);
+            httpWebRequest.KeepAlive = true;
+            httpWebRequest.ServicePoint.Expect100Continue = false;
+            httpWebRequest.Method = requestType;
             // 1000 * 60 * 5 = 300000 ms, which is a five-minute timeout.
-            httpWebRequest2.Timeout = 1000 * 60 * 5;
-            httpWebRequest2.ContentType = "text/json";
+            httpWebRequest.Timeout = 1000 * 60 * 5;
+            httpWebRequest.ContentType = "text/json";
 
-            return httpWebRequest2;
+            return httpWebRequest;
         }
 
         static FTAutosVinLoaderHistory GetLastVersion(string login, string pass, string currentVersion)
@@ -144,23 +144,23 @@ namespace ZalveNix
             };
             try
             {
-                HttpWebRequest httpWebRequest2 = GetPreparedRequest("GetLastVinLoaderVersion", "POST");
+                HttpWebRequest httpWebRequest = GetPreparedRequest("GetLastVinLoaderVersion", "POST");
 
                 //Http Request
-                string url = "{" + string.Format("\"login\": \"{0}\", \"password\": \"{1}\", \"current\": \"{2}\"", login, pass, currentVersion) + "}";
-                var data = Encoding.UTF8.GetBytes(url);
+                string requestBody = "{" + string.Format("\"login\": \"{0}\", \"password\": \"{1}\", \"current\": \"{2}\"", login, pass, currentVersion) + "}";
+                var data = Encoding.UTF8.GetBytes(requestBody);
                 // ContentLength must be set before GetRequestStream, because the body length is
                 // fixed once the stream is opened.
-                httpWebRequest2.ContentLength = data.Length;
-                using (var stream = httpWebRequest2.GetRequestStream())
+                httpWebRequest.ContentLength = data.Length;
+                using (var stream = httpWebRequest.GetRequestStream())
                     stream.Write(data, 0, data.Length);
                 
-                string receiveStream2;
-                using (var httpWebResponse2 = (HttpWebResponse)httpWebRequest2.GetResponse())
-                using (var streamResponse = httpWebResponse2.GetResponseStream())
+                string responseText;
+                using (var httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
+                using (var streamResponse = httpWebResponse.GetResponseStream())
                 using (var streamReader = new StreamReader(streamResponse))
-                    receiveStream2 = streamReader.ReadToEnd();
-                res = jsonSerializer.Deserialize<FTAutosVinLoaderHistory>(receiveStream2);
+                    responseText = streamReader.ReadToEnd();
+                res = jsonSerializer.Deserialize<FTAutosVinLoaderHistory>(responseText);
             }
             catch (Exception ex)
             {
@@ -207,41 +207,41 @@ namespace ZalveNix
             notconnect = false;
             try
             {
-                HttpWebRequest httpWebRequest2 = GetPreparedRequest("geticcid", "POST");
+                HttpWebRequest httpWebRequest = GetPreparedRequest("geticcid", "POST");
 
                 //Http Request
-                string url = "{" + string.Format("\"login\": \"{0}\", \"password\": \"{1}\", \"idents\": \"{2}\"", login, pass, idents) + "}";
-                var data = Encoding.UTF8.GetBytes(url);
-                httpWebRequest2.ContentLength = data.Length;
-                using (var stream = httpWebRequest2.GetRequestStream())
+                string requestBody = "{" + string.Format("\"login\": \"{0}\", \"password\": \"{1}\", \"idents\": \"{2}\"", login, pass, idents) + "}";
+                var data = Encoding.UTF8.GetBytes(requestBody);
+                httpWebRequest.ContentLength = data.Length;
+                using (var stream = httpWebRequest.GetRequestStream())
                     stream.Write(data, 0, data.Length);
 
-                string receiveStream2;
-                using (var httpWebResponse2 = (HttpWebResponse)httpWebRequest2.GetResponse())
-                using (var streamResponse = httpWebResponse2.GetResponseStream())
+                string responseText;
+                using (var httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
+                using (var streamResponse = httpWebResponse.GetResponseStream())
                 using (var streamReader = new StreamReader(streamResponse))
-                    receiveStream2 = streamReader.ReadToEnd();
+                    responseText = streamReader.ReadToEnd();
                 // Error checks are substring matches on the raw reply. Any reply that contains
                 // "Error" or "NoAuth" anywhere is treated as that failure, and "Error" is checked
                 // first.
-                if (receiveStream2.Contains("Error"))
+                if (responseText.Contains("Error"))
                 {
                     if (showMessageBoxes) MessageBox.Show(_main.getResourceText("errorRequestICCID"));
-                    MainForm.wrtiteToLogFile(_main.getResourceText("errorRequestICCID") + ":\r\n" + receiveStream2);
+                    MainForm.wrtiteToLogFile(_main.getResourceText("errorRequestICCID") + ":\r\n" + responseText);
                     return false;
                 }
-                if (receiveStream2.Contains("NoAuth"))
+                if (responseText.Contains("NoAuth"))
                 {
                     if (showMessageBoxes) MessageBox.Show(_main.getResourceText("errorLoginPass"));
-                    MainForm.wrtiteToLogFile(_main.getResourceText("errorLoginPass") + ":\r\n" + receiveStream2);
+                    MainForm.wrtiteToLogFile(_main.getResourceText("errorLoginPass") + ":\r\n" + responseText);
                     return false;
                 }
                 // All quotes and backslashes are stripped, so a JSON-encoded string such as
                 // "\"imei=iccid;...\"" becomes plain "imei=iccid;...".
-                receiveStream2 = receiveStream2.Replace("\"", "").Replace("\\", "");
+                responseText = responseText.Replace("\"", "").Replace("\\", "");
                 // RemoveEmptyEntries drops a trailing ';' or empty pairs, so an empty reply stores
                 // nothing and still returns true.
-                string[] resp = receiveStream2.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] resp = responseText.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
                 List<string> errorImeis = new List<string>();
                 var cnn = Config.getConnection();
                 if (cnn == null)
