@@ -80,9 +80,9 @@ namespace ZalveNix
                 if (onlyNotUploaded) strQuery+= " and was_upload=0";
                 SQLiteConnection conn = Config.getConnection();
                 if (conn == null) return null;
-                SQLiteDataAdapter a = new SQLiteDataAdapter(strQuery,conn);
+                SQLiteDataAdapter adapter = new SQLiteDataAdapter(strQuery,conn);
                 DataTable dt = new DataTable();
-                try { a.Fill(dt); }
+                try { adapter.Fill(dt); }
                 finally { conn.Close(); }
                 return dt;
             }
@@ -127,10 +127,10 @@ namespace ZalveNix
                 string strQuery = "select * FROM autos where imei=@imei";
                 SQLiteConnection conn = Config.getConnection();
                 if (conn == null) return null;
-                SQLiteDataAdapter a = new SQLiteDataAdapter(strQuery,conn);
-                a.SelectCommand.Parameters.AddWithValue("@imei", imei ?? "");
+                SQLiteDataAdapter adapter = new SQLiteDataAdapter(strQuery,conn);
+                adapter.SelectCommand.Parameters.AddWithValue("@imei", imei ?? "");
                 DataTable dt = new DataTable();
-                try { a.Fill(dt); }
+                try { adapter.Fill(dt); }
                 finally { conn.Close(); }
                 if (dt == null) return null;
                 if (dt.Rows.Count == 0) return null;
@@ -155,9 +155,9 @@ namespace ZalveNix
                 string strQuery = String.Format("select * FROM autos where length(iccid)<2");
                 SQLiteConnection conn = Config.getConnection();
                 if (conn == null) return null;
-                SQLiteDataAdapter a = new SQLiteDataAdapter(strQuery,conn);
+                SQLiteDataAdapter adapter = new SQLiteDataAdapter(strQuery,conn);
                 DataTable dt = new DataTable();
-                try { a.Fill(dt); }
+                try { adapter.Fill(dt); }
                 finally { conn.Close(); }
                 if (dt == null) return lst;
                 if (dt.Rows.Count == 0) return lst;
