@@ -438,7 +438,6 @@ namespace ZalveNix
             }
             catch (Exception ex)
             {
-                string ss = ex.ToString();
             }
             // Any failure returns the key itself, so a missing translation shows its key rather
             // than throwing.
@@ -1051,7 +1050,7 @@ namespace ZalveNix
                         if (str == "+79418100025")
                         {
                             addToLog("Замена на +79418100029");
-                            zenrerexEG.SetButtonClick((int)commandIDs.ECALL_TEST_NUMBER, "+79418100029", "s");
+                            zenrerexEG.SetButtonClick((int)commandIDs.ECALL_TEST_NUMBER, needEcall_number, "s");
                         }
                         else
                         {
@@ -1084,7 +1083,7 @@ namespace ZalveNix
                         addToLog("READ_STATE: " + str);
                         
                         byte[] packet = getBytesFromSource(str);
-                        bool analyzeErrors = Parser.Razbor(packet, out tp);
+                        Parser.Razbor(packet, out tp);
                         
                         parsePacket(tp);
                         break;
@@ -1183,21 +1182,21 @@ namespace ZalveNix
                 
                 if (tp.GPSData != null)
                 {
-                    double nSat = (double)pack.GPSData.VisibleSatellites;
-                    double rSat = (double)pack.GPSData.TrackedSatellites;
+                    double nSat = pack.GPSData.VisibleSatellites;
+                    double rSat = pack.GPSData.TrackedSatellites;
                     satLabel.Text = string.Format("{0} / {1}", rSat, nSat);
                 }
                 else satLabel.Text = string.Format("{0} / {1}", "--", "--");
 
-                double pwr = (double)(pack.TerminalInfo.ExtPower);
+                double pwr = pack.TerminalInfo.ExtPower;
                 setInfoText(pwrLabel, pwr, 6, getResourceText("V"));
                 // int pwr
-                double butPwr = (double)(pack.TerminalInfo.IntPower);
+                double butPwr = pack.TerminalInfo.IntPower;
                 setInfoText(butLabel, butPwr, 2.7, getResourceText("V"));
                 // Digital input 3 is treated as ignition. With ignition on, a self-test is
                 // requested automatically only once per connection, while its status is still
                 // NotRequested.
-                double ign = (double)(tp.IOData.getDigitInputValue(3) ? 1 : 0);
+                double ign = tp.IOData.getDigitInputValue(3) ? 1 : 0;
                 setInfoText(ignLabel, ign, 0, "");
 
                 if ((ign > 0) && (zenrerexEG != null))
