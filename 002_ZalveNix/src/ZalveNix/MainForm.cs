@@ -197,9 +197,9 @@ namespace ZalveNix
         /// <summary>
         /// Task "SetStatusLabelText"
         /// </summary>
-        /// <param name="v"></param>
+        /// <param name="text"></param>
         /// <param name="labelColor"></param>
-        private void SetStatusLabelText(string v, Color labelColor)
+        private void SetStatusLabelText(string text, Color labelColor)
         {
             try
             {
@@ -207,13 +207,13 @@ namespace ZalveNix
                 {
                     MethodInvoker action = delegate
                     {
-                        SetStatusLabelText(v, labelColor);
+                        SetStatusLabelText(text, labelColor);
                     };
 
                     this.Invoke(action);
                     return;
                 }
-                statusLabel.Text = v;
+                statusLabel.Text = text;
                 statusLabel.ForeColor = labelColor;
             }
             catch
@@ -263,7 +263,7 @@ namespace ZalveNix
             bool v_result = false;
             try
             {
-                int numberOfPorts = 0;
+                int numberOfCopies = 0;
                 System.Diagnostics.Process[] procs = System.Diagnostics.Process.GetProcesses();
                 System.Diagnostics.Process current = System.Diagnostics.Process.GetCurrentProcess();
 
@@ -279,13 +279,13 @@ namespace ZalveNix
                     try
                     {
                         if (proc.MainModule.FileName == current.MainModule.FileName)
-                            numberOfPorts++;
+                            numberOfCopies++;
                     }
                     catch
                     {
                     }
                 }
-                if (numberOfPorts > 1)
+                if (numberOfCopies > 1)
                 {
                     v_result = true;
                 }
@@ -1033,9 +1033,9 @@ namespace ZalveNix
                         currentState.vehiclePropulsionType = Convert.ToInt32(str);
                         SetVehiclePropusion115(currentState.vehiclePropulsionType);
 
-                        string extPower = getTextVehiclePropusion115();
+                        string propulsionText = getTextVehiclePropusion115();
 
-                        addToLog("Тип энергоносителя: " + str + " (" + extPower + ")");
+                        addToLog("Тип энергоносителя: " + str + " (" + propulsionText + ")");
                         SetStatusLabelText(getResourceText("readyForWrite"), Color.Green);
                         addToLog("Чтение параметров закончено");
 
@@ -1945,12 +1945,12 @@ namespace ZalveNix
             {
                 // Semicolon-separated. The header row is written only when the file does not exist
                 // yet.
-                string p1 = string.Format("{0};{1};{2};{3};{4}\r\n", DateTime.Now.ToString(), IMEItextBox.Text, VINtextBox.Text, vehicleTypeComboBox.SelectedIndex, GetValueVehiclePropusion115());
+                string csvLine = string.Format("{0};{1};{2};{3};{4}\r\n", DateTime.Now.ToString(), IMEItextBox.Text, VINtextBox.Text, vehicleTypeComboBox.SelectedIndex, GetValueVehiclePropusion115());
                 if (!File.Exists(filename))
                 {
                     System.IO.File.AppendAllText(filename, String.Format("Дата;IMEI;VIN;Тип ТС;Тип энергоносителя\r\n"));
                 }
-                System.IO.File.AppendAllText(filename, p1);
+                System.IO.File.AppendAllText(filename, csvLine);
             }
             catch (Exception ex)
             {
@@ -2502,10 +2502,10 @@ namespace ZalveNix
                 addToLog("Ошибка: не найдены сохраненные логин/пароль. Запрос ICCID невозможен!");
                 return;
             }
-            string jsonSource = ICCIDHelper.GetStringForUpload(new List<uploadInfo>(){ui});
+            string idents = ICCIDHelper.GetStringForUpload(new List<uploadInfo>(){ui});
 
             bool internetNotAvail = false;
-            bool success = ICCIDHelper.LoadICCIDsFromServer(login, pass, jsonSource, out internetNotAvail, this, false);
+            bool success = ICCIDHelper.LoadICCIDsFromServer(login, pass, idents, out internetNotAvail, this, false);
 
             if (!success)
             {
