@@ -13,7 +13,7 @@ using static Tests.ZalveNix.ProgramHost;
 namespace Tests.ZalveNix
 {
     /// <summary>
-    /// Z6 (terminal password), Z9 (settings dialog), Z10 (language button), Z12 (from-CSV dialog):
+    /// Terminal password, settings dialog, language button, from-CSV dialog:
     /// each dialog opened from MainForm and answered as the user does.
     /// </summary>
     [Collection("ZalveNix")]
@@ -47,7 +47,7 @@ namespace Tests.ZalveNix
         }
 
         [Fact]
-        public void Z6_PasswordRefusedAskedAcceptedStoredAndReused()
+        public void PasswordRefusedAskedAcceptedStoredAndReused()
         {
             ProgramHost.Reset(terminal: Terminal("z6"));
             using (var program = ProgramHost.Start())
@@ -92,7 +92,7 @@ namespace Tests.ZalveNix
         }
 
         [Fact]
-        public void Z9_SettingsDialogShowsAndSavesTheSettingsAndTheNextStartFollowsThem()
+        public void SettingsDialogShowsAndSavesTheSettingsAndTheNextStartFollowsThem()
         {
             ProgramHost.Reset(terminal: Terminal("z9"));
             using (var program = ProgramHost.Start())
@@ -147,7 +147,7 @@ namespace Tests.ZalveNix
         /// tried by hand): a start with each locale shows its texts.
         /// </summary>
         [Fact]
-        public void Z10_AStartWithEachLocaleShowsItsTexts()
+        public void AStartWithEachLocaleShowsItsTexts()
         {
             var resources = new ComponentResourceManager(typeof(MainForm));
             string[] texts = { "groupBox1", "label1", "writeParamsbutton", "readParamsbutton", "fromCSVbutton", "button1", "uploadButton" };
@@ -165,7 +165,7 @@ namespace Tests.ZalveNix
         }
 
         [Fact]
-        public void Z12_CsvLinesStoredWithBrandAndModelFromTheVinAndBadLinesReported()
+        public void CsvLinesStoredWithBrandAndModelFromTheVinAndBadLinesReported()
         {
             ProgramHost.Reset();
             string csv = Path.Combine(Path.GetTempPath(), "zalvenix-import.csv");

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests.ZalveNix
 {
     /// <summary>
-    /// Z13: started with a working folder (a copy of data/SolmeTor/workingFolder), the program puts
+    /// Started with a working folder (a copy of data/SolmeTor/workingFolder), the program puts
     /// the folder's VIN in the VIN box and writes the record and result files when it closes.
     /// </summary>
     [Collection("ZalveNix")]

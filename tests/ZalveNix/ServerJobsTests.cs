@@ -14,7 +14,7 @@ using static Tests.ZalveNix.ProgramHost;
 namespace Tests.ZalveNix
 {
     /// <summary>
-    /// Z11 (upload dialog), Z14 (syriro mode), Z15 (update check at start): the jobs that ask the
+    /// Upload dialog, syriro mode, update check at start: the jobs that ask the
     /// ICCID server, here the stand-in (stubs/IccidServer) started in this process on a free port.
     /// </summary>
     [Collection("ZalveNix")]

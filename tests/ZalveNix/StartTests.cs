@@ -10,7 +10,7 @@ using ZalveNix;
 namespace Tests.ZalveNix
 {
     /// <summary>
-    /// Z1: the program's start. MainForm and Config share static state (MainForm.cfg, the paths
+    /// The program's start. MainForm and Config share static state (MainForm.cfg, the paths
     /// beside the exe), so these tests run one after another.
     /// </summary>
     [Collection("ZalveNix")]

@@ -13,8 +13,9 @@ using static Tests.ZalveNix.ProgramHost;
 namespace Tests.ZalveNix
 {
     /// <summary>
-    /// Z2-Z5, Z7, Z8 and unplugging: MainForm runs the terminal jobs against the simulated
-    /// ZENREREX-112EG, whose file each test sets; results are read from the form and base.db3.
+    /// Connecting, reading, VIN entry, writing, self-test, state poll and unplugging: MainForm runs
+    /// the terminal jobs against the simulated ZENREREX-112EG, whose file each test sets; results
+    /// are read from the form and base.db3.
     /// </summary>
     [Collection("ZalveNix")]
     public class TerminalTests
@@ -52,7 +53,7 @@ namespace Tests.ZalveNix
         }
 
         [Fact]
-        public void Z2_ConnectReadsTheImeiAndWarnsAboutAnOldBuild()
+        public void ConnectReadsTheImeiAndWarnsAboutAnOldBuild()
         {
             ProgramHost.Reset(terminal: "imei=" + Imei + "\nbuildtime=Jul 30 2016 10:00:00\n");
             using (var program = ProgramHost.Start())
@@ -64,7 +65,7 @@ namespace Tests.ZalveNix
         }
 
         [Fact]
-        public void Z3_ReadButtonShowsVinVehicleTypeAndEnergyType()
+        public void ReadButtonShowsVinVehicleTypeAndEnergyType()
         {
             // WMAR fills a bus (M3) with diesel; the terminal's N1 (3) and petrol + CNG (1 + 4) replace them.
             ProgramHost.Reset(terminal: Terminal(Imei, "vin=WMAR25ZZ7KC012345", "vehicle_type=3", "energy_type=5"));
@@ -80,7 +81,7 @@ namespace Tests.ZalveNix
         }
 
         [Fact]
-        public void Z4_VinRulesPrefixFillAndWriteEnabledOnlyWhenEveryFieldPasses()
+        public void VinRulesPrefixFillAndWriteEnabledOnlyWhenEveryFieldPasses()
         {
             ProgramHost.Reset(new[] { "car_body=True", "car_body_length=9" }, Terminal(Imei));
             using (var program = ProgramHost.Start())
@@ -121,7 +122,7 @@ namespace Tests.ZalveNix
         /// (its answer waits, the command timeout writes to the log): the box still answers.
         /// </summary>
         [Fact]
-        public void Z5_WriteChainSavesTheRecordAndASecondTerminalWithTheSameVinReplacesIt()
+        public void WriteChainSavesTheRecordAndASecondTerminalWithTheSameVinReplacesIt()
         {
             ProgramHost.Reset(new[] { "show_selftests=True" }, Terminal(Imei));
             using (var program = ProgramHost.Start())
@@ -154,7 +155,7 @@ namespace Tests.ZalveNix
         [InlineData(113, "saveVINError")]
         [InlineData(114, "saveVehicleTypeError")]
         [InlineData(115, "saveEnergyTypeError")]
-        public void Z5_RefusedWriteShowsItsErrorAndStopsTheChain(int id, string error)
+        public void RefusedWriteShowsItsErrorAndStopsTheChain(int id, string error)
         {
             ProgramHost.Reset(terminal: Terminal(Imei, "fail_write=" + id));
             using (var program = ProgramHost.Start())
@@ -191,7 +192,7 @@ namespace Tests.ZalveNix
         }
 
         [Fact]
-        public void Z7_SelfTestOnIgnitionAndByButtonFillsTheLabelsAndTheRecord()
+        public void SelfTestOnIgnitionAndByButtonFillsTheLabelsAndTheRecord()
         {
             ProgramHost.Reset(new[] { "show_selftests=True" },
                 Terminal(Imei, "state.di3=1", "selftest=00 01 00 00 02 00 00 00 00 00 00 00 00 00 00 03"));
@@ -216,7 +217,7 @@ namespace Tests.ZalveNix
         }
 
         [Fact]
-        public void Z8_StatePollShowsTimeSatellitesPowerAndIgnition()
+        public void StatePollShowsTimeSatellitesPowerAndIgnition()
         {
             ProgramHost.Reset(new[] { "show_selftests=True" }, Terminal(Imei, "state.time=2024-05-06 07:08:09",
                 "state.sat=7", "state.vissat=9", "state.extpwr=12.6", "state.intpwr=2.5", "state.di3=0"));
