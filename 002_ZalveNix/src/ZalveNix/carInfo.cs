@@ -66,7 +66,7 @@ namespace ZalveNix
         public static bool setICCID(string iccid, string imei)
         {
             SQLiteConnection conn = Config.getConnection();
-            bool b = setICCID(conn, iccid, imei);
+            bool saved = setICCID(conn, iccid, imei);
             try
             {
                 conn.Close();
@@ -74,7 +74,7 @@ namespace ZalveNix
             catch
             {
             }
-            return b;
+            return saved;
         }
 
         /// <summary>
