@@ -276,9 +276,9 @@ namespace IxmeTec {
 					if ((Paket[5] >> 4) == 0 && !(lat == 0 && lon == 0))
 						mt.addSensor("sat", (double)(counSAT & 0x0F));
 
-					double Cute = 0;
-					Cute = (double)((Paket[15] << 8 | Paket[14] & 255) * 0.1);
-					mt.addSensor("speed", Cute);
+					double speed = 0;
+					speed = (double)((Paket[15] << 8 | Paket[14] & 255) * 0.1);
+					mt.addSensor("speed", speed);
 					//угол
 					double Azimuth = 0;
 					Azimuth = (double)((Paket[17] << 8 | Paket[16] & 255) * 0.1);
