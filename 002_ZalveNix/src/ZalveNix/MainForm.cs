@@ -436,7 +436,7 @@ namespace ZalveNix
 
                 return LocRM.GetString(param_name);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             // Any failure returns the key itself, so a missing translation shows its key rather
